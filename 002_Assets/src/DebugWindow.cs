@@ -1,0 +1,7 @@
+using UnityEngine;
+using Assets.Cysavan.AdventureFramework.i18n;
+using Newtonsoft.Json;
+
+public class DebugWindow : SweetMonoBehaviour
+{
+}

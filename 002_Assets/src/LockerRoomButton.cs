@@ -1,0 +1,21 @@
+using UnityEngine;
+using com.pelmeren.framework.event_system;
+using Assets.Cysavan.Flowerpop;
+
+public class LockerRoomButton : SweetMonoBehaviour
+{
+	void OnClick()
+	{
+        // Turned off so repeat taps cannot start another load.
+        collider.enabled = false;
+		
+		FadeManager.FadeOut( 0.7f );
+		
+		Application.LoadLevelAsync("locker_room");
+    }
+
+    private void openLockerroom()
+    {
+        Application.LoadLevel("locker_room");
+    }
+}

@@ -146,8 +146,8 @@ public class Avatar : SweetMonoBehaviour {
         }
 
 
-        foreach (AvatarHead head in Enum.GetValues(typeof(AvatarHead))) {
-            Heads.Add(head.ToResourceName());
+        foreach (AvatarHead h in Enum.GetValues(typeof(AvatarHead))) {
+            Heads.Add(h.ToResourceName());
         }
 
         // Server values for a logged-in user overwrite the local prefs before they are read.

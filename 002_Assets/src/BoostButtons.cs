@@ -1,6 +1,5 @@
 using UnityEngine;
 using Assets.Cysavan.Flowerpop.Enums.Extensions;
-using Assets.Cysavan.Flowerpop.Enums;
 
 public class BoostButtons : SweetMonoBehaviour
 {

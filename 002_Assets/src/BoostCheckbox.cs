@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Cysavan.Flowerpop.Enums;
 
 using Assets.Cysavan.AdventureFramework;
 using Assets.Cysavan.AdventureFramework.i18n;

@@ -173,7 +173,7 @@ public class BoostManager
             return false;
         }
 
-        int boostEvent = (int)LateUploadEventType.AddBoost;
+        int boostEvent = (int)LateUploadEventType.WIN_BOOST;
         int boostType = (int)boost;
 
         //going offline

@@ -49,7 +49,7 @@ public class ChristmasPopup : SweetMonoBehaviour, ISeasonal
     /// </summary>
     private void ClaimOutfit()
     {
-        AvatarService.UnlockAvatar(head: head);
+        AvatarService.UnlockAvatar(head, null, null);
         // The unlock is always applied locally. The server sync happens only when online and
         // authenticated, and AdventureFrameworkGrandWizard.Instance must not be null here.
         if (Application.internetReachability != NetworkReachability.NotReachable && AdventureFrameworkGrandWizard.Instance.IsAuthenticated)

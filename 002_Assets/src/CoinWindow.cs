@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
 using Assets.Cysavan.AdventureFramework;
-using Assets.Cysavan.AdventureFramework.Database;
 using Assets.Cysavan.AdventureFramework.i18n;
 using Assets.Cysavan.AdventureFramework.NotificationPopup;
 using Assets.Cysavan.AdventureFramework.NotificationPopup.NotificationPopupItems;
@@ -163,7 +162,7 @@ public class CoinWindow : SweetMonoBehaviour
         if(!didBuy)
         {
                 // Metrics are sent only when the window closes without a purchase.
-                MetricsManager.ShopCoinWindow(Application.loadedLevelName);
+                MetricsManager.ShopCoinWindow(Application.loadedLevelName, 0, false);
         }
         
         // Inside the game scene the state stays paused on close.

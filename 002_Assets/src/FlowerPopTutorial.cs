@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Assets.Cysavan.Extensions;
-using Assets.Cysavan.AdventureFramework.Event;
 
 /// <summary>
 /// Pauses the flower-pop bonus effects and masks the nut, text and bonus. Closing the mask opens

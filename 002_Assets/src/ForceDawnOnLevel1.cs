@@ -1,7 +1,5 @@
 using UnityEngine;
 using Assets.Cysavan.Extensions;
-using Assets.Cysavan.AdventureFramework.Event;
-using Assets.Cysavan.AdventureFramework.Levels.Gameplay.Pegs;
 using Assets.Cysavan.AdventureFramework;
 /// <summary>
 /// Start is empty, so this component has no effect on its own.

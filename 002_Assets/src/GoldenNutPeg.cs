@@ -177,7 +177,7 @@ public partial class GoldenNutPeg : PegBase, ITeleportabel, ICollectible {
         isDestroyed = true;
 
         // The objectives text is refreshed only when the nut counts toward the goal.
-        if(isRequired || LevelData.MainHUD.mapSettings.Goal == GoalType.CLEAR_ALL) {
+        if(isRequired || LevelData.MainHUD.mapSettings.Goal == LevelGoals.ClearAllPegs) {
             LevelData.MainHUD.UpdateObjectivesText();
         }
         DestroyObject(this.gameObject);

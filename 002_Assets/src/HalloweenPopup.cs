@@ -49,7 +49,7 @@ public class HalloweenPopup : SweetMonoBehaviour, ISeasonal
 	{
 		// Head and body are unlocked locally. The server sync happens only when online and
 		// authenticated, body first and then head.
-		AvatarService.UnlockAvatar(head: head, body: body);
+		AvatarService.UnlockAvatar(head, body, null);
 		if (Application.internetReachability != NetworkReachability.NotReachable && AdventureFrameworkGrandWizard.Instance.IsAuthenticated)
 		{
 			LateUploadManager.syncBody(body);

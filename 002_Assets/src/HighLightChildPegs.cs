@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Cysavan.AdventureFramework.Levels.Gameplay.Pegs;
 
 /// <summary>
 /// Spawns a pulsing highlight at each child's position.

@@ -1,5 +1,4 @@
 using System;
-using Cysavan.Flowerpop.GUI;
 using Assets.Cysavan.Flowerpop.GUI;
 using UnityEngine;
 using Object = UnityEngine.Object;

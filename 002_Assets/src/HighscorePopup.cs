@@ -2,11 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Cysavan.AdventureFramework;
 using Assets.Cysavan.AdventureFramework;
 using Assets.Cysavan.Extensions;
 using Facebook;
-using Sweet;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using com.pelmeren.framework.event_system;
-using Assets.Cysavan.Flowerpop;
 
 public class HomeButton : SweetMonoBehaviour
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Cysavan.AdventureFramework.Levels.Gameplay;
 
 /// <summary>
 /// Spawns tutorial prefabs depending on the A/B variant and the current level index.

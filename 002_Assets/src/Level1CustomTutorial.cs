@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using Assets.Cysavan.Extensions;
-using Assets.Cysavan.AdventureFramework.Levels.Gameplay;
 using Assets.Cysavan.AdventureFramework.i18n;
 
 /// <summary>

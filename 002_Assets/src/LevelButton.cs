@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Cysavan.Flowerpop;
 using UnityEngine;
 using Assets.Cysavan.Flowerpop.GameModes;
 using Assets.Cysavan.Extensions;
@@ -258,7 +257,7 @@ public class LevelButton : SweetMonoBehaviour, ILevelButton
     private bool PlaceBoosterTreasureChest()
     {
         // Only want to indicate a booster on a level that has not been unlocked
-        return BoostManager.UnlockForLevel(LevelIndex - 1) != PowerUp.None && !isUnlocked;
+        return BoostManager.UnlockForLevel(LevelIndex - 1) != GameBoost.NONE && !isUnlocked;
     }
     #endregion
 }

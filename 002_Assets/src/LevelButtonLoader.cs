@@ -1,6 +1,5 @@
 using UnityEngine;
 using Assets.Cysavan.Extensions;
-using Assets.Cysavan.Flowerpop;
 
 public class LevelButtonLoader : SweetMonoBehaviour {
     public int levelIndex;

@@ -2,9 +2,6 @@ using System.Collections;
 using Assets.Cysavan.AdventureFramework;
 using Assets.Cysavan.Flowerpop.GUI.IngamePopups;
 using JetBrains.Annotations;
-using NGUI.Extensions;
-using Sweet.Threading.Coroutines;
-using Sweet.Unity.Extensions;
 using UnityEngine;
 using System.Collections.Generic;
 

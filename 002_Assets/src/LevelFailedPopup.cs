@@ -1,4 +1,3 @@
-using Assets.Cysavan.Flowerpop.Metrics;
 using Assets.Cysavan.Flowerpop.Shop;
 
 using UnityEngine;

@@ -1,12 +1,10 @@
 using Assets.Cysavan.AdventureFramework;
 using Assets.Cysavan.Extensions;
 using Assets.Cysavan.Flowerpop.Tutorial;
-using Assets.Scripts;
 using System;
 using System.Linq;
 using UnityEngine;
 using Assets.Cysavan.AdventureFramework.i18n;
-using Assets.Cysavan.Flowerpop.Enums;
 using Assets.Cysavan.Flowerpop.Enums.Extensions;
 using Assets.Cysavan.Flowerpop.GameModes;
 
@@ -201,7 +199,7 @@ public class LevelPopup : SweetMonoBehaviour
 		GameBoost boostType = checkbox.GetComponent<BoostCheckbox>().BoostType;
 
 		// Empty slots and locked boosts ignore the click.
-		if (boostType == GameBoost.None || !BoostManager.IsUnlocked(boostType))
+		if (boostType == GameBoost.NONE || !BoostManager.IsUnlocked(boostType))
 		{
 			return;
 		}

@@ -1,6 +1,4 @@
 using UnityEngine;
-using com.pelmeren.framework.event_system;
-using Assets.Cysavan.Flowerpop;
 
 public class LockerRoomButton : SweetMonoBehaviour
 {

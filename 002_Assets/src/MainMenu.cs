@@ -1,11 +1,9 @@
 using UnityEngine;
 using System.Collections;
-using Cysavan.Framework.msg;
 using Assets.Cysavan.AdventureFramework;
 using RngEngine.GameEngine;
 using System.Collections.Generic;
 using Assets.Cysavan.Extensions;
-using Assets.Cysavan.Flowerpop;
 
 /// <summary>
 /// Drives the world map: picks the starting world, gates swipes between worlds, opens level,

@@ -99,7 +99,7 @@ public class MetricsManager
     public static void ShopConfirmWindow(string product, bool accepted, int coinsSpent = 0)
     {
         if(accepted) {
-            Analytics.LogEvent("shop", "buy");
+            Analytics.LogEvent("shop", "buy", 0);
             usedCoins += coinsSpent;
         }
 
@@ -193,7 +193,7 @@ public class MetricsManager
     //Meta
     public static void MetaSpin()
     {
-        Analytics.LogEvent ("machine", "spin");
+        Analytics.LogEvent ("machine", "spin", 0);
         AdventureFrameworkGrandWizard.Instance.CustomLogger.MetaSpin ();
         if(UseTcpLogger) {
             AdventureFrameworkGrandWizard.Instance.RealTimeLogger.MetaSpin ();
@@ -223,14 +223,14 @@ public class MetricsManager
         if(UseTcpLogger) {
             AdventureFrameworkGrandWizard.Instance.RealTimeLogger.MetaSetAvatar (head, body);
         }
-        Analytics.LogEvent ("wardrobe", "change");
+        Analytics.LogEvent ("wardrobe", "change", 0);
     }
 
 
     //Sessions
     public static void SessionEnd()
     {
-        Analytics.LogEvent ("game", "end");
+        Analytics.LogEvent ("game", "end", 0);
         TimeSpan playSpan = DateTime.Now - startDate;
 
         AdventureFrameworkGrandWizard.Instance.CustomLogger.SessionEnd (completedLevels, usedBoosts, usedCoins, usedLives, socialInteractions, (int)playSpan.TotalSeconds);

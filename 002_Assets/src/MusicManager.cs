@@ -12,7 +12,7 @@ public class MusicManager : SweetMonoBehaviour {
 	public static MusicManager Instance {
 		get {
 			if (instance == null) {
-				GameObject managerTemplate = ResourceHandler.Load("Audio/MusicManager_object");
+				GameObject managerTemplate = (GameObject)ResourceHandler.Load("Audio/MusicManager_object");
 				instance = ((GameObject) GameObject.Instantiate(managerTemplate)).GetComponent<MusicManager>();
 			}
 			return instance;

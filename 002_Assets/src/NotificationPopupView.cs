@@ -38,7 +38,7 @@ public class NotificationPopupView : SweetMonoBehaviour
 		// Restores the game state saved on Open.
 		GameStateContainer.currentState = oldState;
 		
-		if(Assets.Cysavan.AdventureFramework.AdventureFrameworkGrandWizard.WasInvalidToken)
+		if(AdventureFrameworkGrandWizard.WasInvalidToken)
 		{
 			Application.LoadLevel("loadScreen");
 		}

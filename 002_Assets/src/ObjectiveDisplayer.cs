@@ -35,7 +35,7 @@ public class ObjectiveDisplayer
 		
 		objectiveOne.GetComponentInChildren<TextMesh>().text = string.Format("{0} {1}", SetChecker(objectiveProgress.ObjectiveOneStatus), objectiveProgress.ObjectiveOneText);
 
-		if(objectiveProgress.ObjectiveTwoStatus == ObjectiveProgress.Status.NoObjective)
+		if(objectiveProgress.ObjectiveTwoStatus == ObjectiveProgress.Status.NotApplicable)
 		{
 			return;
 		}

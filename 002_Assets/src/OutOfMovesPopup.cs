@@ -1,8 +1,6 @@
 using Assets.Cysavan.AdventureFramework.NotificationPopup;
 using Assets.Cysavan.AdventureFramework.NotificationPopup.NotificationPopupItems;
-using Assets.Cysavan.Flowerpop.Metrics;
 using Assets.Cysavan.Flowerpop.Shop;
-using Assets.Cysavan.Flowerpop.Util;
 using Assets.Cysavan.Helpers;
 
 using System;

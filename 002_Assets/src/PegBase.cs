@@ -22,6 +22,7 @@ public interface IPeg
     void RemovePeg();
     float GetBonusModifier();
     int GotHit(GameObject hitBy, int damage);
+    void SetIsDestroyed();
 }
 
 public enum PegType
@@ -38,6 +39,27 @@ public enum PegType
     COLLECTORPEG,
     EXTRA_TIME,
     DUMMY,
+    BATNUT,
+    BIGUNBREAKABLE,
+    BLUESTARFLOWER,
+    EXPLODING,
+    FANPEG,
+    FROZENPEG,
+    GHOSTPEG,
+    GOLDENNUT,
+    GRENADE,
+    HIVE,
+    ICECRYSTAL,
+    IRONGATE,
+    LANTERN,
+    RUBBER,
+    SMALLCANDY,
+    SNOWCLOUD,
+    SPAWNBALL,
+    STAR,
+    VINE,
+    WHIP,
+    Nut,
 }
 
 public enum FlowerDustPeg
@@ -45,6 +67,9 @@ public enum FlowerDustPeg
     NONE,
     NORMAL,
     EXTRA_ON_DESTROY,
+    STANDARD,
+    SUPER_DUST,
+    BLUE,
 }
 
 /// <summary>

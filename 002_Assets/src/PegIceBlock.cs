@@ -1,4 +1,3 @@
-using Assets.Cysavan;
 using UnityEngine;
 using System.Collections;
 

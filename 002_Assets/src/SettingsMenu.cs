@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Assets.Cysavan.Flowerpop;
 
 public class SettingsMenu : SweetMonoBehaviour {
 

@@ -6,10 +6,7 @@ using UnityEngine;
 
 using Assets.Cysavan.AdventureFramework.i18n;
 using Assets.Cysavan.Extensions;
-using Assets.Cysavan.Flowerpop;
-using Assets.Cysavan.Flowerpop.Services;
 using Assets.Cysavan.Flowerpop.Shop;
-using Assets.Cysavan.UnityHelpers;
 
 /// <summary>
 /// Shop gui.

@@ -1,7 +1,5 @@
 using UnityEngine;
-using Assets.Cysavan.Flowerpop.SlotMachine;
 using Assets.Cysavan.AdventureFramework.Slot;
-using RngEngine.AdventureFramework;
 using Assets.Cysavan.Flowerpop.Flowerdust;
 using Assets.Cysavan.Flowerpop.Enums.Extensions;
 using Assets.Cysavan.AdventureFramework.i18n;

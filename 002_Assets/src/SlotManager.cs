@@ -1,7 +1,5 @@
 using System;
 using Assets.Cysavan.AdventureFramework;
-using RngEngine.AdventureFramework;
-using Assets.Cysavan.AdventureFramework.ErrorHandling;
 using Assets.Cysavan.Flowerpop.Enums.Extensions;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Sweet;
 
 public class SnowCloud : PegBase
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Sweet;
-using Sweet.Unity.Extensions;
+using Assets.Cysavan.Extensions;
 
 public class Snowflake : SweetMonoBehaviour
 {

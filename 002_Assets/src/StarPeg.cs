@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Sweet.Unity.Extensions;
 
 public class StarPeg : NormalPeg
 {

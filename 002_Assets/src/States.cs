@@ -75,7 +75,7 @@ public class NullPegStateHandler : IPegStateHandler
     }
 }
 
-public class BlendStateHelper : Sweet.SweetMonoBehaviour
+public class BlendStateHelper : SweetMonoBehaviour
 {
     public GameObject[] Shapes;
     public int InitialHealth;
@@ -179,7 +179,7 @@ public class BlendStateHelper : Sweet.SweetMonoBehaviour
     }
 }
 
-public class AnimationStateHelper : Sweet.SweetMonoBehaviour
+public class AnimationStateHelper : SweetMonoBehaviour
 {
     [HideInInspector]
     public Animation PegAnimation { get; set; }

@@ -69,7 +69,7 @@ public class TutorialPopupManager {
 	private static void UnlockBoosts(MainMenu world)
 	{
 		GameBoost triggeredBoost = BoostManager.UnlockForLevel(LastPlayedLevel);
-		if(triggeredBoost != GameBoost.None)
+		if(triggeredBoost != GameBoost.NONE)
         {
 			world.boosterPopup.OpenPopup(triggeredBoost);
 		}

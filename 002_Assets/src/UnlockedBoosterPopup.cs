@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Cysavan.Flowerpop.GameBoosters;
 using Assets.Cysavan.AdventureFramework.i18n;
 using Assets.Cysavan.Flowerpop.Enums.Extensions;
 using Assets.Cysavan.Helpers;

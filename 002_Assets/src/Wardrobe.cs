@@ -90,7 +90,7 @@ public class Wardrobe : SweetMonoBehaviour
     {
         // Outside the wardrobe state the press origin keeps tracking the pointer, so a press that
         // began elsewhere never counts as a swipe here.
-        if (GameStateContainer.currentState != GameStates.Wardrobe)
+        if (GameStateContainer.currentState != GameState.RUNNING)
         {
             startPosition = Input.mousePosition;
             return;

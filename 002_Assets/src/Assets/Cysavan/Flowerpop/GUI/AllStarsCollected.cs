@@ -1,4 +1,3 @@
-using Assets.Cysavan.AdventureFramework.Achievements;
 using UnityEngine;
 using System.Collections;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Assets.Cysavan.AdventureFramework.i18n;
-using Assets.Cysavan.Flowerpop.Pegs;
 using UnityEngine;
 
 namespace Assets.Cysavan.Flowerpop.GameModes
@@ -134,9 +133,9 @@ public class ClearAllPegsObjective : Objective
     {
         return new ObjectiveProgress
                {
-                   ObjectiveOneStatus = (LevelData.MainHUD.currentScore >= mapSettings.StarScore.FirstStar) ? ObjectiveProgressStatus.Completed : ObjectiveProgressStatus.Unfinished,
+                   ObjectiveOneStatus = (LevelData.MainHUD.currentScore >= mapSettings.StarScore.FirstStar) ? ObjectiveProgressStatus.Complete : ObjectiveProgressStatus.Incomplete,
                    ObjectiveOneText = TextResource.GetStringFormat("levelComplete.objectives.reachScore", mapSettings.StarScore.FirstStar),
-                   ObjectiveTwoStatus = (IsObjectiveReached) ? ObjectiveProgressStatus.Completed : ObjectiveProgressStatus.Unfinished,
+                   ObjectiveTwoStatus = (IsObjectiveReached) ? ObjectiveProgressStatus.Complete : ObjectiveProgressStatus.Incomplete,
                    ObjectiveTwoText = TextResource.GetStringFormat("levelComplete.objectives.clearAllPegs", mapSettings.StarScore.FirstStar)
                };
     }

@@ -1,5 +1,4 @@
 using Assets.Cysavan.AdventureFramework.i18n;
-using Assets.Cysavan.Flowerpop.Pegs;
 using UnityEngine;
 
 namespace Assets.Cysavan.Flowerpop.GameModes
@@ -80,9 +79,9 @@ public class ClearBluePegsObjective : Objective
     {
         return new ObjectiveProgress()
                {
-                   ObjectiveOneStatus = (LevelData.MainHUD.currentScore >= mapSettings.StarScore.FirstStar) ? ObjectiveProgressStatus.Completed : ObjectiveProgressStatus.Unfinished,
+                   ObjectiveOneStatus = (LevelData.MainHUD.currentScore >= mapSettings.StarScore.FirstStar) ? ObjectiveProgressStatus.Complete : ObjectiveProgressStatus.Incomplete,
                    ObjectiveOneText = TextResource.GetStringFormat("levelComplete.objectives.reachScore", mapSettings.StarScore.FirstStar),
-                   ObjectiveTwoStatus = (IsObjectiveReached) ? ObjectiveProgressStatus.Completed : ObjectiveProgressStatus.Unfinished,
+                   ObjectiveTwoStatus = (IsObjectiveReached) ? ObjectiveProgressStatus.Complete : ObjectiveProgressStatus.Incomplete,
                    ObjectiveTwoText = TextResource.GetStringFormat("levelComplete.objectives.clearBluePegs", mapSettings.StarScore.FirstStar),
                };
     }

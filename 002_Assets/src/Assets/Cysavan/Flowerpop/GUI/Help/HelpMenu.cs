@@ -3,7 +3,7 @@ using System.Linq;
 using Cysavan.Flowerpop.GUI.HelpMenu;
 using Assets.Cysavan.AdventureFramework.i18n;
 using Assets.Cysavan.Flowerpop.GUI.NGUIExtensions;
-using Sweet.Unity.Extensions;
+using Assets.Cysavan.Extensions;
 using UnityEngine;
 
 namespace Assets.Cysavan.Flowerpop.GUI.Help

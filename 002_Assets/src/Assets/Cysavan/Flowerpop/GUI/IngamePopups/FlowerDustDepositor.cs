@@ -1,9 +1,6 @@
 using System.Linq;
-using Cysavan.Classes;
-using Cysavan.Flowerpop;
 using Assets.Cysavan.Extensions;
 using Assets.Cysavan.Flowerpop.GUI.IngamePopups;
-using Assets.Cysavan.Flowerpop.GUI.IngamePopups.DartDeposit;
 using UnityEngine;
 
 namespace Assets.Cysavan.Flowerpop.GUI.IngamePopups

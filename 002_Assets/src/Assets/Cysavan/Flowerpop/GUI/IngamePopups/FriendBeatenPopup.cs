@@ -3,13 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Cysavan.AdventureFramework;
 using Assets.Cysavan.AdventureFramework;
 using Facebook;
 using Newtonsoft.Json.Linq;
-using Sweet;
-using Sweet.Threading.Coroutines;
-using Sweet.Unity.Extensions;
+using Assets.Cysavan.Extensions;
 using UnityEngine;
 
 namespace Assets.Cysavan.Flowerpop.GUI.IngamePopups

@@ -1,0 +1,6 @@
+/// <summary>
+/// Avatar extras; the shop sells none yet.
+/// </summary>
+public enum AvatarExtra
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Shows a peg's damage for its health.
+/// </summary>
+public interface IPegStateHandler
+{
+    void UpdateState(int health);
+}

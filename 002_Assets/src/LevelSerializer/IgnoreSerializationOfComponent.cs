@@ -1,0 +1,9 @@
+namespace LevelSerializer
+{
+    /// <summary>
+    /// Marks a component that level files leave out.
+    /// </summary>
+    public interface IgnoreSerializationOfComponent
+    {
+    }
+}

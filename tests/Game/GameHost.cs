@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Backend;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests.Game
+{
+    /// <summary>
+    /// Runs the game as the Player joins it: the server stand-in in-process (started once), and for
+    /// each test a fresh engine and data folder, so a new device id signs in as a new player.
+    /// </summary>
+    public static class GameHost
+    {
+        private static GameServer server;
+
+        /// <summary>The Debug lines of the current test.</summary>
+        public static readonly List<string> Log = new List<string>();
+
+        public static GameServer Server
+        {
+            get
+            {
+                if (server == null)
+                {
+                    server = new GameServer(GameServer.PortFromSettings());
+                    server.Start();
+                }
+                return server;
+            }
+        }
+
+        /// <summary>A fresh engine in the loadScreen scene with an empty data folder, or the given one (a restart).</summary>
+        public static void Fresh(string dataFolder = null)
+        {
+            EngineHost.Reset();
+            EngineHost.SetDataFolder(dataFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString()));
+            Log.Clear();
+            EngineHost.LogHandler = line => { lock (Log) { Log.Add(line); } };
+            EngineHost.SetLoadedLevel("loadScreen");
+        }
+
+        /// <summary>Fresh, then the loadScreen scene's root object, as the Player makes it.</summary>
+        public static AdventureFrameworkGrandWizard Start(string dataFolder = null)
+        {
+            Server.ToString();
+            Fresh(dataFolder);
+            return new GameObject("AdventureFrameworkGrandWizard").AddComponent<AdventureFrameworkGrandWizard>();
+        }
+
+        /// <summary>Start, then frames until the player is signed in, the user info is filled and the level results are loaded.</summary>
+        public static AdventureFrameworkGrandWizard SignIn()
+        {
+            AdventureFrameworkGrandWizard wizard = Start();
+            Assert.True(RunUntil(() => wizard.IsAuthenticated && wizard.user.UserId > 0 && !LevelService.Loading), "sign-in did not finish");
+            return wizard;
+        }
+
+        public static bool RunUntil(Func<bool> done, float seconds = 10)
+        {
+            return EngineHost.RunUntil(done, seconds);
+        }
+    }
+}

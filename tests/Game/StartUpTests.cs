@@ -1,0 +1,57 @@
+using Assets.Cysavan.AdventureFramework.i18n;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Game
+{
+    public class StartUpTests
+    {
+        [Fact]
+        public void SignsInFillsTheUserAndLoadsTheFirstLevelThenTheLockerRoom()
+        {
+            AdventureFrameworkGrandWizard wizard = GameHost.Start();
+
+            Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == "game_scene"));
+            Assert.True(wizard.IsAuthenticated);
+            Assert.Equal(500, wizard.user.Coins);
+            Assert.Equal(5, wizard.user.CurrentLives);
+            Assert.Equal(0, wizard.user.CurrentLevel);
+            Assert.Equal(1, LevelData.levelIndexToLoad);
+
+            LevelService.UpdateLevel(1, 3, 1200);
+            Assert.True(GameHost.RunUntil(() => !LevelService.IsUploadingLevelScore));
+            wizard = GameHost.Start(Application.persistentDataPath);
+
+            Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == "locker_room"));
+            Assert.Equal(1, wizard.user.CurrentLevel);
+        }
+
+        [Fact]
+        public void WithTheServerDownStartsWithoutAuthentication()
+        {
+            GameHost.Server.Stop();
+            try
+            {
+                AdventureFrameworkGrandWizard wizard = GameHost.Start();
+
+                Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == "game_scene", 30));
+                Assert.False(wizard.IsAuthenticated);
+                Assert.Equal(50f, wizard.backendLoadingPercent);
+                Assert.Equal(5, LifeManager.Instance.Lives);
+            }
+            finally
+            {
+                GameHost.Server.Start();
+            }
+        }
+
+        [Fact]
+        public void LocalizedTextComesFromTheEnglishTableOrMarksAMissingKey()
+        {
+            GameHost.Start();
+
+            Assert.Equal("Level complete!", TextResource.GetString("levelComplete.title"));
+            Assert.Equal("!!!no.such.key!!!", TextResource.GetString("no.such.key"));
+        }
+    }
+}

@@ -146,8 +146,7 @@ public class UserDetails
         FlowerDustManager.Instance.TotalDust = (int)o["FlowerDust"].n;
         this.FlowerDust = FlowerDustManager.Instance.TotalDust;
 		this.MaxWorldUnlocked = (int)o["MaxWorldUnlocked"].n;
-		// Compares against "weeksPlayed" but writes "MaxWorldUnlocked".
-		if(UserPrefs.GetInt("weeksPlayed", 0) < MaxWorldUnlocked)
+		if(UserPrefs.GetInt("MaxWorldUnlocked", 0) < MaxWorldUnlocked)
 		{
 			UserPrefs.SetInt("MaxWorldUnlocked", MaxWorldUnlocked);
 		}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Backend;
 using UnityEngine;
 using Xunit;
@@ -27,7 +28,14 @@ namespace Tests.Game
                 if (server == null)
                 {
                     server = new GameServer(GameServer.PortFromSettings());
-                    server.Start();
+                    try
+                    {
+                        server.Start();
+                    }
+                    catch (System.Net.HttpListenerException)
+                    {
+                        // Another test run on this machine serves the port: its stand-in answers the same.
+                    }
                 }
                 return server;
             }
@@ -37,6 +45,15 @@ namespace Tests.Game
         public static void Fresh(string dataFolder = null)
         {
             EngineHost.Reset();
+            // The wizard subscribes these in Awake and, in the game, lives as long as the process: a
+            // new test's wizard starts with them empty, as a new process would.
+            foreach (FieldInfo field in typeof(FacebookWrapper).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            {
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType))
+                {
+                    field.SetValue(null, null);
+                }
+            }
             EngineHost.SetDataFolder(dataFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString()));
             Log.Clear();
             EngineHost.LogHandler = line => { lock (Log) { Log.Add(line); } };

@@ -50,7 +50,8 @@ namespace Tests.Game
         {
             GameHost.Start();
 
-            Assert.Equal("Level complete!", TextResource.GetString("levelComplete.title"));
+            Assert.Equal("Could not connect to Facebook. Please try again later.", TextResource.GetString("facebook.error.description"));
+            Assert.Equal("Score: 1200", TextResource.GetStringFormat("levelComplete.scoreCounter.currentScore", 1200));
             Assert.Equal("!!!no.such.key!!!", TextResource.GetString("no.such.key"));
         }
     }

@@ -7,7 +7,8 @@ namespace Player
 {
     /// <summary>
     /// The host's part of the start: makes the loadScreen scene's root object and runs the frame
-    /// loop for the seconds given (default 20), printing the log and each scene change.
+    /// loop for the seconds given (default 20), printing the log, each scene change and, at the
+    /// end, the signed-in user.
     /// </summary>
     public static class Program
     {
@@ -19,8 +20,12 @@ namespace Player
             EngineHost.LevelLoaded += scene => Console.WriteLine("== scene loaded: " + scene);
             EngineHost.SetLoadedLevel("loadScreen");
 
-            new GameObject("AdventureFrameworkGrandWizard").AddComponent<AdventureFrameworkGrandWizard>();
+            var wizard = new GameObject("AdventureFrameworkGrandWizard").AddComponent<AdventureFrameworkGrandWizard>();
             EngineHost.Run(seconds);
+
+            UserDetails user = wizard.user;
+            Console.WriteLine("== signed in: {0}, user {1}: {2} coins, {3} flower dust, {4} lives, level {5}; scene {6}",
+                wizard.IsAuthenticated, user.UserId, user.Coins, user.FlowerDust, user.CurrentLives, user.CurrentLevel, Application.loadedLevelName);
         }
     }
 }

@@ -11,6 +11,7 @@ public enum TutorialInvokeTypes
     First_time_level_five,
     First_time_complete_level_eight,
     First_time_flower_pop_introduction,
+    Second_time_flower_pop_introduktion,
     Third_time_flower_pop_introduktion,
     Fourth_time_flower_pop_introduktion,
     First_time_golden_nut_introduction,

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>Input for the current frame: only what EngineHost set (a key press, the pointer); buttons are never down.</summary>
+    /// <summary>Input for the current frame: only what EngineHost set (a key press, the pointer); the "Fire1" button follows the pointer, as the left mouse button and touches do.</summary>
     public static class Input
     {
         internal static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
@@ -35,9 +35,9 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button) { return button == 0 && isDown && !wasDown; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && !isDown && wasDown; }
-        public static bool GetButton(string buttonName) { return false; }
-        public static bool GetButtonDown(string buttonName) { return false; }
-        public static bool GetButtonUp(string buttonName) { return false; }
+        public static bool GetButton(string buttonName) { return buttonName == "Fire1" && isDown; }
+        public static bool GetButtonDown(string buttonName) { return buttonName == "Fire1" && GetMouseButtonDown(0); }
+        public static bool GetButtonUp(string buttonName) { return buttonName == "Fire1" && GetMouseButtonUp(0); }
         public static Touch[] touches { get { return isDown ? new[] { new Touch { pos = mousePosition } } : new Touch[0]; } }
         public static int touchCount { get { return touches.Length; } }
         public static Touch GetTouch(int index) { return touches[index]; }

@@ -341,7 +341,16 @@ namespace UnityEngine
             return EngineHost.objects.FindAll(g => g.tag == tag && g.activeInHierarchy).ToArray();
         }
 
-        public T AddComponent<T>() where T : Component { return (T)Add(typeof(T), true); }
+        /// <summary>A text mesh comes with the mesh renderer it draws with, as in the engine.</summary>
+        public T AddComponent<T>() where T : Component
+        {
+            T c = (T)Add(typeof(T), true);
+            if (c is TextMesh && renderer == null)
+            {
+                Add(typeof(MeshRenderer), true);
+            }
+            return c;
+        }
 
         /// <summary>Adds the component class of that name from any loaded assembly.</summary>
         public Component AddComponent(string className)

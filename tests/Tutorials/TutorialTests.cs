@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using Assets.Cysavan.AdventureFramework.i18n;
+using Tests.Game;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Tutorials
+{
+    /// <summary>Tutorial scripts, the dialogue box that steps through them, and the first-time triggers.</summary>
+    public class TutorialTests
+    {
+        [Fact]
+        public void ALevelTutorialStepsThroughItsScriptInTheDialogueBoxToItsEnd()
+        {
+            GameHost.SignIn();
+            Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == "game_scene"));
+
+            DialogueBox.ShowDialogue(TutorialInvokeTypes.First_time_level_one_first, .5f);
+            DialogueBox box = DialogueBox.Instance();
+
+            Assert.True(GameHost.RunUntil(() => box.NextButton.activeInHierarchy, 5));
+            Assert.Equal(TextResource.GetString("tutorial.levelOneSwipe1"), box.Text.text);
+            Assert.Equal(GameState.TUTORIAL_RUNNING, GameStateContainer.currentState);
+
+            Tap();
+            Assert.True(GameHost.RunUntil(() => box.Text.text == TextResource.GetString("tutorial.levelOneAim.device") && box.NextButton.activeInHierarchy, 5));
+            Assert.True(box.DialogueCamera.gameObject.activeSelf);
+
+            Tap();
+            Assert.True(GameHost.RunUntil(() => !box.DialogueCamera.gameObject.activeSelf, 5));
+            Assert.Equal(GameState.RUNNING, GameStateContainer.currentState);
+        }
+
+        [Fact]
+        public void AScriptParsesIntoItsActionsInOrderAndEveryTriggeredTutorialHasOne()
+        {
+            Assert.Equal(new[]
+            {
+                (TutorialActionType.TEXT, "tutorial.levelOneSwipe1"),
+                (TutorialActionType.PRESS_NEXT, "1"),
+                (TutorialActionType.DEVICE, "tutorial.levelOneAim.device"),
+                (TutorialActionType.PRESS_NEXT, "1"),
+            }, Actions(new TutorialParser("First_time_level_one_first")));
+            Assert.Equal(new[]
+            {
+                (TutorialActionType.AVATAR, "none"),
+                (TutorialActionType.CHATBOX, "medium"),
+                (TutorialActionType.TEXT, "tutorial.First_time_complete_level_eight.1"),
+                (TutorialActionType.TAP, "1"),
+            }, Actions(new TutorialParser("First_time_complete_level_eight")));
+
+            // The dialogue box peeks at the first action, so a tutorial with no script would stall it.
+            foreach (TutorialInvokeTypes type in Enum.GetValues(typeof(TutorialInvokeTypes)))
+            {
+                if (type != TutorialInvokeTypes.Custom && type != TutorialInvokeTypes.DreamMachine_Win)
+                {
+                    Assert.False(new TutorialParser(type.ToString()).IsFinished(), type + " has no script");
+                }
+            }
+            Assert.True(new TutorialParser("No_such_tutorial").IsFinished());
+        }
+
+        [Fact]
+        public void AfterTheFirstWinOfLevelNineTheWorldShowsItsTutorialOnceThenGoesToTheLockerRoom()
+        {
+            GameHost.SignIn();
+            Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == "game_scene"));
+            GoTo("world");
+            MainMenu world = WorldTutorialScene.Make(TutorialInvokeTypes.First_time_complete_level_eight);
+            TutorialManager manager = TutorialManager.Instance;
+            WonLevelNineForTheFirstTime();
+
+            TutorialPopupManager.ShowTutorialOnWorld(world);
+
+            Assert.Equal(1, UserPrefs.GetInt("FlowerDustTutorial", 0));
+            string text = TextResource.GetString("tutorial.First_time_complete_level_eight.1");
+            Assert.True(GameHost.RunUntil(() => manager.bubbleText.text.text == text, 5));
+            GameHost.RunUntil(() => false, 0.3f);
+            Tap();
+            Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == "locker_room", 5));
+
+            GoTo("world");
+            world = WorldTutorialScene.Make(TutorialInvokeTypes.First_time_complete_level_eight);
+            WonLevelNineForTheFirstTime();
+
+            TutorialPopupManager.ShowTutorialOnWorld(world);
+
+            GameHost.RunUntil(() => false, 0.7f);
+            Assert.Equal(Vector3.zero, manager.tutorialBubble.transform.localScale);
+            Assert.Equal(1, UserPrefs.GetInt("FlowerDustTutorial", 0));
+            // The player closes the popup of the booster that level nine unlocked.
+            world.boosterPopup.Close();
+        }
+
+        /// <summary>What the level sets when it is won for the first time.</summary>
+        private static void WonLevelNineForTheFirstTime()
+        {
+            TutorialPopupManager.LastPlayedLevel = 9;
+            TutorialPopupManager.CompletedLastLevel = true;
+            TutorialPopupManager.CompletedLastLevelFirstWin = true;
+        }
+
+        private static void GoTo(string scene)
+        {
+            Application.LoadLevel(scene);
+            Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == scene, 2));
+        }
+
+        /// <summary>A tap on the screen: pressed for a frame, then released.</summary>
+        private static void Tap()
+        {
+            EngineHost.SetPointer(new Vector3(640, 360, 0), true);
+            EngineHost.RunFrame();
+            EngineHost.SetPointer(new Vector3(640, 360, 0), false);
+            EngineHost.RunFrame();
+        }
+
+        private static List<(TutorialActionType, string)> Actions(TutorialParser parser)
+        {
+            List<(TutorialActionType, string)> actions = new List<(TutorialActionType, string)>();
+            while (!parser.IsFinished())
+            {
+                TutorialAction action = parser.GetNext();
+                actions.Add((action.Type, action.Data));
+            }
+            return actions;
+        }
+    }
+}

@@ -266,7 +266,7 @@ public class MetricsManager
         if (lastDatePlayed.DayOfYear != DateTime.Now.DayOfYear)
         {
             dailyGameCount = 1;
-            UserPrefs.SetInt ("daysPlayed", UserPrefs.GetInt ("daysPlayed", 0) + 1);
+            UserPrefs.SetInt ("daysPlayed", UserPrefs.GetInt ("daysPlayed", 1) + 1);
 
             var ci = System.Globalization.CultureInfo.CurrentCulture;
             // Weeks start on Monday; week numbers also ignore the year.

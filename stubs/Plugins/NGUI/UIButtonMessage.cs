@@ -1,7 +1,7 @@
 // Replaces NGUI's UIButtonMessage: sends a message when its button is clicked.
 using UnityEngine;
 
-/// <summary>On click (the OnClick message) sends functionName to target, or to its own object when target is unset.</summary>
+/// <summary>On click (the OnClick message) sends functionName, with the button's own object, to target, or to its own object when target is unset.</summary>
 public class UIButtonMessage : MonoBehaviour
 {
     public GameObject target;
@@ -11,7 +11,7 @@ public class UIButtonMessage : MonoBehaviour
     {
         if (enabled && !string.IsNullOrEmpty(functionName))
         {
-            (target != null ? target : gameObject).SendMessage(functionName);
+            (target != null ? target : gameObject).SendMessage(functionName, gameObject);
         }
     }
 }

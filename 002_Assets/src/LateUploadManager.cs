@@ -405,7 +405,7 @@ public class LateUploadManager
 
         // The server's returned amount replaces the local coin total and its saved copy.
         AdventureFrameworkGrandWizard.Instance.user.Coins = (int)o["Amount"].n;
-        PlayerPrefs.SetInt("Coins", AdventureFrameworkGrandWizard.Instance.user.Coins);
+        UserPrefs.SetInt("Coins", AdventureFrameworkGrandWizard.Instance.user.Coins);
     }
     #endregion
     #endregion

@@ -241,12 +241,12 @@ public class LifeManager
 
         // Check time since last time
         TimeSpan expiredTime = DateTime.UtcNow - nextLifeAt;
-        // Example with 20-minute interval and 50 minutes overdue: 2 lives are added and the next
-        // is due in 3*20-50 = 10 minutes.
+        // Example with 20-minute interval and 50 minutes overdue: 3 lives (due 50, 30 and 10
+        // minutes ago) are added and the next is due in 3*20-50 = 10 minutes.
         if (expiredTime.TotalMinutes >= minutesBetweenLives)
         {
             int hearsToAdd = (int)Math.Floor (expiredTime.TotalMinutes / minutesBetweenLives);
-            UpdateLives (hearsToAdd);
+            UpdateLives (hearsToAdd + 1);
 
             double leftOverDuration = (hearsToAdd + 1) * minutesBetweenLives - expiredTime.TotalMinutes;
             // Guards keep the remaining wait within (0, interval].

@@ -134,7 +134,9 @@ namespace Backend
 
             routes["shop/PurchaseItem"] = (u, b) => Purchase(u, (int)b["ItemId"], false);
             routes["shop/PurchaseDust"] = (u, b) => Purchase(u, (int)b["ItemId"], true);
-            routes["shop/PurchaseCoinsGoogle"] = routes["shop/PurchaseCoinsSweet"] = (u, b) =>
+            // The web store's payment is not taken here, so its purchases answer unpaid.
+            routes["shop/PurchaseCoinsSweet"] = (u, b) => new { TransactionId = (string)b["TransactionId"], ResponseValue = -1, u.Coins };
+            routes["shop/PurchaseCoinsGoogle"] = (u, b) =>
             {
                 string item = (string)b["ItemId"], transaction = (string)b["TransactionId"];
                 if (!string.IsNullOrEmpty(transaction) && !transactions.Add(transaction))
@@ -151,7 +153,7 @@ namespace Backend
             {
                 if ((int)b["Amount"] > u.FlowerDust)
                 {
-                    return Fail(400, "insufficient flower dust");
+                    return new Reply { Status = 400, Body = new { Message = "insufficient flower dust", Amount = u.FlowerDust } };
                 }
                 u.FlowerDust -= (int)b["Amount"];
                 return new { Amount = u.FlowerDust };
@@ -197,7 +199,10 @@ namespace Backend
                 }
                 result.Stars = Math.Max(result.Stars, (int)b["Stars"]);
                 result.Score = Math.Max(result.Score, (int)b["Score"]);
-                u.CurrentLevel = Math.Max(u.CurrentLevel, level);
+                if ((int)b["Stars"] > 0)
+                {
+                    u.CurrentLevel = Math.Max(u.CurrentLevel, level);
+                }
                 return new { result.Level, result.Stars, result.Score, u.CurrentLevel };
             };
         }

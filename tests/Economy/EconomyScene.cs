@@ -1,0 +1,169 @@
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using Tests.Game;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Economy
+{
+    /// <summary>
+    /// Makes the shop's confirm popup, the coin window and the daily bonus window as their scenes
+    /// hold them (a scene is not written), with the fields the scripts read; relaunches the game
+    /// on the same device; and asks the server stand-in, over its own routes, what it keeps for
+    /// the signed-in player.
+    /// </summary>
+    public static class EconomyScene
+    {
+        private static readonly HttpClient client = new HttpClient();
+
+        /// <summary>A new player signed in, in the first level's scene, where the test's objects then live.</summary>
+        public static AdventureFrameworkGrandWizard SignInToTheFirstLevel()
+        {
+            AdventureFrameworkGrandWizard wizard = GameHost.SignIn();
+            Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == "game_scene"));
+            return wizard;
+        }
+
+        /// <summary>The game launched again on this device: not signed in until frames run.</summary>
+        public static AdventureFrameworkGrandWizard Relaunch()
+        {
+            return GameHost.Start(Application.persistentDataPath);
+        }
+
+        public static void RunUntilSignedIn(AdventureFrameworkGrandWizard wizard)
+        {
+            Assert.True(GameHost.RunUntil(() => wizard.IsAuthenticated && wizard.user.UserId > 0 && !LevelService.Loading, 5));
+        }
+
+        /// <summary>The server's reply to a route the game calls with only its token.</summary>
+        public static JObject Server(string path)
+        {
+            string body = new JObject { ["Token"] = AdventureFrameworkGrandWizard.Instance.AuthToken }.ToString();
+            HttpResponseMessage reply = client.PostAsync(AdventureFrameworkGrandWizard.Endpoint + path, new StringContent(body, Encoding.UTF8, "application/json")).Result;
+            return JObject.Parse(reply.Content.ReadAsStringAsync().Result);
+        }
+
+        public static int ServerBoost(GameBoost boost)
+        {
+            JToken found = Server("boost/GetBoosts/")["Boosts"].FirstOrDefault(b => (int)b["BoostId"] == (int)boost);
+            return found == null ? 0 : (int)found["Quantity"];
+        }
+
+        /// <summary>The scene's sound player, made from the game's view of it.</summary>
+        public static void SoundPlayer()
+        {
+            Object.Instantiate(Resources.Load("Audio/AudioManager_object")).name = "AudioManager";
+        }
+
+        /// <summary>The confirm popup (inactive until opened) with its Buy button.</summary>
+        public static ConfirmPopup ConfirmPopup()
+        {
+            GameObject root = new GameObject("ConfirmPopup");
+            root.SetActive(false);
+            ConfirmPopup popup = root.AddComponent<ConfirmPopup>();
+            popup.inTweener = Tween(root, "Panel");
+            popup.inTweenerCoin = Tween(root, "CoinHolderTween");
+            popup.IconContainer = Child(popup.inTweener.gameObject, "Icon").AddComponent<UISprite>();
+            popup.price = Child(root, "Price").AddComponent<TextMesh>();
+            popup.itemName = Child(root, "Name").AddComponent<TextMesh>();
+            popup.description = Child(root, "Description").AddComponent<TextMesh>();
+            Button(root, "BuyButton", "Buy");
+            return popup;
+        }
+
+        /// <summary>The coin window with its pack frame and bought-coins animation.</summary>
+        public static CoinWindow CoinWindow()
+        {
+            GameObject root = new GameObject("CoinWindow");
+            CoinWindow window = root.AddComponent<CoinWindow>();
+            window.scaleObject = Child(root, "Scale");
+            window.alphaObject = Child(root, "Alpha");
+            window.CoinsHolder = Child(root, "CoinsHolder");
+            window.frameParent = Child(window.scaleObject, "Frames");
+            window.CoinsNotice = Child(window.scaleObject, "CoinsNotice", false);
+            window.CoinsNoticeText = Child(window.CoinsNotice, "Text").AddComponent<TextMesh>();
+            window.CoinsNoticeSprite = Child(window.CoinsNotice, "Sprite").AddComponent<UISprite>();
+            window.CoinsNoticeIcon3D = Child(window.CoinsNotice, "Icon3D");
+            GameObject templates = Child(root, "Templates", false);
+            GameObject frame = Child(templates, "CoinPackFrame");
+            CoinPackContainer pack = frame.AddComponent<CoinPackContainer>();
+            pack.amountText = Child(frame, "Amount").AddComponent<TextMesh>();
+            pack.priceText = Child(frame, "Price").AddComponent<TextMesh>();
+            frame.AddComponent<UIButtonMessage>().functionName = "Buy";
+            window.framePrefab = frame;
+            GameObject bought = Child(templates, "BoughtCoins");
+            bought.AddComponent<BoughtCoinsAnimation>().textMesh = bought.AddComponent<TextMesh>();
+            bought.GetComponent<TextMesh>().text = "+% coins";
+            window.BoughtCoinsAnimation = bought;
+            return window;
+        }
+
+        /// <summary>The daily bonus window (inactive until opened): five chests with their marks, and the claim button.</summary>
+        public static DailyBonus DailyBonusWindow()
+        {
+            GameObject root = new GameObject("DailyBonus");
+            root.SetActive(false);
+            DailyBonus bonus = root.AddComponent<DailyBonus>();
+            bonus.Chests = new GameObject[5];
+            bonus.Checkmarks = new GameObject[5];
+            bonus.Locks = new GameObject[5];
+            bonus.Icons = new GameObject[5];
+            bonus.ChestMaterials = new Material[5];
+            bonus.ChestPositions = new Transform[5];
+            bonus.DayText = new TextMesh[5];
+            for (int i = 0; i < 5; i++)
+            {
+                bonus.Chests[i] = Child(root, "Chest" + i);
+                bonus.Chests[i].AddComponent<MeshRenderer>();
+                bonus.Checkmarks[i] = Child(root, "Checkmark" + i, false);
+                bonus.Locks[i] = Child(root, "Lock" + i, false);
+                bonus.Icons[i] = Child(root, "Icon" + i, false);
+                bonus.ChestMaterials[i] = new Material();
+                bonus.ChestPositions[i] = Child(root, "ChestPosition" + i).transform;
+                bonus.DayText[i] = Child(root, "Day" + i).AddComponent<TextMesh>();
+                bonus.DayText[i].gameObject.AddComponent<MeshRenderer>();
+            }
+            bonus.ChestEffect = Child(root, "ChestEffect");
+            bonus.ClaimChest = Child(root, "ClaimChest", false);
+            bonus.ClaimChest.AddComponent<TweenScale>();
+            bonus.ClaimedChestTop = Child(bonus.ClaimChest, "Top");
+            bonus.ClaimedChestTop.AddComponent<MeshRenderer>();
+            bonus.ClaimedChestBottom = Child(bonus.ClaimChest, "Bottom");
+            bonus.ClaimedChestBottom.AddComponent<MeshRenderer>();
+            bonus.ClaimTween = Tween(root, "OtherChests");
+            bonus.OpenTween = Tween(root, "Panel");
+            bonus.BGAlphaTween = Child(root, "Background").AddComponent<TweenAlpha>();
+            bonus.InfoText = Child(root, "InfoText").AddComponent<TextMesh>();
+            bonus.TodayMaterial = new Material();
+            Button(root, "ClaimButton", "Claim").AddComponent<BoxCollider>();
+            return bonus;
+        }
+
+        /// <summary>A button child that sends functionName to root when clicked.</summary>
+        private static GameObject Button(GameObject root, string name, string functionName)
+        {
+            GameObject button = Child(root, name);
+            UIButtonMessage message = button.AddComponent<UIButtonMessage>();
+            message.target = root;
+            message.functionName = functionName;
+            return button;
+        }
+
+        private static TweenScale Tween(GameObject parent, string name)
+        {
+            TweenScale tween = Child(parent, name).AddComponent<TweenScale>();
+            tween.duration = 0.1f;
+            return tween;
+        }
+
+        private static GameObject Child(GameObject parent, string name, bool active = true)
+        {
+            GameObject g = new GameObject(name);
+            g.transform.parent = parent.transform;
+            g.SetActive(active);
+            return g;
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using Newtonsoft.Json.Linq;
+using Tests.Game;
+using Xunit;
+
+namespace Tests.Economy
+{
+    public class ShopTests
+    {
+        /// <summary>Opens the confirm popup for the product as the shop's buttons do, presses Buy and waits for the server's coins.</summary>
+        private static void Buy(ConfirmPopup popup, ProductID product, int coinsAfter)
+        {
+            History.Instance.PushHistory(new NavigateConfirmPopup(popup, ProductFactory.GetShopItem(product)));
+            Assert.True(popup.gameObject.activeSelf);
+            popup.transform.Find("BuyButton").gameObject.SendMessage("OnClick");
+            Assert.True(GameHost.RunUntil(() => AdventureFrameworkGrandWizard.Instance.user.Coins == coinsAfter && !popup.gameObject.activeSelf, 3));
+        }
+
+        [Fact]
+        public void ConfirmedPurchasesTakeTheCoinsAndGrantABoostALifeAnOutfitAndDust()
+        {
+            AdventureFrameworkGrandWizard wizard = EconomyScene.SignInToTheFirstLevel();
+            ConfirmPopup popup = EconomyScene.ConfirmPopup();
+            LifeManager.ConsumeLife(1, false);
+            Assert.True(GameHost.RunUntil(() => wizard.user.CurrentLives == 4, 2));
+
+            Buy(popup, ProductID.Consumable_Extra_Moves, 490);
+            Assert.True(GameHost.RunUntil(() => BoostManager.BoostCount(GameBoost.EXTRA_MOVES) == 1, 2));
+            Buy(popup, ProductID.Consumable_Lives, 484);
+            Assert.Equal(5, LifeManager.Instance.Lives);
+            Buy(popup, ProductID.AvatarBody_Pirate, 264);
+            Assert.Contains((int)AvatarOutfit.PIRATE, AvatarService.Body);
+            Buy(popup, ProductID.FlowerDust_Small, 259);
+            Assert.True(GameHost.RunUntil(() => FlowerDustManager.Instance.TotalDust == 2000, 2));
+
+            Assert.Equal(259, UserPrefs.GetInt("Coins"));
+            JObject server = EconomyScene.Server("User/GetUserInfo/");
+            Assert.Equal(259, (int)server["Coins"]);
+            Assert.Equal(5, (int)server["CurrentLives"]);
+            Assert.Equal(2000, (int)server["FlowerDust"]);
+            Assert.Equal(1, EconomyScene.ServerBoost(GameBoost.EXTRA_MOVES));
+            Assert.Contains(3, EconomyScene.Server("User/GetAvatars/")["Body"].ToObject<int[]>());
+        }
+
+        [Fact]
+        public void AnItemCostingMoreThanTheCoinsLeftIsNotBoughtAndTheCoinWindowSaysHowManyAreMissing()
+        {
+            AdventureFrameworkGrandWizard wizard = EconomyScene.SignInToTheFirstLevel();
+            ShopManager.Init();
+            CoinWindow window = EconomyScene.CoinWindow();
+            ConfirmPopup popup = EconomyScene.ConfirmPopup();
+            Buy(popup, ProductID.AvatarBody_Pirate, 280);
+            Buy(popup, ProductID.AvatarBody_Surfer, 100);
+
+            History.Instance.PushHistory(new NavigateConfirmPopup(popup, ProductFactory.GetShopItem(ProductID.AvatarBody_Cat)));
+            Assert.False(popup.gameObject.activeSelf);
+            Assert.True(window.CoinsNotice.activeSelf);
+            Assert.Equal("You need 80 more coins.", window.CoinsNoticeText.text);
+            Assert.Equal(ShopManager.PurchaseOutcome.NOT_ENOUGH_COINS, ShopManager.Instance.TryBuyItems(ProductFactory.GetShopItem(ProductID.AvatarBody_Cat)));
+
+            GameHost.RunUntil(() => false, 0.3f);
+            Assert.Equal(100, wizard.user.Coins);
+            Assert.Equal(100, (int)EconomyScene.Server("User/GetUserInfo/")["Coins"]);
+            Assert.DoesNotContain((int)AvatarOutfit.CAT, AvatarService.Body);
+        }
+    }
+}

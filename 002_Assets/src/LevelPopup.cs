@@ -130,7 +130,7 @@ public class LevelPopup : SweetMonoBehaviour
 		// Only the next star still to earn shows its target score. For example, with 1 stored
 		// star, only TargetScore[1] shows, holding the second star threshold. At 3 stars, no
 		// target shows.
-		stars = UserPrefs.GetInt("NumStars" + levelIndex, 0);
+		stars = LevelService.NumberOfStars(levelIndex);
 
 		switch (stars)
 		{

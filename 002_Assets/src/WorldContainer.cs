@@ -486,8 +486,8 @@ public class WorldContainer
     }
 
     public IEnumerator RotateRight() {
-        // Turns only happen while the map is paused; otherwise the coroutine ends straight away.
-        if (GameStateContainer.currentState != GameState.PAUSE) {
+        // Turns only happen in the menu state MainMenu requires; otherwise the coroutine ends straight away.
+        if (GameStateContainer.currentState != GameState.IN_MENU) {
             yield break;
         }
 
@@ -499,7 +499,7 @@ public class WorldContainer
     }
 
     public IEnumerator RotateLeft() {
-        if (GameStateContainer.currentState != GameState.PAUSE) {
+        if (GameStateContainer.currentState != GameState.IN_MENU) {
             yield break;
         }
 

@@ -1,12 +1,14 @@
 // Replaces NGUI's UICheckbox: a toggle.
 using UnityEngine;
 
-/// <summary>Keeps its checked state and raises onStateChange when it changes; mStarted turns true on Start.</summary>
+/// <summary>Keeps its checked state, flips it on click, and on a change raises onStateChange and sends functionName (with the state) to eventReceiver; mStarted turns true on Start.</summary>
 public class UICheckbox : MonoBehaviour
 {
     public delegate void OnStateChange(bool state);
 
     public OnStateChange onStateChange;
+    public GameObject eventReceiver;
+    public string functionName = "OnActivate";
     public bool instantTween;
     bool mChecked;
 
@@ -24,6 +26,10 @@ public class UICheckbox : MonoBehaviour
                 {
                     onStateChange(value);
                 }
+                if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+                {
+                    eventReceiver.SendMessage(functionName, value);
+                }
             }
         }
     }
@@ -31,5 +37,13 @@ public class UICheckbox : MonoBehaviour
     void Start()
     {
         mStarted = true;
+    }
+
+    void OnClick()
+    {
+        if (enabled)
+        {
+            isChecked = !isChecked;
+        }
     }
 }

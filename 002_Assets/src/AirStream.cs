@@ -130,7 +130,7 @@ public class AirStream : MonoBehaviour
 	/// </summary>
 	private void OnTriggerExit()
 	{
-		StartCoroutine(resetTimer());
+		StartCoroutine("resetTimer");
 	}
 
 	private IEnumerator resetTimer()

@@ -140,7 +140,7 @@ public class AngryBeePeg : PegBase {
 
         lastHit = Time.time;
 
-        LevelData.MainHUD.AddScore(score);
+        LevelData.MainHUD.AddScore(Score);
         GameObject rText = (GameObject)Instantiate(GameLibrary.GetObject("RotatingText"), transform.position + (Vector3.down * 2f), Quaternion.identity);
         rText.renderer.material.color = Color.red;
 
@@ -150,7 +150,7 @@ public class AngryBeePeg : PegBase {
         rtScript.lifeTime = 1.5f;
         rtScript.delta = new Vector3(0, 1, 0);
 
-        rtScript.SetText("+" + score.ToString());
+        rtScript.SetText("+" + Score.ToString());
 
         Instantiate(angryBeeBonus, transform.position + new Vector3(0, 4, 0), Quaternion.identity);
 

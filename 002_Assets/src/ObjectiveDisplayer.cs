@@ -65,7 +65,7 @@ public class ObjectiveDisplayer
 		var sprites = objectiveOne.GetComponentsInChildren<UISprite>();
 		SetColorBackground(sprites, objectiveProgress.ObjectiveOneStatus);
 		
-		var spritesTwo = objectiveTwo.GetComponentsInChildren<UISprite>();
+		var spritesTwo = objectiveTwo.GetComponentsInChildren<UISprite>(true);
 		// The second background is coloured even when that objective is hidden; any status other
 		// than Complete turns it red.
 		SetColorBackground(spritesTwo, objectiveProgress.ObjectiveTwoStatus);

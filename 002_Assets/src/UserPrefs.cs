@@ -8,11 +8,9 @@ public static class UserPrefs
 {
     private const string IdKey = "UserPrefs.Id";
     private const string KeysKey = "UserPrefs.Keys";
-    private static string id;
-
     private static string Id
     {
-        get { return id ?? (id = PlayerPrefs.GetString(IdKey, string.Empty)); }
+        get { return PlayerPrefs.GetString(IdKey, string.Empty); }
     }
 
     private static string Key(string userId, string key)
@@ -41,7 +39,6 @@ public static class UserPrefs
             }
             PlayerPrefs.SetString(Key(newId, string.Empty), newId);
         }
-        id = newId;
         PlayerPrefs.SetString(IdKey, newId);
     }
 

@@ -503,8 +503,7 @@ public class Wardrobe : SweetMonoBehaviour
                 allObjects[i].transform.localRotation = allPositions[i].transform.localRotation;
         }
 
-        // The returned enumerator is never started, so none of its body runs here.
-        SetUnOwned();
+        this.StartCoroutine(SetUnOwned());
     }
 
     private IEnumerator switchHead(int indexModifier)

@@ -4,11 +4,23 @@ using Facebook;
 using UnityEngine;
 
 /// <summary>
-/// Facebook with nobody logged in: Init calls back at once, Login and every request call back at once
-/// with an error result.
+/// Facebook with nobody logged in: Init calls back on the next frame, as the SDK does once it has
+/// initialised; Login and every request call back at once with an error result.
 /// </summary>
 public static class FB
 {
+    /// <summary>Runs Init's callback in its first Update, then goes.</summary>
+    private sealed class InitCallback : MonoBehaviour
+    {
+        internal InitDelegate onInitComplete;
+
+        private void Update()
+        {
+            Destroy(gameObject);
+            onInitComplete();
+        }
+    }
+
     public static bool IsLoggedIn
     {
         get { return false; }
@@ -26,7 +38,9 @@ public static class FB
 
     public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null)
     {
-        onInitComplete();
+        GameObject callback = new GameObject("FB.Init");
+        Object.DontDestroyOnLoad(callback);
+        callback.AddComponent<InitCallback>().onInitComplete = onInitComplete;
     }
 
     public static void Login(string scope = "", FacebookDelegate callback = null)

@@ -1,0 +1,323 @@
+using Assets.Cysavan.Flowerpop.GUI.IngamePopups;
+using Assets.Cysavan.Flowerpop.GUI.IngamePopups.LevelComplete;
+using Tests.Game;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Gameplay
+{
+    /// <summary>
+    /// Starts a level as the game does, making game_scene's root objects as its scene holds them
+    /// (a scene is not written): the camera, the floor, the cannon with its ball, the HUD (score
+    /// bar, moves label, objectives, bonus bucket, flower-dust bar), the popups LevelData finds
+    /// under "GUI", and the `Map` with its LevelData, which loads the level file; then shoots and
+    /// hands the ball the contacts the engine would report.
+    /// </summary>
+    public static class GameScene
+    {
+        /// <summary>
+        /// Signs in, waits for the first game_scene, then starts the given level as the level popup
+        /// does (game_scene loaded again), making the scene's objects as it loads, and runs frames
+        /// until the level is set up.
+        /// </summary>
+        public static LevelData Play(int level)
+        {
+            GameHost.Start();
+            // A new program starts with no game state; the static one is left from the last level.
+            GameStateContainer.currentState = GameState.PAUSED;
+            Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == "game_scene"), "game_scene was not loaded");
+            LevelData.levelIndexToLoad = level;
+            LevelData data = null;
+            System.Action<string> loaded = name => data = Make();
+            EngineHost.LevelLoaded += loaded;
+            Application.LoadLevel("game_scene");
+            EngineHost.RunFrame();
+            EngineHost.LevelLoaded -= loaded;
+            Assert.True(GameHost.RunUntil(() => data.CannonIsReddy, 5), "the level did not start");
+            return data;
+        }
+
+        private static LevelData Make()
+        {
+            GameObject camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            camera.AddComponent<Camera>();
+            camera.transform.position = new Vector3(0, 5, 0);
+            if (Object.FindObjectOfType<AudioManager>() == null)
+            {
+                // The scene's sound player, made from the game's view of it.
+                Object.Instantiate(Resources.Load("Audio/AudioManager_object")).name = "AudioManager";
+            }
+            if (FlowerDustManager.Instance == null)
+            {
+                // The manager keeps itself across scenes; a fresh engine needs a new one.
+                new GameObject("FlowerDustManager").AddComponent<FlowerDustManager>();
+            }
+            GameObject floor = new GameObject("Floor") { tag = "Finish" };
+            floor.AddComponent<BoxCollider>();
+            floor.transform.position = new Vector3(0, -20, 49);
+
+            GameObject hud = new GameObject("GUI Camera");
+            hud.AddComponent<Camera>();
+            TextMesh movesLabel = Child(hud, "MovesLabel").AddComponent<TextMesh>();
+            TextMesh targetScore = Child(hud, "TargetScore").AddComponent<TextMesh>();
+            GameObject objectives = Child(hud, "Objectives");
+            Child(objectives, "Text").AddComponent<TextMesh>();
+            Child(hud, "ScoreLabel");
+            Child(hud, "ProgressBar").tag = "ProgressBar";
+            Scoreboard(Child(hud, "Scoreboard"));
+            DustBar(hud);
+
+            Cannon();
+            GameObject gui = new GameObject("GUI");
+            OutOfMoves(Child(gui, "Out of moves"));
+            AutoDestruct done = Child(gui, "Level Done").AddComponent<AutoDestruct>();
+            done.destructInSeconds = 0.6f;
+            done.animations = new Animation[0];
+            LevelCompleted(Child(gui, "Level Completed"));
+            Child(gui, "NoLives");
+
+            GameObject map = new GameObject("Map");
+            map.SetActive(false);
+            LevelData data = map.AddComponent<LevelData>();
+            data.loadFromJSON = true;
+            data.explosivePegs = new LevelData.ExplosivePegs();
+            data.spawnBallPegs = new LevelData.SpawnBallPegs();
+            data.bluePegs = new LevelData.BluePegs();
+            data.yellowPegs = new LevelData.YellowPegs();
+            data.rubberPegs = new LevelData.RubberPegs();
+            data.whipPegs = new LevelData.WhipPegs();
+            data.hivePegs = new LevelData.HivePegs();
+            data.unbreakablePegs = new LevelData.UnbreakablePegs();
+            data.iceBlocks = new LevelData.IceBlocks();
+            data.bigUnbreakablePegs = new LevelData.UnbreakablePegs();
+            data.movesLabel = movesLabel;
+            data.targetScoreText = targetScore;
+            data.objectives = objectives;
+            data.bonusBallContainer = BonusBucket(hud);
+            MovesContainer moves = Child(hud, "Moves").AddComponent<MovesContainer>();
+            moves.Squirrels = new[] { Child(moves.gameObject, "Squirrel1"), Child(moves.gameObject, "Squirrel2") };
+            moves.squirrelMovement = moves.gameObject.AddComponent<TweenPosition>();
+            moves.squirrelReload = moves.gameObject.AddComponent<SpringPosition>();
+            moves.tail = moves.gameObject.AddComponent<TrailRenderer>();
+            data.movesContainer = moves;
+            map.SetActive(true);
+            return data;
+        }
+
+        /// <summary>The ball the cannon shoots last, or null.</summary>
+        private static Ball LastBall()
+        {
+            Ball[] balls = Object.FindObjectsOfType<Ball>();
+            return balls.Length == 0 ? null : balls[balls.Length - 1];
+        }
+
+        /// <summary>Taps the screen (press, then release), as the player fires the cannon.</summary>
+        private static void Tap()
+        {
+            EngineHost.SetPointer(new Vector3(100, 100, 0), true);
+            EngineHost.RunFrame();
+            EngineHost.SetPointer(new Vector3(100, 100, 0), false);
+            EngineHost.RunFrame();
+        }
+
+        /// <summary>Fires the cannon once it may shoot and returns the ball in play.</summary>
+        public static Ball Shoot()
+        {
+            int before = LevelData.MainHUD.NumBalls;
+            Assert.True(GameHost.RunUntil(() =>
+            {
+                if (LevelData.MainHUD.CanShoot && !LevelData.MainHUD.mainCannon.IsReloading)
+                {
+                    Tap();
+                }
+                return LevelData.MainHUD.NumBalls < before;
+            }, 10), "the cannon did not shoot");
+            // The ball starts on the next frame.
+            EngineHost.RunFrame();
+            return LastBall();
+        }
+
+        /// <summary>Runs frames for the given seconds of game time, as a ball flies.</summary>
+        public static void Fly(float seconds)
+        {
+            float end = Time.time + seconds;
+            GameHost.RunUntil(() => Time.time >= end, seconds / Time.timeScale + 1);
+        }
+
+        /// <summary>Hands the ball a collision with the object, as the engine reports a contact.</summary>
+        public static void Hit(Ball ball, GameObject target)
+        {
+            Collide(ball.gameObject, target);
+        }
+
+        /// <summary>Hands the body a collision with the other object.</summary>
+        public static void Collide(GameObject body, GameObject other)
+        {
+            body.SendMessage("OnCollisionEnter", new Collision { collider = other.collider });
+        }
+
+        /// <summary>The ball falls out at the bottom.</summary>
+        public static void Drop(Ball ball)
+        {
+            Hit(ball, GameObject.FindGameObjectWithTag("Finish"));
+        }
+
+        private static void Cannon()
+        {
+            GameObject root = new GameObject("Cannon") { tag = "MainCannon" };
+            root.SetActive(false);
+            root.transform.position = new Vector3(0, 20, 49);
+            root.AddComponent<MeshRenderer>();
+            PeggleCannon cannon = root.AddComponent<PeggleCannon>();
+            cannon.rotatePosition = Child(root, "Pivot").transform;
+            cannon.spawnPosition = Child(cannon.rotatePosition.gameObject, "Spawn").transform;
+            cannon.spawnPosition.localPosition = new Vector3(0, -2, 0);
+            cannon.ball = (GameObject)Resources.Load("Ball");
+            cannon.loadedSquirrel = Child(root, "Squirrel");
+            cannon.loadedDynamite = Child(root, "Dynamite", false);
+            cannon.loadedChain = Child(root, "Chain", false);
+            cannon.loadedGiant = Child(root, "Giant", false);
+            cannon.loadedItem = cannon.loadedSquirrel;
+            root.SetActive(true);
+        }
+
+        private static void Scoreboard(GameObject board)
+        {
+            board.SetActive(false);
+            GUIController gui = board.AddComponent<GUIController>();
+            gui.ThreeStars = Child(board, "ThreeStars");
+            gui.TwoStars = Child(board, "TwoStars");
+            gui.OneStar = Child(board, "OneStar");
+            gui.OneStarMarker = Child(board, "OneStarMarker");
+            gui.TwoStarMarker = Child(board, "TwoStarMarker");
+            gui.ThreeStarMarker = Child(board, "ThreeStarMarker");
+            gui.scoreBar = Child(board, "ScoreBar").AddComponent<UIFilledSprite>();
+            gui.scoreLabel = Child(board, "Score").AddComponent<TextMesh>();
+            gui.flowerIcon = Child(board, "FlowerIcon");
+            gui.acornIcon = Child(board, "AcornIcon");
+            gui.starIcon = Child(board, "StarIcon");
+            gui.ClearAllIcon = Child(board, "ClearAllIcon");
+            gui.TargetScoreReachedIcon = Child(board, "TargetScoreReached", false);
+            gui.ObjectiveReachedIcon = Child(board, "ObjectiveReached", false);
+            gui.objectiveBackdrop = Child(board, "ObjectiveBackdrop");
+            gui.scoreBackdropGlow = Child(board, "ScoreGlow").AddComponent<UISprite>();
+            gui.objectiveBackdropGlow = Child(board, "ObjectiveGlow").AddComponent<UISprite>();
+            gui.scoreReachedGlow = Child(board, "ScoreReachedGlow").AddComponent<UISprite>();
+            board.SetActive(true);
+        }
+
+        private static void DustBar(GameObject hud)
+        {
+            GameObject root = Child(hud, "FlowerDustBar3DPosition");
+            root.SetActive(false);
+            FlowerDustBar3DPosition bar = root.AddComponent<FlowerDustBar3DPosition>();
+            bar.FDCamera = hud.GetComponent<Camera>();
+            GameObject fdBar = Child(root, "FDBar");
+            bar.FDBar = fdBar.transform;
+            bar.FDBarRenderer = fdBar.AddComponent<MeshRenderer>();
+            Child(fdBar, "Fill").AddComponent<UIFilledSprite>();
+            bar.fullParticles = Child(root, "Full").AddComponent<ParticleSystem>();
+            root.SetActive(true);
+        }
+
+        private static BonusBallContainer BonusBucket(GameObject hud)
+        {
+            GameObject root = Child(hud, "BonusBallContainer");
+            root.SetActive(false);
+            root.transform.position = new Vector3(20, 50, 40);
+            BonusBallContainer bucket = root.AddComponent<BonusBallContainer>();
+            bucket.arrow1 = Child(root, "Arrow1").AddComponent<ParticleSystem>();
+            bucket.arrow2 = Child(root, "Arrow2").AddComponent<ParticleSystem>();
+            bucket.arrow3 = Child(root, "Arrow3").AddComponent<ParticleSystem>();
+            bucket.Ball = Child(root, "Ball");
+            bucket.BallPositionInBucket = Child(root, "InBucket").transform;
+            bucket.BallPositionOutsideBucket = Child(root, "OutsideBucket").transform;
+            root.SetActive(true);
+            return bucket;
+        }
+
+        private static void OutOfMoves(GameObject root)
+        {
+            OutOfMovesPopup popup = root.AddComponent<OutOfMovesPopup>();
+            popup.objectiveOne = Objective(root, "ObjectiveOne");
+            popup.objectiveTwo = Objective(root, "ObjectiveTwo");
+            popup.CoinText = Child(root, "Coins").AddComponent<TextMesh>();
+            popup.anchor = Child(root, "Anchor").AddComponent<UIAnchor>();
+            GameObject failed = Child(root, "LevelFailed", false);
+            popup.levelFailed = failed.AddComponent<LevelFailedPopup>();
+            popup.levelFailed.AvatarSystem = AvatarTemplate(failed);
+            popup.levelFailed.anchor = Child(failed, "Anchor").AddComponent<UIAnchor>();
+        }
+
+        private static void LevelCompleted(GameObject root)
+        {
+            root.AddComponent<LevelCompleteScoreCounter>();
+            root.AddComponent<FlowerDustDepositor>();
+            LevelCompletePopup popup = root.AddComponent<LevelCompletePopup>();
+            popup.AvatarSystem = AvatarTemplate(root);
+            popup.anchor = Child(root, "Anchor").AddComponent<UIAnchor>();
+            popup.LevelName = Child(root, "LevelName").AddComponent<TextMesh>();
+            popup.ButtonTextMesh = Child(root, "NextLvlBtn").AddComponent<TextMesh>();
+            Child(root, "Owl").AddComponent<Animator>();
+            foreach (string star in new[] { "star1", "star2", "star3" })
+            {
+                Child(root, star).AddComponent<UISprite>();
+            }
+            Child(root, "NewHighscore");
+            Child(root, "ScoreText").AddComponent<TextMesh>();
+            Child(root, "BestScore").AddComponent<TextMesh>();
+            Child(root, "DustBar").AddComponent<UIFilledSprite>();
+            Child(root, "FlowerDustFX");
+            popup.highscorePopup = Highscores(root);
+        }
+
+        private static HighscorePopup Highscores(GameObject parent)
+        {
+            GameObject root = Child(parent, "Highscores");
+            root.SetActive(false);
+            HighscorePopup popup = root.AddComponent<HighscorePopup>();
+            popup.fbButton = Child(root, "FacebookButton");
+            popup.loadingIcon = Child(root, "Loading");
+            popup.ConnectText = Child(root, "ConnectText");
+            popup.InviteText = Child(root, "InviteText");
+            popup.inviteAFriendIcon = Child(root, "InviteIcon");
+            popup.BestScoreHolder = Child(root, "BestScore");
+            popup.ScoreText = Child(popup.BestScoreHolder, "Score").AddComponent<TextMesh>();
+            popup.GradientsHolder = new GameObject[0];
+            popup.highscoreBoxParent = Child(root, "Boxes");
+            GameObject box = Child(root, "BoxTemplate", false);
+            HighscoreListPosition position = box.AddComponent<HighscoreListPosition>();
+            position.Image = Child(box, "Image").AddComponent<FriendImage>();
+            popup.highscoreBoxPrefab = box;
+            return popup;
+        }
+
+        /// <summary>The avatar the popups copy: kept inactive, as a prefab is not in the scene.</summary>
+        private static GameObject AvatarTemplate(GameObject parent)
+        {
+            GameObject avatar = Child(parent, "AvatarSystem", false);
+            Avatar a = avatar.AddComponent<Avatar>();
+            a.Textures = new[] { Child(avatar, "Texture") };
+            a.Extras = new GameObject[0];
+            return avatar;
+        }
+
+        private static GameObject Objective(GameObject parent, string name)
+        {
+            GameObject objective = Child(parent, name);
+            Child(objective, "Text").AddComponent<TextMesh>();
+            Child(objective, "Gradient").AddComponent<UISprite>();
+            Child(objective, "Background").AddComponent<UISprite>();
+            Child(objective, "Line").AddComponent<UISprite>();
+            return objective;
+        }
+
+        private static GameObject Child(GameObject parent, string name, bool active = true)
+        {
+            GameObject g = new GameObject(name);
+            g.transform.parent = parent.transform;
+            g.SetActive(active);
+            return g;
+        }
+    }
+}

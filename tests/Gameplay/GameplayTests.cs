@@ -1,0 +1,203 @@
+using System.Linq;
+using Assets.Cysavan.Flowerpop.GameModes;
+using Tests.Game;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Gameplay
+{
+    public class GameplayTests
+    {
+        /// <summary>The pegs still on the board and not hit to death, left to right.</summary>
+        private static PegBase[] Pegs()
+        {
+            return Object.FindObjectsOfType<PegBase>().Where(p => p.gameObject.activeInHierarchy && !p.isDestroyed && !p.ScheduledForKill()).OrderBy(p => p.transform.position.x).ToArray();
+        }
+
+        /// <summary>A flower peg that is not a goal and not the combo peg.</summary>
+        private static PegBase Flower()
+        {
+            return Pegs().First(p => p is NormalPeg n && p.pegType == PegType.NORMAL && !p.isRequired && !n.IsCombo());
+        }
+
+        private static string Progress(LevelData data)
+        {
+            return data.mapSettings.Objective.ProgressCounterText(data.mapSettings);
+        }
+
+        private static GameObject Popup(string name)
+        {
+            return GameObject.Find("GUI").transform.Find(name).gameObject;
+        }
+
+        [Fact]
+        public void ShootingEveryPegClearsThemScoresAndWinsWithTheStarsTheScoreReached()
+        {
+            LevelData data = GameScene.Play(11);
+            GUIController hud = GUIController.CurrentGUI;
+            PegBase[] pegs = Pegs();
+            Assert.Equal(12, pegs.Length);
+
+            Ball ball = GameScene.Shoot();
+            Assert.Equal(11, data.NumBalls);
+            for (int i = 0; i < 7; i++)
+            {
+                GameScene.Hit(ball, pegs[i].gameObject);
+            }
+            GameHost.RunUntil(() => false, 0.3f);
+            // 100 a peg, and 20 more for each peg hit so far on this shot.
+            Assert.Equal(700 + 20 * 28, data.currentScore);
+            Assert.True(hud.OneStar.activeSelf);
+            Assert.False(hud.TwoStars.activeSelf);
+            Assert.Equal("7/12", Progress(data));
+            for (int i = 7; i < 12; i++)
+            {
+                GameScene.Hit(ball, pegs[i].gameObject);
+            }
+            Assert.Equal(1200 + 20 * 78, data.currentScore);
+            Assert.Empty(LevelData.RemainingPegs());
+            Assert.Equal(GameState.WIN_BONUS_MODE, GameStateContainer.currentState);
+            GameScene.Drop(ball);
+
+            Assert.True(GameHost.RunUntil(() => Popup("Level Completed").activeSelf && !LevelService.IsUploadingLevelScore, 8));
+            Assert.True(GameHost.RunUntil(() => Object.FindObjectsOfType<PegBase>().Length == 0, 3));
+            Assert.Equal(0, data.ShotsLeftAtEnd);
+            Assert.Equal(1200 + 20 * 78, data.currentScore);
+            Assert.Equal(3, LevelService.NumberOfStars(11));
+            Assert.Equal(2760, LevelService.Highscore(11));
+        }
+
+        [Fact]
+        public void RunningOutOfBallsBelowTheTargetLosesTheLevel()
+        {
+            LevelData data = GameScene.Play(14);
+            Time.timeScale = 8;
+            int balls = data.NumBalls;
+
+            for (int shot = 0; shot < balls; shot++)
+            {
+                Ball ball = GameScene.Shoot();
+                GameScene.Hit(ball, Flower().gameObject);
+                GameScene.Fly(0.6f);
+                GameScene.Drop(ball);
+                // The turn ends once the ball is gone: the hits of the shot are counted again from 0.
+                Assert.True(GameHost.RunUntil(() => data.addedPegCountBonus == 0, 3));
+            }
+
+            Assert.True(GameHost.RunUntil(() => GameStateContainer.currentState == GameState.LOSE, 5));
+            Assert.Equal(balls * 120, data.currentScore);
+            Assert.True(data.currentScore < data.targetScore);
+            OutOfMovesPopup outOfMoves = Popup("Out of moves").GetComponent<OutOfMovesPopup>();
+            Assert.True(outOfMoves.gameObject.activeSelf);
+            // The popup offers extra moves at their price.
+            Assert.Equal(ProductFactory.GetShopItem(ProductID.ExtraMoves0).Cost.ToString(), outOfMoves.CoinText.text);
+            Assert.False(data.mapSettings.Objective.IsObjectiveReached);
+        }
+
+        [Fact]
+        public void BluePegsLevelIsWonWhenTheyAreClearAndTheScoreReachedThenShotsLeftAndPegsTurnToBonus()
+        {
+            LevelData data = GameScene.Play(10);
+            Assert.Equal("0/6", Progress(data));
+
+            Ball ball = GameScene.Shoot();
+            foreach (PegBase blue in Pegs().Where(p => p.isRequired))
+            {
+                GameScene.Hit(ball, blue.gameObject);
+            }
+            Assert.Equal("6/6", Progress(data));
+            Assert.True(data.mapSettings.Objective.IsObjectiveReached);
+            // Blue pegs cleared, yet 1200 + 420 is short of the target of 1700: not won yet.
+            Assert.Equal(1620, data.currentScore);
+            ObjectiveProgress progress = data.mapSettings.Objective.ObjectiveProgress(data.mapSettings);
+            Assert.Equal(ObjectiveProgress.Status.Incomplete, progress.ObjectiveOneStatus);
+            Assert.Equal(ObjectiveProgress.Status.Complete, progress.ObjectiveTwoStatus);
+            Assert.NotEqual(GameState.WIN_BONUS_MODE, GameStateContainer.currentState);
+
+            GameScene.Hit(ball, Flower().gameObject);
+            Assert.Equal(GameState.WIN_BONUS_MODE, GameStateContainer.currentState);
+            int score = data.currentScore;
+            int ballsLeft = data.NumBalls;
+            int pegsLeft = LevelData.RemainingPegs().Length;
+            GameScene.Drop(ball);
+
+            // The player holds the screen to speed the bonus up.
+            EngineHost.SetPointer(new Vector3(100, 100, 0), true);
+            int acorns = 0;
+            Assert.True(GameHost.RunUntil(() =>
+            {
+                acorns = Mathf.Max(acorns, Object.FindObjectsOfType<GoldenAcorn>().Length);
+                return Popup("Level Completed").activeSelf;
+            }, 10));
+            Assert.Equal(9, ballsLeft);
+            Assert.Equal(ballsLeft, data.ShotsLeftAtEnd);
+            Assert.Equal(0, data.NumBalls);
+            Assert.Equal(score + 100 * ballsLeft, data.currentScore);
+            Assert.Equal(pegsLeft, acorns);
+        }
+
+        [Fact]
+        public void CollectAndCrushObjectivesCountTheirProgress()
+        {
+            // Golden nuts are collected when they fall out at the bottom.
+            LevelData data = GameScene.Play(13);
+            Assert.Equal("0/2", Progress(data));
+            foreach (GoldenNutPeg nut in Object.FindObjectsOfType<GoldenNutPeg>())
+            {
+                GameScene.Collide(nut.gameObject, GameObject.FindGameObjectWithTag("Finish"));
+            }
+            Assert.True(GameHost.RunUntil(() => data.currentScore == 2000, 2));
+            Assert.Equal("2/2", Progress(data));
+            Assert.True(data.mapSettings.Objective.IsObjectiveReached);
+            Assert.NotEqual(GameState.WIN_BONUS_MODE, GameStateContainer.currentState);
+
+            // Stars are crushed by a hit and counted; the level goes on while balls are left.
+            data = GameScene.Play(-1);
+            Assert.Equal("0/4", Progress(data));
+            Ball ball = GameScene.Shoot();
+            foreach (StarPeg star in Object.FindObjectsOfType<StarPeg>().Where(s => !s.IsCombo()).Take(4))
+            {
+                GameScene.Hit(ball, star.gameObject);
+            }
+            Assert.Equal("4/4", Progress(data));
+            Assert.True(data.mapSettings.Objective.IsObjectiveReached);
+            Assert.NotEqual(GameState.WIN_BONUS_MODE, GameStateContainer.currentState);
+        }
+
+        [Fact]
+        public void AComboCarriedToAHiveSendsOutBeesWorthTheHivesBeeScore()
+        {
+            LevelData data = GameScene.Play(12);
+            Assert.True(GameHost.RunUntil(() => data.comboPeg[0] != null, 3));
+            HivePeg hive = Object.FindObjectOfType<HivePeg>();
+
+            Ball ball = GameScene.Shoot();
+            GameScene.Hit(ball, data.comboPeg[0]);
+            GameScene.Hit(ball, hive.gameObject);
+            AngryBeePeg[] bees = Object.FindObjectsOfType<AngryBeePeg>();
+            Assert.Equal(hive.AngryBeeSpawnNumber, bees.Length);
+            EngineHost.RunFrame();
+            int score = data.currentScore;
+            GameScene.Hit(ball, bees[0].gameObject);
+
+            Assert.Equal(score + hive.AngryBeeScore, data.currentScore);
+        }
+
+        [Fact]
+        public void ABallLeftInAFansStreamMakesTheFanRestartEvenAfterSlippingOutAndBackIn()
+        {
+            GameScene.Play(15);
+            FanPeg fan = Object.FindObjectOfType<FanPeg>();
+            GameObject stream = fan.AirStream;
+            Ball ball = GameScene.Shoot();
+            Time.timeScale = 4;
+
+            stream.SendMessage("OnTriggerStay", ball.collider);
+            stream.SendMessage("OnTriggerExit", ball.collider);
+            stream.SendMessage("OnTriggerStay", ball.collider);
+
+            // Six seconds after it came in, the fan stops (and starts again) to blow it off.
+            Assert.True(GameHost.RunUntil(() => !stream.activeSelf, 3));
+        }
+    }
+}

@@ -1,0 +1,179 @@
+using System.Collections.Generic;
+using Tests.Game;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Wardrobe
+{
+    /// <summary>
+    /// Makes the locker room's wardrobe (with the avatar it dresses, the confirm popup it buys
+    /// through and the camera it pans out with) and the seasonal gift chests as their scenes hold
+    /// them (a scene is not written), with the fields the scripts read; and brings a player who has
+    /// won level 1 into the locker room.
+    /// </summary>
+    public static class WardrobeScene
+    {
+        /// <summary>A new player who won level 1 and launched again, signed in, in the locker room.</summary>
+        public static AdventureFrameworkGrandWizard SignInToTheLockerRoom()
+        {
+            GameHost.SignIn();
+            Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == "game_scene"));
+            LevelService.UpdateLevel(1, 3, 1000);
+            Assert.True(GameHost.RunUntil(() => !LevelService.IsUploadingLevelScore, 2));
+            AdventureFrameworkGrandWizard wizard = GameHost.Start(Application.persistentDataPath);
+            Assert.True(GameHost.RunUntil(() => wizard.IsAuthenticated && !LevelService.Loading && Application.loadedLevelName == "locker_room", 5));
+            return wizard;
+        }
+
+        /// <summary>An avatar as the scene places one: the own player's unless told otherwise.</summary>
+        public static Avatar Avatar(string name)
+        {
+            Avatar avatar = new GameObject(name).AddComponent<Avatar>();
+            avatar.Textures = new[] { new GameObject("AvatarTexture") };
+            avatar.Extras = new GameObject[0];
+            return avatar;
+        }
+
+        /// <summary>The wardrobe, closed (inactive) until the camera reaches it.</summary>
+        public static global::Wardrobe Wardrobe()
+        {
+            Object.Instantiate(Resources.Load("Audio/AudioManager_object")).name = "AudioManager";
+            GameObject root = new GameObject("Wardrobe");
+            root.SetActive(false);
+            global::Wardrobe wardrobe = root.AddComponent<global::Wardrobe>();
+            wardrobe.avatarSystem = Avatar("WardrobeAvatar");
+            wardrobe.MainAvatar = Avatar("MainAvatar");
+            wardrobe.MachineAvatar = Avatar("MachineAvatar");
+            wardrobe.swipeCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+            wardrobe.wobbleCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+            wardrobe.QuestionmarkBodyIcon = Child(root, "QuestionmarkBody");
+            wardrobe.QuestionMarkHead = Child(root, "QuestionmarkHead");
+            wardrobe.changeClothesParticles = Child(root, "ChangeClothesParticles");
+            wardrobe.particlePosition = Child(root, "ParticlePosition");
+            wardrobe.CoinHolder = Child(root, "CoinHolder", false);
+            wardrobe.outOfBoundsRight = Child(root, "OutOfBoundsRight").transform;
+            wardrobe.rightBodyPosition = Child(root, "RightBody").transform;
+            wardrobe.leftBodyPosition = Child(root, "LeftBody").transform;
+            wardrobe.outOfBoundsLeft = Child(root, "OutOfBoundsLeft").transform;
+            wardrobe.leftHeadPosition = Child(root, "LeftHead").transform;
+            wardrobe.rightHeadPosition = Child(root, "RightHead").transform;
+            wardrobe.HeadLocks = new[] { Child(root, "HeadLock0", false), Child(root, "HeadLock1", false) };
+            wardrobe.BodyLocks = new[] { Child(root, "BodyLock0", false), Child(root, "BodyLock1", false) };
+            wardrobe.TextFrameHead = Frames(root, "TextFrameHead");
+            wardrobe.TextFrameBody = Frames(root, "TextFrameBody");
+            wardrobe.ConfirmPopup = ConfirmPopup();
+            GameObject camera = new GameObject("LockerRoomCamera") { tag = "MainCamera" };
+            wardrobe.lockerRoomCamera = camera.AddComponent<Camera>();
+            LockerRoom lockerRoom = camera.AddComponent<LockerRoom>();
+            // Only its pan out of the wardrobe is used; the rest of the room is not made.
+            lockerRoom.enabled = false;
+            lockerRoom.avatarSystem = wardrobe.MainAvatar.gameObject;
+            lockerRoom.WardrobeCamera = wardrobe;
+            CameraPosition outside = Child(camera, "OutsideWardrobe").AddComponent<CameraPosition>();
+            outside.buttons = new GameObject[0];
+            lockerRoom.positions = new List<CameraPosition> { outside };
+            return wardrobe;
+        }
+
+        /// <summary>The Christmas chest, shown once Show has run.</summary>
+        public static ChristmasPopup ChristmasPopup()
+        {
+            GameObject root = Chest("ChristmasPopup");
+            ChristmasPopup popup = root.AddComponent<ChristmasPopup>();
+            popup.AvatarTween = root.transform.Find("Avatar").GetComponent<TweenScale>();
+            popup.ChestGlow = root.transform.Find("ChestGlow").GetComponent<ParticleSystem>();
+            popup.ChestAnimation = root.transform.Find("Chest").GetComponent<Animation>();
+            popup.FrameTextArray = Children(root, "FrameText0", "FrameText1", "FrameText2");
+            popup.ButtonTextArray = Children(root, "ButtonText0", "ButtonText1");
+            popup.BackgroundFade = root.transform.Find("BackgroundFade").gameObject;
+            popup.Button = root.transform.Find("Button").gameObject;
+            root.SetActive(true);
+            return popup;
+        }
+
+        /// <summary>The Halloween chest, shown once Show has run.</summary>
+        public static HalloweenPopup HalloweenPopup()
+        {
+            GameObject root = Chest("HalloweenPopup");
+            HalloweenPopup popup = root.AddComponent<HalloweenPopup>();
+            popup.AvatarTween = root.transform.Find("Avatar").GetComponent<TweenScale>();
+            popup.ChestGlow = root.transform.Find("ChestGlow").GetComponent<ParticleSystem>();
+            popup.ChestAnimation = root.transform.Find("Chest").GetComponent<Animation>();
+            popup.FrameTextArray = Children(root, "FrameText0", "FrameText1", "FrameText2");
+            popup.ButtonTextArray = Children(root, "ButtonText0", "ButtonText1");
+            popup.BackgroundFade = root.transform.Find("BackgroundFade").gameObject;
+            popup.Button = root.transform.Find("Button").gameObject;
+            root.SetActive(true);
+            return popup;
+        }
+
+        /// <summary>A chest popup's parts (inactive): its closing tween on the root, before the avatar's tween, then the texts, fade and button.</summary>
+        private static GameObject Chest(string name)
+        {
+            GameObject root = new GameObject(name);
+            root.SetActive(false);
+            TweenScale close = root.AddComponent<TweenScale>();
+            close.enabled = false;
+            close.duration = 0.1f;
+            TweenScale avatarTween = Child(root, "Avatar").AddComponent<TweenScale>();
+            avatarTween.enabled = false;
+            avatarTween.delay = 0.1f;
+            Child(root, "FrameText0");
+            Child(root, "FrameText1", false);
+            Child(root, "FrameText2", false);
+            Child(root, "ButtonText0");
+            Child(root, "ButtonText1", false);
+            Child(root, "ChestGlow").AddComponent<ParticleSystem>();
+            Child(root, "Chest").AddComponent<Animation>();
+            Child(root, "BackgroundFade");
+            Child(root, "Button").AddComponent<BoxCollider>();
+            return root;
+        }
+
+        private static GameObject[] Children(GameObject root, params string[] names)
+        {
+            return System.Array.ConvertAll(names, n => root.transform.Find(n).gameObject);
+        }
+
+        /// <summary>The three text frames of a row: won in the machine now, later, or bought (name and price).</summary>
+        private static GameObject[] Frames(GameObject root, string name)
+        {
+            GameObject[] frames = new GameObject[3];
+            for (int i = 0; i < 3; i++)
+            {
+                frames[i] = Child(root, name + i, false);
+                Child(frames[i], "Frame_Text").AddComponent<TextMesh>();
+            }
+            Child(frames[2], "CoinText").AddComponent<TextMesh>();
+            return frames;
+        }
+
+        /// <summary>The confirm popup (inactive until opened) with its Buy button.</summary>
+        private static ConfirmPopup ConfirmPopup()
+        {
+            GameObject root = new GameObject("ConfirmPopup");
+            root.SetActive(false);
+            ConfirmPopup popup = root.AddComponent<ConfirmPopup>();
+            popup.inTweener = Child(root, "Panel").AddComponent<TweenScale>();
+            popup.inTweener.duration = 0.1f;
+            popup.inTweenerCoin = Child(root, "CoinHolderTween").AddComponent<TweenScale>();
+            popup.IconContainer = Child(popup.inTweener.gameObject, "Icon").AddComponent<UISprite>();
+            popup.price = Child(root, "Price").AddComponent<TextMesh>();
+            popup.itemName = Child(root, "Name").AddComponent<TextMesh>();
+            popup.description = Child(root, "Description").AddComponent<TextMesh>();
+            popup.CoinHolder = Child(root, "CoinHolder", false);
+            UIButtonMessage buy = Child(root, "BuyButton").AddComponent<UIButtonMessage>();
+            buy.target = root;
+            buy.functionName = "Buy";
+            return popup;
+        }
+
+        private static GameObject Child(GameObject parent, string name, bool active = true)
+        {
+            GameObject g = new GameObject(name);
+            g.transform.parent = parent.transform;
+            g.SetActive(active);
+            return g;
+        }
+    }
+}

@@ -88,10 +88,13 @@ public static class LevelService
 
     /// <summary>
     /// Keeps the better stars and score, and uploads the result when online. A failed level (no
-    /// stars) leaves the current level as it is.
+    /// stars) leaves the current level as it is. The flower dust collected in the level joins the
+    /// total: added on the server when online, else cached for the next sync.
     /// </summary>
     public static void UpdateLevel(int level, int newStars, int score)
     {
+        int dust = FlowerDustManager.Instance.CurrentDust;
+        FlowerDustManager.Instance.TotalDust = FlowerDustManager.Instance.ChangeTotalDust(dust);
         CompletedLevel = level;
         OldStars = NumberOfStars(level);
         NewStarsAcquired = newStars > OldStars;
@@ -104,6 +107,10 @@ public static class LevelService
         if (!AdventureFrameworkGrandWizard.Instance.IsAuthenticated || Application.internetReachability == NetworkReachability.NotReachable)
         {
             return;
+        }
+        if (dust > 0)
+        {
+            FlowerDustManager.AddDust(dust);
         }
         Hashtable data = new Hashtable(4);
         data.Add("Token", AdventureFrameworkGrandWizard.Instance.AuthToken);

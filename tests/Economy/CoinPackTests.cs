@@ -46,7 +46,7 @@ namespace Tests.Economy
                 Assert.True(GameHost.RunUntil(() => failed == 1, 2));
                 Assert.Equal(540, AdventureFrameworkGrandWizard.Instance.user.Coins);
                 Assert.Equal(540, UserPrefs.GetInt("Coins"));
-                Assert.Equal(540, (int)EconomyScene.Server("User/GetUserInfo/")["Coins"]);
+                Assert.Equal(540, (int)GameHost.ServerReply("User/GetUserInfo/")["Coins"]);
             }
             finally
             {
@@ -73,7 +73,7 @@ namespace Tests.Economy
                 Assert.True(GameHost.RunUntil(() => failed == 2, 1));
                 GameHost.RunUntil(() => false, 0.3f);
                 Assert.Equal(500, AdventureFrameworkGrandWizard.Instance.user.Coins);
-                Assert.Equal(500, (int)EconomyScene.Server("User/GetUserInfo/")["Coins"]);
+                Assert.Equal(500, (int)GameHost.ServerReply("User/GetUserInfo/")["Coins"]);
                 Assert.Null(GameObject.Find("BoughtCoins(Clone)"));
                 Assert.Null(UnityEngine.Object.FindObjectOfType<NotificationPopupView>());
 

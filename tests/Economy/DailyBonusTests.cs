@@ -34,7 +34,7 @@ namespace Tests.Economy
             GameHost.RunUntil(() => false, 0.3f);
             Assert.Equal(2000, FlowerDustManager.Instance.TotalDust);
 
-            JObject server = EconomyScene.Server("User/GetUserInfo/");
+            JObject server = GameHost.ServerReply("User/GetUserInfo/");
             Assert.Equal(2000, (int)server["FlowerDust"]);
             Assert.Equal(0, (int)server["DailyBonus"]);
         }

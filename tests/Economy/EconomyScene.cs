@@ -16,7 +16,6 @@ namespace Tests.Economy
     /// </summary>
     public static class EconomyScene
     {
-        private static readonly HttpClient client = new HttpClient();
 
         /// <summary>A new player signed in, in the first level's scene, where the test's objects then live.</summary>
         public static AdventureFrameworkGrandWizard SignInToTheFirstLevel()
@@ -37,17 +36,9 @@ namespace Tests.Economy
             Assert.True(GameHost.RunUntil(() => wizard.IsAuthenticated && wizard.user.UserId > 0 && !LevelService.Loading, 5));
         }
 
-        /// <summary>The server's reply to a route the game calls with only its token.</summary>
-        public static JObject Server(string path)
-        {
-            string body = new JObject { ["Token"] = AdventureFrameworkGrandWizard.Instance.AuthToken }.ToString();
-            HttpResponseMessage reply = client.PostAsync(AdventureFrameworkGrandWizard.Endpoint + path, new StringContent(body, Encoding.UTF8, "application/json")).Result;
-            return JObject.Parse(reply.Content.ReadAsStringAsync().Result);
-        }
-
         public static int ServerBoost(GameBoost boost)
         {
-            JToken found = Server("boost/GetBoosts/")["Boosts"].FirstOrDefault(b => (int)b["BoostId"] == (int)boost);
+            JToken found = GameHost.ServerReply("boost/GetBoosts/")["Boosts"].FirstOrDefault(b => (int)b["BoostId"] == (int)boost);
             return found == null ? 0 : (int)found["Quantity"];
         }
 
@@ -65,10 +56,10 @@ namespace Tests.Economy
             ConfirmPopup popup = root.AddComponent<ConfirmPopup>();
             popup.inTweener = Tween(root, "Panel");
             popup.inTweenerCoin = Tween(root, "CoinHolderTween");
-            popup.IconContainer = Child(popup.inTweener.gameObject, "Icon").AddComponent<UISprite>();
-            popup.price = Child(root, "Price").AddComponent<TextMesh>();
-            popup.itemName = Child(root, "Name").AddComponent<TextMesh>();
-            popup.description = Child(root, "Description").AddComponent<TextMesh>();
+            popup.IconContainer = GameHost.Child(popup.inTweener.gameObject, "Icon").AddComponent<UISprite>();
+            popup.price = GameHost.Child(root, "Price").AddComponent<TextMesh>();
+            popup.itemName = GameHost.Child(root, "Name").AddComponent<TextMesh>();
+            popup.description = GameHost.Child(root, "Description").AddComponent<TextMesh>();
             Button(root, "BuyButton", "Buy");
             return popup;
         }
@@ -78,22 +69,22 @@ namespace Tests.Economy
         {
             GameObject root = new GameObject("CoinWindow");
             CoinWindow window = root.AddComponent<CoinWindow>();
-            window.scaleObject = Child(root, "Scale");
-            window.alphaObject = Child(root, "Alpha");
-            window.CoinsHolder = Child(root, "CoinsHolder");
-            window.frameParent = Child(window.scaleObject, "Frames");
-            window.CoinsNotice = Child(window.scaleObject, "CoinsNotice", false);
-            window.CoinsNoticeText = Child(window.CoinsNotice, "Text").AddComponent<TextMesh>();
-            window.CoinsNoticeSprite = Child(window.CoinsNotice, "Sprite").AddComponent<UISprite>();
-            window.CoinsNoticeIcon3D = Child(window.CoinsNotice, "Icon3D");
-            GameObject templates = Child(root, "Templates", false);
-            GameObject frame = Child(templates, "CoinPackFrame");
+            window.scaleObject = GameHost.Child(root, "Scale");
+            window.alphaObject = GameHost.Child(root, "Alpha");
+            window.CoinsHolder = GameHost.Child(root, "CoinsHolder");
+            window.frameParent = GameHost.Child(window.scaleObject, "Frames");
+            window.CoinsNotice = GameHost.Child(window.scaleObject, "CoinsNotice", false);
+            window.CoinsNoticeText = GameHost.Child(window.CoinsNotice, "Text").AddComponent<TextMesh>();
+            window.CoinsNoticeSprite = GameHost.Child(window.CoinsNotice, "Sprite").AddComponent<UISprite>();
+            window.CoinsNoticeIcon3D = GameHost.Child(window.CoinsNotice, "Icon3D");
+            GameObject templates = GameHost.Child(root, "Templates", false);
+            GameObject frame = GameHost.Child(templates, "CoinPackFrame");
             CoinPackContainer pack = frame.AddComponent<CoinPackContainer>();
-            pack.amountText = Child(frame, "Amount").AddComponent<TextMesh>();
-            pack.priceText = Child(frame, "Price").AddComponent<TextMesh>();
+            pack.amountText = GameHost.Child(frame, "Amount").AddComponent<TextMesh>();
+            pack.priceText = GameHost.Child(frame, "Price").AddComponent<TextMesh>();
             frame.AddComponent<UIButtonMessage>().functionName = "Buy";
             window.framePrefab = frame;
-            GameObject bought = Child(templates, "BoughtCoins");
+            GameObject bought = GameHost.Child(templates, "BoughtCoins");
             bought.AddComponent<BoughtCoinsAnimation>().textMesh = bought.AddComponent<TextMesh>();
             bought.GetComponent<TextMesh>().text = "+% coins";
             window.BoughtCoinsAnimation = bought;
@@ -115,27 +106,27 @@ namespace Tests.Economy
             bonus.DayText = new TextMesh[5];
             for (int i = 0; i < 5; i++)
             {
-                bonus.Chests[i] = Child(root, "Chest" + i);
+                bonus.Chests[i] = GameHost.Child(root, "Chest" + i);
                 bonus.Chests[i].AddComponent<MeshRenderer>();
-                bonus.Checkmarks[i] = Child(root, "Checkmark" + i, false);
-                bonus.Locks[i] = Child(root, "Lock" + i, false);
-                bonus.Icons[i] = Child(root, "Icon" + i, false);
+                bonus.Checkmarks[i] = GameHost.Child(root, "Checkmark" + i, false);
+                bonus.Locks[i] = GameHost.Child(root, "Lock" + i, false);
+                bonus.Icons[i] = GameHost.Child(root, "Icon" + i, false);
                 bonus.ChestMaterials[i] = new Material();
-                bonus.ChestPositions[i] = Child(root, "ChestPosition" + i).transform;
-                bonus.DayText[i] = Child(root, "Day" + i).AddComponent<TextMesh>();
+                bonus.ChestPositions[i] = GameHost.Child(root, "ChestPosition" + i).transform;
+                bonus.DayText[i] = GameHost.Child(root, "Day" + i).AddComponent<TextMesh>();
                 bonus.DayText[i].gameObject.AddComponent<MeshRenderer>();
             }
-            bonus.ChestEffect = Child(root, "ChestEffect");
-            bonus.ClaimChest = Child(root, "ClaimChest", false);
+            bonus.ChestEffect = GameHost.Child(root, "ChestEffect");
+            bonus.ClaimChest = GameHost.Child(root, "ClaimChest", false);
             bonus.ClaimChest.AddComponent<TweenScale>();
-            bonus.ClaimedChestTop = Child(bonus.ClaimChest, "Top");
+            bonus.ClaimedChestTop = GameHost.Child(bonus.ClaimChest, "Top");
             bonus.ClaimedChestTop.AddComponent<MeshRenderer>();
-            bonus.ClaimedChestBottom = Child(bonus.ClaimChest, "Bottom");
+            bonus.ClaimedChestBottom = GameHost.Child(bonus.ClaimChest, "Bottom");
             bonus.ClaimedChestBottom.AddComponent<MeshRenderer>();
             bonus.ClaimTween = Tween(root, "OtherChests");
             bonus.OpenTween = Tween(root, "Panel");
-            bonus.BGAlphaTween = Child(root, "Background").AddComponent<TweenAlpha>();
-            bonus.InfoText = Child(root, "InfoText").AddComponent<TextMesh>();
+            bonus.BGAlphaTween = GameHost.Child(root, "Background").AddComponent<TweenAlpha>();
+            bonus.InfoText = GameHost.Child(root, "InfoText").AddComponent<TextMesh>();
             bonus.TodayMaterial = new Material();
             Button(root, "ClaimButton", "Claim").AddComponent<BoxCollider>();
             return bonus;
@@ -144,7 +135,7 @@ namespace Tests.Economy
         /// <summary>A button child that sends functionName to root when clicked.</summary>
         private static GameObject Button(GameObject root, string name, string functionName)
         {
-            GameObject button = Child(root, name);
+            GameObject button = GameHost.Child(root, name);
             UIButtonMessage message = button.AddComponent<UIButtonMessage>();
             message.target = root;
             message.functionName = functionName;
@@ -153,17 +144,9 @@ namespace Tests.Economy
 
         private static TweenScale Tween(GameObject parent, string name)
         {
-            TweenScale tween = Child(parent, name).AddComponent<TweenScale>();
+            TweenScale tween = GameHost.Child(parent, name).AddComponent<TweenScale>();
             tween.duration = 0.1f;
             return tween;
-        }
-
-        private static GameObject Child(GameObject parent, string name, bool active = true)
-        {
-            GameObject g = new GameObject(name);
-            g.transform.parent = parent.transform;
-            g.SetActive(active);
-            return g;
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Tests.Economy
             EconomyScene.RunUntilSignedIn(wizard);
 
             Assert.True(GameHost.RunUntil(() => FlowerDustManager.Instance.TotalDust == 2000 && PlayerPrefs.GetInt("cachedDust", 0) == 0, 2));
-            Assert.Equal(2000, (int)EconomyScene.Server("User/GetUserInfo/")["FlowerDust"]);
+            Assert.Equal(2000, (int)GameHost.ServerReply("User/GetUserInfo/")["FlowerDust"]);
         }
 
         [Fact]
@@ -34,7 +34,7 @@ namespace Tests.Economy
             Assert.True(GameHost.RunUntil(() => FlowerDustManager.Instance.TotalDust == 1000 && PlayerPrefs.GetInt("cachedDust", 0) == 0, 2));
             GameHost.RunUntil(() => false, 0.3f);
             Assert.Equal(1000, FlowerDustManager.Instance.TotalDust);
-            Assert.Equal(1000, (int)EconomyScene.Server("User/GetUserInfo/")["FlowerDust"]);
+            Assert.Equal(1000, (int)GameHost.ServerReply("User/GetUserInfo/")["FlowerDust"]);
             Assert.DoesNotContain(GameHost.Log, line => line.StartsWith("Error"));
         }
     }

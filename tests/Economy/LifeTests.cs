@@ -16,12 +16,12 @@ namespace Tests.Economy
             LifeManager.ConsumeLife(1, false);
             Assert.Equal(4, LifeManager.Instance.Lives);
             Assert.True(GameHost.RunUntil(() => wizard.user.CurrentLives == 4, 2));
-            Assert.Equal(4, (int)EconomyScene.Server("User/GetUserInfo/")["CurrentLives"]);
+            Assert.Equal(4, (int)GameHost.ServerReply("User/GetUserInfo/")["CurrentLives"]);
             Assert.InRange(LifeManager.Instance.TimeUntilNextLife.TotalMinutes, 19, 20.1);
 
             LifeManager.AddLife(1, true);
             Assert.Equal(5, LifeManager.Instance.Lives);
-            Assert.True(GameHost.RunUntil(() => (int)EconomyScene.Server("User/GetUserInfo/")["CurrentLives"] == 5, 2));
+            Assert.True(GameHost.RunUntil(() => (int)GameHost.ServerReply("User/GetUserInfo/")["CurrentLives"] == 5, 2));
         }
 
         [Fact]

@@ -33,11 +33,11 @@ namespace Tests.Economy
 
             Action onTheServer = () =>
             {
-                JObject server = EconomyScene.Server("User/GetUserInfo/");
+                JObject server = GameHost.ServerReply("User/GetUserInfo/");
                 Assert.Equal(265, (int)server["Coins"]);
                 Assert.Equal(2000, (int)server["FlowerDust"]);
                 Assert.Equal(1, EconomyScene.ServerBoost(GameBoost.EXTRA_MOVES));
-                Assert.Contains(3, EconomyScene.Server("User/GetAvatars/")["Body"].ToObject<int[]>());
+                Assert.Contains(3, GameHost.ServerReply("User/GetAvatars/")["Body"].ToObject<int[]>());
             };
             onTheServer();
             wizard = EconomyScene.Relaunch();

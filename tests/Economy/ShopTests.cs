@@ -33,12 +33,12 @@ namespace Tests.Economy
             Assert.True(GameHost.RunUntil(() => FlowerDustManager.Instance.TotalDust == 2000, 2));
 
             Assert.Equal(259, UserPrefs.GetInt("Coins"));
-            JObject server = EconomyScene.Server("User/GetUserInfo/");
+            JObject server = GameHost.ServerReply("User/GetUserInfo/");
             Assert.Equal(259, (int)server["Coins"]);
             Assert.Equal(5, (int)server["CurrentLives"]);
             Assert.Equal(2000, (int)server["FlowerDust"]);
             Assert.Equal(1, EconomyScene.ServerBoost(GameBoost.EXTRA_MOVES));
-            Assert.Contains(3, EconomyScene.Server("User/GetAvatars/")["Body"].ToObject<int[]>());
+            Assert.Contains(3, GameHost.ServerReply("User/GetAvatars/")["Body"].ToObject<int[]>());
         }
 
         [Fact]
@@ -59,7 +59,7 @@ namespace Tests.Economy
 
             GameHost.RunUntil(() => false, 0.3f);
             Assert.Equal(100, wizard.user.Coins);
-            Assert.Equal(100, (int)EconomyScene.Server("User/GetUserInfo/")["Coins"]);
+            Assert.Equal(100, (int)GameHost.ServerReply("User/GetUserInfo/")["Coins"]);
             Assert.DoesNotContain((int)AvatarOutfit.CAT, AvatarService.Body);
         }
     }

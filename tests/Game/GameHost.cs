@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net.Http;
 using System.Reflection;
+using System.Text;
 using Backend;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +19,7 @@ namespace Tests.Game
     /// </summary>
     public static class GameHost
     {
+        private static readonly HttpClient client = new HttpClient();
         private static GameServer server;
 
         /// <summary>The Debug lines of the current test.</summary>
@@ -79,6 +83,23 @@ namespace Tests.Game
         public static bool RunUntil(Func<bool> done, float seconds = 10)
         {
             return EngineHost.RunUntil(done, seconds);
+        }
+
+        /// <summary>The server's reply to a route the game calls with only the signed-in player's token.</summary>
+        public static JObject ServerReply(string path)
+        {
+            string body = new JObject { ["Token"] = AdventureFrameworkGrandWizard.Instance.AuthToken }.ToString();
+            HttpResponseMessage reply = client.PostAsync(AdventureFrameworkGrandWizard.Endpoint + path, new StringContent(body, Encoding.UTF8, "application/json")).Result;
+            return JObject.Parse(reply.Content.ReadAsStringAsync().Result);
+        }
+
+        /// <summary>A new object under parent, as a scene holds it.</summary>
+        public static GameObject Child(GameObject parent, string name, bool active = true)
+        {
+            GameObject g = new GameObject(name);
+            g.transform.parent = parent.transform;
+            g.SetActive(active);
+            return g;
         }
     }
 }

@@ -58,23 +58,23 @@ namespace Tests.Gameplay
 
             GameObject hud = new GameObject("GUI Camera");
             hud.AddComponent<Camera>();
-            TextMesh movesLabel = Child(hud, "MovesLabel").AddComponent<TextMesh>();
-            TextMesh targetScore = Child(hud, "TargetScore").AddComponent<TextMesh>();
-            GameObject objectives = Child(hud, "Objectives");
-            Child(objectives, "Text").AddComponent<TextMesh>();
-            Child(hud, "ScoreLabel");
-            Child(hud, "ProgressBar").tag = "ProgressBar";
-            Scoreboard(Child(hud, "Scoreboard"));
+            TextMesh movesLabel = GameHost.Child(hud, "MovesLabel").AddComponent<TextMesh>();
+            TextMesh targetScore = GameHost.Child(hud, "TargetScore").AddComponent<TextMesh>();
+            GameObject objectives = GameHost.Child(hud, "Objectives");
+            GameHost.Child(objectives, "Text").AddComponent<TextMesh>();
+            GameHost.Child(hud, "ScoreLabel");
+            GameHost.Child(hud, "ProgressBar").tag = "ProgressBar";
+            Scoreboard(GameHost.Child(hud, "Scoreboard"));
             DustBar(hud);
 
             Cannon();
             GameObject gui = new GameObject("GUI");
-            OutOfMoves(Child(gui, "Out of moves"));
-            AutoDestruct done = Child(gui, "Level Done").AddComponent<AutoDestruct>();
+            OutOfMoves(GameHost.Child(gui, "Out of moves"));
+            AutoDestruct done = GameHost.Child(gui, "Level Done").AddComponent<AutoDestruct>();
             done.destructInSeconds = 0.6f;
             done.animations = new Animation[0];
-            LevelCompleted(Child(gui, "Level Completed"));
-            Child(gui, "NoLives");
+            LevelCompleted(GameHost.Child(gui, "Level Completed"));
+            GameHost.Child(gui, "NoLives");
 
             GameObject map = new GameObject("Map");
             map.SetActive(false);
@@ -94,8 +94,8 @@ namespace Tests.Gameplay
             data.targetScoreText = targetScore;
             data.objectives = objectives;
             data.bonusBallContainer = BonusBucket(hud);
-            MovesContainer moves = Child(hud, "Moves").AddComponent<MovesContainer>();
-            moves.Squirrels = new[] { Child(moves.gameObject, "Squirrel1"), Child(moves.gameObject, "Squirrel2") };
+            MovesContainer moves = GameHost.Child(hud, "Moves").AddComponent<MovesContainer>();
+            moves.Squirrels = new[] { GameHost.Child(moves.gameObject, "Squirrel1"), GameHost.Child(moves.gameObject, "Squirrel2") };
             moves.squirrelMovement = moves.gameObject.AddComponent<TweenPosition>();
             moves.squirrelReload = moves.gameObject.AddComponent<SpringPosition>();
             moves.tail = moves.gameObject.AddComponent<TrailRenderer>();
@@ -169,14 +169,14 @@ namespace Tests.Gameplay
             root.transform.position = new Vector3(0, 20, 49);
             root.AddComponent<MeshRenderer>();
             PeggleCannon cannon = root.AddComponent<PeggleCannon>();
-            cannon.rotatePosition = Child(root, "Pivot").transform;
-            cannon.spawnPosition = Child(cannon.rotatePosition.gameObject, "Spawn").transform;
+            cannon.rotatePosition = GameHost.Child(root, "Pivot").transform;
+            cannon.spawnPosition = GameHost.Child(cannon.rotatePosition.gameObject, "Spawn").transform;
             cannon.spawnPosition.localPosition = new Vector3(0, -2, 0);
             cannon.ball = (GameObject)Resources.Load("Ball");
-            cannon.loadedSquirrel = Child(root, "Squirrel");
-            cannon.loadedDynamite = Child(root, "Dynamite", false);
-            cannon.loadedChain = Child(root, "Chain", false);
-            cannon.loadedGiant = Child(root, "Giant", false);
+            cannon.loadedSquirrel = GameHost.Child(root, "Squirrel");
+            cannon.loadedDynamite = GameHost.Child(root, "Dynamite", false);
+            cannon.loadedChain = GameHost.Child(root, "Chain", false);
+            cannon.loadedGiant = GameHost.Child(root, "Giant", false);
             cannon.loadedItem = cannon.loadedSquirrel;
             root.SetActive(true);
         }
@@ -185,53 +185,53 @@ namespace Tests.Gameplay
         {
             board.SetActive(false);
             GUIController gui = board.AddComponent<GUIController>();
-            gui.ThreeStars = Child(board, "ThreeStars");
-            gui.TwoStars = Child(board, "TwoStars");
-            gui.OneStar = Child(board, "OneStar");
-            gui.OneStarMarker = Child(board, "OneStarMarker");
-            gui.TwoStarMarker = Child(board, "TwoStarMarker");
-            gui.ThreeStarMarker = Child(board, "ThreeStarMarker");
-            gui.scoreBar = Child(board, "ScoreBar").AddComponent<UIFilledSprite>();
-            gui.scoreLabel = Child(board, "Score").AddComponent<TextMesh>();
-            gui.flowerIcon = Child(board, "FlowerIcon");
-            gui.acornIcon = Child(board, "AcornIcon");
-            gui.starIcon = Child(board, "StarIcon");
-            gui.ClearAllIcon = Child(board, "ClearAllIcon");
-            gui.TargetScoreReachedIcon = Child(board, "TargetScoreReached", false);
-            gui.ObjectiveReachedIcon = Child(board, "ObjectiveReached", false);
-            gui.objectiveBackdrop = Child(board, "ObjectiveBackdrop");
-            gui.scoreBackdropGlow = Child(board, "ScoreGlow").AddComponent<UISprite>();
-            gui.objectiveBackdropGlow = Child(board, "ObjectiveGlow").AddComponent<UISprite>();
-            gui.scoreReachedGlow = Child(board, "ScoreReachedGlow").AddComponent<UISprite>();
+            gui.ThreeStars = GameHost.Child(board, "ThreeStars");
+            gui.TwoStars = GameHost.Child(board, "TwoStars");
+            gui.OneStar = GameHost.Child(board, "OneStar");
+            gui.OneStarMarker = GameHost.Child(board, "OneStarMarker");
+            gui.TwoStarMarker = GameHost.Child(board, "TwoStarMarker");
+            gui.ThreeStarMarker = GameHost.Child(board, "ThreeStarMarker");
+            gui.scoreBar = GameHost.Child(board, "ScoreBar").AddComponent<UIFilledSprite>();
+            gui.scoreLabel = GameHost.Child(board, "Score").AddComponent<TextMesh>();
+            gui.flowerIcon = GameHost.Child(board, "FlowerIcon");
+            gui.acornIcon = GameHost.Child(board, "AcornIcon");
+            gui.starIcon = GameHost.Child(board, "StarIcon");
+            gui.ClearAllIcon = GameHost.Child(board, "ClearAllIcon");
+            gui.TargetScoreReachedIcon = GameHost.Child(board, "TargetScoreReached", false);
+            gui.ObjectiveReachedIcon = GameHost.Child(board, "ObjectiveReached", false);
+            gui.objectiveBackdrop = GameHost.Child(board, "ObjectiveBackdrop");
+            gui.scoreBackdropGlow = GameHost.Child(board, "ScoreGlow").AddComponent<UISprite>();
+            gui.objectiveBackdropGlow = GameHost.Child(board, "ObjectiveGlow").AddComponent<UISprite>();
+            gui.scoreReachedGlow = GameHost.Child(board, "ScoreReachedGlow").AddComponent<UISprite>();
             board.SetActive(true);
         }
 
         private static void DustBar(GameObject hud)
         {
-            GameObject root = Child(hud, "FlowerDustBar3DPosition");
+            GameObject root = GameHost.Child(hud, "FlowerDustBar3DPosition");
             root.SetActive(false);
             FlowerDustBar3DPosition bar = root.AddComponent<FlowerDustBar3DPosition>();
             bar.FDCamera = hud.GetComponent<Camera>();
-            GameObject fdBar = Child(root, "FDBar");
+            GameObject fdBar = GameHost.Child(root, "FDBar");
             bar.FDBar = fdBar.transform;
             bar.FDBarRenderer = fdBar.AddComponent<MeshRenderer>();
-            Child(fdBar, "Fill").AddComponent<UIFilledSprite>();
-            bar.fullParticles = Child(root, "Full").AddComponent<ParticleSystem>();
+            GameHost.Child(fdBar, "Fill").AddComponent<UIFilledSprite>();
+            bar.fullParticles = GameHost.Child(root, "Full").AddComponent<ParticleSystem>();
             root.SetActive(true);
         }
 
         private static BonusBallContainer BonusBucket(GameObject hud)
         {
-            GameObject root = Child(hud, "BonusBallContainer");
+            GameObject root = GameHost.Child(hud, "BonusBallContainer");
             root.SetActive(false);
             root.transform.position = new Vector3(20, 50, 40);
             BonusBallContainer bucket = root.AddComponent<BonusBallContainer>();
-            bucket.arrow1 = Child(root, "Arrow1").AddComponent<ParticleSystem>();
-            bucket.arrow2 = Child(root, "Arrow2").AddComponent<ParticleSystem>();
-            bucket.arrow3 = Child(root, "Arrow3").AddComponent<ParticleSystem>();
-            bucket.Ball = Child(root, "Ball");
-            bucket.BallPositionInBucket = Child(root, "InBucket").transform;
-            bucket.BallPositionOutsideBucket = Child(root, "OutsideBucket").transform;
+            bucket.arrow1 = GameHost.Child(root, "Arrow1").AddComponent<ParticleSystem>();
+            bucket.arrow2 = GameHost.Child(root, "Arrow2").AddComponent<ParticleSystem>();
+            bucket.arrow3 = GameHost.Child(root, "Arrow3").AddComponent<ParticleSystem>();
+            bucket.Ball = GameHost.Child(root, "Ball");
+            bucket.BallPositionInBucket = GameHost.Child(root, "InBucket").transform;
+            bucket.BallPositionOutsideBucket = GameHost.Child(root, "OutsideBucket").transform;
             root.SetActive(true);
             return bucket;
         }
@@ -241,12 +241,12 @@ namespace Tests.Gameplay
             OutOfMovesPopup popup = root.AddComponent<OutOfMovesPopup>();
             popup.objectiveOne = Objective(root, "ObjectiveOne");
             popup.objectiveTwo = Objective(root, "ObjectiveTwo");
-            popup.CoinText = Child(root, "Coins").AddComponent<TextMesh>();
-            popup.anchor = Child(root, "Anchor").AddComponent<UIAnchor>();
-            GameObject failed = Child(root, "LevelFailed", false);
+            popup.CoinText = GameHost.Child(root, "Coins").AddComponent<TextMesh>();
+            popup.anchor = GameHost.Child(root, "Anchor").AddComponent<UIAnchor>();
+            GameObject failed = GameHost.Child(root, "LevelFailed", false);
             popup.levelFailed = failed.AddComponent<LevelFailedPopup>();
             popup.levelFailed.AvatarSystem = AvatarTemplate(failed);
-            popup.levelFailed.anchor = Child(failed, "Anchor").AddComponent<UIAnchor>();
+            popup.levelFailed.anchor = GameHost.Child(failed, "Anchor").AddComponent<UIAnchor>();
         }
 
         private static void LevelCompleted(GameObject root)
@@ -255,39 +255,39 @@ namespace Tests.Gameplay
             root.AddComponent<FlowerDustDepositor>();
             LevelCompletePopup popup = root.AddComponent<LevelCompletePopup>();
             popup.AvatarSystem = AvatarTemplate(root);
-            popup.anchor = Child(root, "Anchor").AddComponent<UIAnchor>();
-            popup.LevelName = Child(root, "LevelName").AddComponent<TextMesh>();
-            popup.ButtonTextMesh = Child(root, "NextLvlBtn").AddComponent<TextMesh>();
-            Child(root, "Owl").AddComponent<Animator>();
+            popup.anchor = GameHost.Child(root, "Anchor").AddComponent<UIAnchor>();
+            popup.LevelName = GameHost.Child(root, "LevelName").AddComponent<TextMesh>();
+            popup.ButtonTextMesh = GameHost.Child(root, "NextLvlBtn").AddComponent<TextMesh>();
+            GameHost.Child(root, "Owl").AddComponent<Animator>();
             foreach (string star in new[] { "star1", "star2", "star3" })
             {
-                Child(root, star).AddComponent<UISprite>();
+                GameHost.Child(root, star).AddComponent<UISprite>();
             }
-            Child(root, "NewHighscore");
-            Child(root, "ScoreText").AddComponent<TextMesh>();
-            Child(root, "BestScore").AddComponent<TextMesh>();
-            Child(root, "DustBar").AddComponent<UIFilledSprite>();
-            Child(root, "FlowerDustFX");
+            GameHost.Child(root, "NewHighscore");
+            GameHost.Child(root, "ScoreText").AddComponent<TextMesh>();
+            GameHost.Child(root, "BestScore").AddComponent<TextMesh>();
+            GameHost.Child(root, "DustBar").AddComponent<UIFilledSprite>();
+            GameHost.Child(root, "FlowerDustFX");
             popup.highscorePopup = Highscores(root);
         }
 
         private static HighscorePopup Highscores(GameObject parent)
         {
-            GameObject root = Child(parent, "Highscores");
+            GameObject root = GameHost.Child(parent, "Highscores");
             root.SetActive(false);
             HighscorePopup popup = root.AddComponent<HighscorePopup>();
-            popup.fbButton = Child(root, "FacebookButton");
-            popup.loadingIcon = Child(root, "Loading");
-            popup.ConnectText = Child(root, "ConnectText");
-            popup.InviteText = Child(root, "InviteText");
-            popup.inviteAFriendIcon = Child(root, "InviteIcon");
-            popup.BestScoreHolder = Child(root, "BestScore");
-            popup.ScoreText = Child(popup.BestScoreHolder, "Score").AddComponent<TextMesh>();
+            popup.fbButton = GameHost.Child(root, "FacebookButton");
+            popup.loadingIcon = GameHost.Child(root, "Loading");
+            popup.ConnectText = GameHost.Child(root, "ConnectText");
+            popup.InviteText = GameHost.Child(root, "InviteText");
+            popup.inviteAFriendIcon = GameHost.Child(root, "InviteIcon");
+            popup.BestScoreHolder = GameHost.Child(root, "BestScore");
+            popup.ScoreText = GameHost.Child(popup.BestScoreHolder, "Score").AddComponent<TextMesh>();
             popup.GradientsHolder = new GameObject[0];
-            popup.highscoreBoxParent = Child(root, "Boxes");
-            GameObject box = Child(root, "BoxTemplate", false);
+            popup.highscoreBoxParent = GameHost.Child(root, "Boxes");
+            GameObject box = GameHost.Child(root, "BoxTemplate", false);
             HighscoreListPosition position = box.AddComponent<HighscoreListPosition>();
-            position.Image = Child(box, "Image").AddComponent<FriendImage>();
+            position.Image = GameHost.Child(box, "Image").AddComponent<FriendImage>();
             popup.highscoreBoxPrefab = box;
             return popup;
         }
@@ -295,29 +295,21 @@ namespace Tests.Gameplay
         /// <summary>The avatar the popups copy: kept inactive, as a prefab is not in the scene.</summary>
         private static GameObject AvatarTemplate(GameObject parent)
         {
-            GameObject avatar = Child(parent, "AvatarSystem", false);
+            GameObject avatar = GameHost.Child(parent, "AvatarSystem", false);
             Avatar a = avatar.AddComponent<Avatar>();
-            a.Textures = new[] { Child(avatar, "Texture") };
+            a.Textures = new[] { GameHost.Child(avatar, "Texture") };
             a.Extras = new GameObject[0];
             return avatar;
         }
 
         private static GameObject Objective(GameObject parent, string name)
         {
-            GameObject objective = Child(parent, name);
-            Child(objective, "Text").AddComponent<TextMesh>();
-            Child(objective, "Gradient").AddComponent<UISprite>();
-            Child(objective, "Background").AddComponent<UISprite>();
-            Child(objective, "Line").AddComponent<UISprite>();
+            GameObject objective = GameHost.Child(parent, name);
+            GameHost.Child(objective, "Text").AddComponent<TextMesh>();
+            GameHost.Child(objective, "Gradient").AddComponent<UISprite>();
+            GameHost.Child(objective, "Background").AddComponent<UISprite>();
+            GameHost.Child(objective, "Line").AddComponent<UISprite>();
             return objective;
-        }
-
-        private static GameObject Child(GameObject parent, string name, bool active = true)
-        {
-            GameObject g = new GameObject(name);
-            g.transform.parent = parent.transform;
-            g.SetActive(active);
-            return g;
         }
     }
 }

@@ -60,6 +60,10 @@ namespace Tests.Gameplay
             GameScene.Drop(ball);
 
             Assert.True(GameHost.RunUntil(() => Popup("Level Completed").activeSelf && !LevelService.IsUploadingLevelScore, 8));
+            // The level's flower dust joins the player's total on the server.
+            int dust = FlowerDustManager.Instance.CurrentDust;
+            Assert.True(dust > 0);
+            Assert.True(GameHost.RunUntil(() => (int)GameHost.ServerReply("User/GetUserInfo/")["FlowerDust"] == 1000 + dust, 3));
             Assert.True(GameHost.RunUntil(() => Object.FindObjectsOfType<PegBase>().Length == 0, 3));
             Assert.Equal(0, data.ShotsLeftAtEnd);
             Assert.Equal(1200 + 20 * 78, data.currentScore);

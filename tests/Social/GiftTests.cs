@@ -60,7 +60,7 @@ namespace Tests.Social
             banner.AcceptGift();
             Assert.Equal(5, LifeManager.Instance.Lives);
             Assert.Empty(GiftManager.PendingGifts);
-            Assert.True(GameHost.RunUntil(() => (int)SocialScene.Server("User/GetUserInfo/")["CurrentLives"] == 5, 2));
+            Assert.True(GameHost.RunUntil(() => (int)GameHost.ServerReply("User/GetUserInfo/")["CurrentLives"] == 5, 2));
         }
     }
 }

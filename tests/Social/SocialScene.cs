@@ -15,7 +15,6 @@ namespace Tests.Social
     /// </summary>
     public static class SocialScene
     {
-        private static readonly HttpClient client = new HttpClient();
 
         /// <summary>A new player signed in and past the load screen; like a fresh process, with no gifts or requests in memory.</summary>
         public static AdventureFrameworkGrandWizard NewPlayer()
@@ -33,25 +32,17 @@ namespace Tests.Social
             return wizard;
         }
 
-        /// <summary>The server's reply to a route the game calls with only the signed-in player's token.</summary>
-        public static JObject Server(string path)
-        {
-            string body = new JObject { ["Token"] = AdventureFrameworkGrandWizard.Instance.AuthToken }.ToString();
-            HttpResponseMessage reply = client.PostAsync(AdventureFrameworkGrandWizard.Endpoint + path, new StringContent(body, Encoding.UTF8, "application/json")).Result;
-            return JObject.Parse(reply.Content.ReadAsStringAsync().Result);
-        }
-
         /// <summary>The banner that slides in with a pending gift; tapping it accepts the gift.</summary>
         public static GiftPopup GiftBanner()
         {
             GameObject root = new GameObject("GiftPopup");
             root.SetActive(false);
             GiftPopup banner = root.AddComponent<GiftPopup>();
-            banner.container = Child(root, "Container");
-            banner.friend = Child(banner.container, "FriendImage").AddComponent<FriendImage>();
+            banner.container = GameHost.Child(root, "Container");
+            banner.friend = GameHost.Child(banner.container, "FriendImage").AddComponent<FriendImage>();
             banner.friend.gameObject.AddComponent<UITexture>();
-            banner.friendName = Child(banner.container, "FriendName").AddComponent<TextMesh>();
-            banner.giftIcon = Child(banner.container, "GiftIcon").AddComponent<UISprite>();
+            banner.friendName = GameHost.Child(banner.container, "FriendName").AddComponent<TextMesh>();
+            banner.giftIcon = GameHost.Child(banner.container, "GiftIcon").AddComponent<UISprite>();
             root.SetActive(true);
             return banner;
         }
@@ -62,33 +53,26 @@ namespace Tests.Social
             GameObject root = new GameObject("FriendBeatenPopup");
             root.SetActive(false);
             FriendBeatenPopup popup = root.AddComponent<FriendBeatenPopup>();
-            popup.popupCamera = Child(root, "PopupCamera");
+            popup.popupCamera = GameHost.Child(root, "PopupCamera");
             popup.popupCamera.AddComponent<Camera>();
             popup.disableObjects = new GameObject[0];
-            Child(root, "InfoText").AddComponent<TextMesh>();
+            GameHost.Child(root, "InfoText").AddComponent<TextMesh>();
             foreach (string frame in new[] { "LoserFrame", "WinnerFrame" })
             {
-                GameObject f = Child(root, frame);
-                Child(f, "Name").AddComponent<TextMesh>();
-                Child(f, "Score").AddComponent<TextMesh>();
-                Child(f, "Rank").AddComponent<TextMesh>();
-                Child(f, "FacebookImage").AddComponent<FriendImage>().gameObject.AddComponent<UITexture>();
+                GameObject f = GameHost.Child(root, frame);
+                GameHost.Child(f, "Name").AddComponent<TextMesh>();
+                GameHost.Child(f, "Score").AddComponent<TextMesh>();
+                GameHost.Child(f, "Rank").AddComponent<TextMesh>();
+                GameHost.Child(f, "FacebookImage").AddComponent<FriendImage>().gameObject.AddComponent<UITexture>();
             }
             foreach (string side in new[] { "Avatar_Right", "Avatar_Left" })
             {
-                Avatar avatar = Child(Child(root, side), "AvatarSystem").AddComponent<Avatar>();
+                Avatar avatar = GameHost.Child(GameHost.Child(root, side), "AvatarSystem").AddComponent<Avatar>();
                 avatar.isOwnUser = side == "Avatar_Left";
                 avatar.Textures = new[] { new GameObject("AvatarTexture") };
                 avatar.Extras = new GameObject[0];
             }
             return popup;
-        }
-
-        private static GameObject Child(GameObject parent, string name)
-        {
-            GameObject g = new GameObject(name);
-            g.transform.parent = parent.transform;
-            return g;
         }
     }
 }

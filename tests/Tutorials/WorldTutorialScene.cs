@@ -1,3 +1,4 @@
+using Tests.Game;
 using UnityEngine;
 
 namespace Tests.Tutorials
@@ -20,10 +21,10 @@ namespace Tests.Tutorials
             GameObject root = new GameObject("TutorialManager");
             root.SetActive(false);
             manager = root.AddComponent<TutorialManager>();
-            manager.bubbleAnchor = Child(root, "BubbleAnchor").AddComponent<UIAnchor>();
-            manager.tutorialBubble = Child(manager.bubbleAnchor.gameObject, "Bubble");
-            Child(manager.tutorialBubble, "TextBox").AddComponent<BoxCollider>();
-            GameObject text = Child(manager.bubbleAnchor.gameObject, "BubbleText");
+            manager.bubbleAnchor = GameHost.Child(root, "BubbleAnchor").AddComponent<UIAnchor>();
+            manager.tutorialBubble = GameHost.Child(manager.bubbleAnchor.gameObject, "Bubble");
+            GameHost.Child(manager.tutorialBubble, "TextBox").AddComponent<BoxCollider>();
+            GameObject text = GameHost.Child(manager.bubbleAnchor.gameObject, "BubbleText");
             manager.bubbleText = text.AddComponent<BubbleText>();
             manager.bubbleText.text = text.AddComponent<TextMesh>();
             manager.bubbleText.textBox = manager.tutorialBubble.transform.Find("TextBox").GetComponent<BoxCollider>();
@@ -45,22 +46,14 @@ namespace Tests.Tutorials
             // The map's own start-up (daily bonus, worlds, music) is the world map's; here it only
             // hands itself to the tutorial manager.
             menu.enabled = false;
-            GameObject booster = Child(map, "UnlockedBoosterPopup", false);
+            GameObject booster = GameHost.Child(map, "UnlockedBoosterPopup", false);
             menu.boosterPopup = booster.AddComponent<UnlockedBoosterPopup>();
-            menu.boosterPopup.BoosterIconContainer = Child(booster, "Icons");
-            menu.boosterPopup.BoosterTitle = Child(booster, "BoosterTitle").AddComponent<TextMesh>();
-            menu.boosterPopup.Title1 = Child(booster, "Title1").AddComponent<TextMesh>();
-            menu.boosterPopup.Title2 = Child(booster, "Title2").AddComponent<TextMesh>();
-            menu.boosterPopup.Description = Child(booster, "Description").AddComponent<TextMesh>();
+            menu.boosterPopup.BoosterIconContainer = GameHost.Child(booster, "Icons");
+            menu.boosterPopup.BoosterTitle = GameHost.Child(booster, "BoosterTitle").AddComponent<TextMesh>();
+            menu.boosterPopup.Title1 = GameHost.Child(booster, "Title1").AddComponent<TextMesh>();
+            menu.boosterPopup.Title2 = GameHost.Child(booster, "Title2").AddComponent<TextMesh>();
+            menu.boosterPopup.Description = GameHost.Child(booster, "Description").AddComponent<TextMesh>();
             return menu;
-        }
-
-        private static GameObject Child(GameObject parent, string name, bool active = true)
-        {
-            GameObject g = new GameObject(name);
-            g.transform.parent = parent.transform;
-            g.SetActive(active);
-            return g;
         }
     }
 }

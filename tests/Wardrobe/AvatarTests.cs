@@ -12,7 +12,7 @@ namespace Tests.Wardrobe
     {
         private static bool ServerOwns(string list, int id)
         {
-            return SocialScene.Server("User/GetAvatars/")[list].ToObject<int[]>().Contains(id);
+            return GameHost.ServerReply("User/GetAvatars/")[list].ToObject<int[]>().Contains(id);
         }
 
         [Fact]

@@ -46,19 +46,19 @@ namespace Tests.Wardrobe
             wardrobe.MachineAvatar = Avatar("MachineAvatar");
             wardrobe.swipeCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
             wardrobe.wobbleCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
-            wardrobe.QuestionmarkBodyIcon = Child(root, "QuestionmarkBody");
-            wardrobe.QuestionMarkHead = Child(root, "QuestionmarkHead");
-            wardrobe.changeClothesParticles = Child(root, "ChangeClothesParticles");
-            wardrobe.particlePosition = Child(root, "ParticlePosition");
-            wardrobe.CoinHolder = Child(root, "CoinHolder", false);
-            wardrobe.outOfBoundsRight = Child(root, "OutOfBoundsRight").transform;
-            wardrobe.rightBodyPosition = Child(root, "RightBody").transform;
-            wardrobe.leftBodyPosition = Child(root, "LeftBody").transform;
-            wardrobe.outOfBoundsLeft = Child(root, "OutOfBoundsLeft").transform;
-            wardrobe.leftHeadPosition = Child(root, "LeftHead").transform;
-            wardrobe.rightHeadPosition = Child(root, "RightHead").transform;
-            wardrobe.HeadLocks = new[] { Child(root, "HeadLock0", false), Child(root, "HeadLock1", false) };
-            wardrobe.BodyLocks = new[] { Child(root, "BodyLock0", false), Child(root, "BodyLock1", false) };
+            wardrobe.QuestionmarkBodyIcon = GameHost.Child(root, "QuestionmarkBody");
+            wardrobe.QuestionMarkHead = GameHost.Child(root, "QuestionmarkHead");
+            wardrobe.changeClothesParticles = GameHost.Child(root, "ChangeClothesParticles");
+            wardrobe.particlePosition = GameHost.Child(root, "ParticlePosition");
+            wardrobe.CoinHolder = GameHost.Child(root, "CoinHolder", false);
+            wardrobe.outOfBoundsRight = GameHost.Child(root, "OutOfBoundsRight").transform;
+            wardrobe.rightBodyPosition = GameHost.Child(root, "RightBody").transform;
+            wardrobe.leftBodyPosition = GameHost.Child(root, "LeftBody").transform;
+            wardrobe.outOfBoundsLeft = GameHost.Child(root, "OutOfBoundsLeft").transform;
+            wardrobe.leftHeadPosition = GameHost.Child(root, "LeftHead").transform;
+            wardrobe.rightHeadPosition = GameHost.Child(root, "RightHead").transform;
+            wardrobe.HeadLocks = new[] { GameHost.Child(root, "HeadLock0", false), GameHost.Child(root, "HeadLock1", false) };
+            wardrobe.BodyLocks = new[] { GameHost.Child(root, "BodyLock0", false), GameHost.Child(root, "BodyLock1", false) };
             wardrobe.TextFrameHead = Frames(root, "TextFrameHead");
             wardrobe.TextFrameBody = Frames(root, "TextFrameBody");
             wardrobe.ConfirmPopup = ConfirmPopup();
@@ -69,7 +69,7 @@ namespace Tests.Wardrobe
             lockerRoom.enabled = false;
             lockerRoom.avatarSystem = wardrobe.MainAvatar.gameObject;
             lockerRoom.WardrobeCamera = wardrobe;
-            CameraPosition outside = Child(camera, "OutsideWardrobe").AddComponent<CameraPosition>();
+            CameraPosition outside = GameHost.Child(camera, "OutsideWardrobe").AddComponent<CameraPosition>();
             outside.buttons = new GameObject[0];
             lockerRoom.positions = new List<CameraPosition> { outside };
             return wardrobe;
@@ -115,18 +115,18 @@ namespace Tests.Wardrobe
             TweenScale close = root.AddComponent<TweenScale>();
             close.enabled = false;
             close.duration = 0.1f;
-            TweenScale avatarTween = Child(root, "Avatar").AddComponent<TweenScale>();
+            TweenScale avatarTween = GameHost.Child(root, "Avatar").AddComponent<TweenScale>();
             avatarTween.enabled = false;
             avatarTween.delay = 0.1f;
-            Child(root, "FrameText0");
-            Child(root, "FrameText1", false);
-            Child(root, "FrameText2", false);
-            Child(root, "ButtonText0");
-            Child(root, "ButtonText1", false);
-            Child(root, "ChestGlow").AddComponent<ParticleSystem>();
-            Child(root, "Chest").AddComponent<Animation>();
-            Child(root, "BackgroundFade");
-            Child(root, "Button").AddComponent<BoxCollider>();
+            GameHost.Child(root, "FrameText0");
+            GameHost.Child(root, "FrameText1", false);
+            GameHost.Child(root, "FrameText2", false);
+            GameHost.Child(root, "ButtonText0");
+            GameHost.Child(root, "ButtonText1", false);
+            GameHost.Child(root, "ChestGlow").AddComponent<ParticleSystem>();
+            GameHost.Child(root, "Chest").AddComponent<Animation>();
+            GameHost.Child(root, "BackgroundFade");
+            GameHost.Child(root, "Button").AddComponent<BoxCollider>();
             return root;
         }
 
@@ -141,10 +141,10 @@ namespace Tests.Wardrobe
             GameObject[] frames = new GameObject[3];
             for (int i = 0; i < 3; i++)
             {
-                frames[i] = Child(root, name + i, false);
-                Child(frames[i], "Frame_Text").AddComponent<TextMesh>();
+                frames[i] = GameHost.Child(root, name + i, false);
+                GameHost.Child(frames[i], "Frame_Text").AddComponent<TextMesh>();
             }
-            Child(frames[2], "CoinText").AddComponent<TextMesh>();
+            GameHost.Child(frames[2], "CoinText").AddComponent<TextMesh>();
             return frames;
         }
 
@@ -154,26 +154,18 @@ namespace Tests.Wardrobe
             GameObject root = new GameObject("ConfirmPopup");
             root.SetActive(false);
             ConfirmPopup popup = root.AddComponent<ConfirmPopup>();
-            popup.inTweener = Child(root, "Panel").AddComponent<TweenScale>();
+            popup.inTweener = GameHost.Child(root, "Panel").AddComponent<TweenScale>();
             popup.inTweener.duration = 0.1f;
-            popup.inTweenerCoin = Child(root, "CoinHolderTween").AddComponent<TweenScale>();
-            popup.IconContainer = Child(popup.inTweener.gameObject, "Icon").AddComponent<UISprite>();
-            popup.price = Child(root, "Price").AddComponent<TextMesh>();
-            popup.itemName = Child(root, "Name").AddComponent<TextMesh>();
-            popup.description = Child(root, "Description").AddComponent<TextMesh>();
-            popup.CoinHolder = Child(root, "CoinHolder", false);
-            UIButtonMessage buy = Child(root, "BuyButton").AddComponent<UIButtonMessage>();
+            popup.inTweenerCoin = GameHost.Child(root, "CoinHolderTween").AddComponent<TweenScale>();
+            popup.IconContainer = GameHost.Child(popup.inTweener.gameObject, "Icon").AddComponent<UISprite>();
+            popup.price = GameHost.Child(root, "Price").AddComponent<TextMesh>();
+            popup.itemName = GameHost.Child(root, "Name").AddComponent<TextMesh>();
+            popup.description = GameHost.Child(root, "Description").AddComponent<TextMesh>();
+            popup.CoinHolder = GameHost.Child(root, "CoinHolder", false);
+            UIButtonMessage buy = GameHost.Child(root, "BuyButton").AddComponent<UIButtonMessage>();
             buy.target = root;
             buy.functionName = "Buy";
             return popup;
-        }
-
-        private static GameObject Child(GameObject parent, string name, bool active = true)
-        {
-            GameObject g = new GameObject(name);
-            g.transform.parent = parent.transform;
-            g.SetActive(active);
-            return g;
         }
     }
 }

@@ -57,7 +57,7 @@ namespace Tests.Wardrobe
             Assert.True(GameHost.RunUntil(() => !wardrobe.gameObject.activeSelf, 2));
             Assert.Equal(7, wardrobe.MainAvatar.SelectedHead);
             Assert.Equal((int)AvatarOutfit.BASIC, wardrobe.MainAvatar.SelectedBody);
-            Assert.True(GameHost.RunUntil(() => (int)SocialScene.Server("User/GetUserInfo/")["AvatarHead"] == 7, 2));
+            Assert.True(GameHost.RunUntil(() => (int)GameHost.ServerReply("User/GetUserInfo/")["AvatarHead"] == 7, 2));
 
             wizard = GameHost.Start(Application.persistentDataPath);
             Assert.True(GameHost.RunUntil(() => wizard.IsAuthenticated && wizard.user.UserId == userId && !LevelService.Loading, 5));

@@ -1,5 +1,7 @@
-// Stands in for the game engine: colliders, rigid bodies and physics queries, as holders without simulation.
+// Stands in for the game engine: colliders, rigid bodies and physics queries from collider bounds, without simulation.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -90,36 +92,76 @@ namespace UnityEngine
         public Vector3 point { get; set; }
     }
 
-    /// <summary>Physics queries: nothing is simulated, so they find nothing.</summary>
+    /// <summary>Physics queries, answered from the active colliders' world bounds (boxes); nothing is simulated.</summary>
     public static class Physics
     {
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
-        public static Collider[] OverlapSphere(Vector3 position, float radius) { return new Collider[0]; }
-        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction) { return new RaycastHit[0]; }
-        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float distance) { return new RaycastHit[0]; }
 
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo)
+        public static Collider[] OverlapSphere(Vector3 position, float radius)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            return Colliders(~0).Where(c => (Closest(c.bounds, position) - position).magnitude <= radius).ToArray();
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
+        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction) { return Cast(origin, direction, radius, Mathf.Infinity, ~0); }
+        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float distance) { return Cast(origin, direction, radius, distance, ~0); }
+        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) { return First(Cast(start, end - start, 0, (end - start).magnitude, ~0), out hitInfo); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return First(Cast(ray.origin, ray.direction, 0, Mathf.Infinity, ~0), out hitInfo); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return First(Cast(origin, direction, 0, distance, ~0), out hitInfo); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { return First(Cast(origin, direction, 0, distance, layerMask), out hitInfo); }
+
+        static IEnumerable<Collider> Colliders(int layerMask)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            return Object.FindObjectsOfType<Collider>().Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0);
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance)
+        static Vector3 Closest(Bounds b, Vector3 p)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            Vector3 min = b.center - b.extents, max = b.center + b.extents;
+            return new Vector3(Mathf.Clamp(p.x, min.x, max.x), Mathf.Clamp(p.y, min.y, max.y), Mathf.Clamp(p.z, min.z, max.z));
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
+        /// <summary>What a sphere of the radius (0: a ray) moving from origin along direction meets within distance, nearest first.</summary>
+        static RaycastHit[] Cast(Vector3 origin, Vector3 direction, float radius, float distance, int layerMask)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            Vector3 d = direction.normalized;
+            List<KeyValuePair<float, RaycastHit>> hits = new List<KeyValuePair<float, RaycastHit>>();
+            if (d == Vector3.zero)
+            {
+                return new RaycastHit[0];
+            }
+            foreach (Collider c in Colliders(layerMask))
+            {
+                // Slab test against the box grown by the radius.
+                float enter = 0, exit = distance;
+                Vector3 min = c.bounds.center - c.bounds.extents, max = c.bounds.center + c.bounds.extents;
+                float[] os = { origin.x, origin.y, origin.z }, vs = { d.x, d.y, d.z }, mins = { min.x, min.y, min.z }, maxs = { max.x, max.y, max.z };
+                for (int axis = 0; axis < 3 && enter <= exit; axis++)
+                {
+                    float o = os[axis], v = vs[axis], lo = mins[axis] - radius, hi = maxs[axis] + radius;
+                    if (Mathf.Abs(v) < 1e-6f)
+                    {
+                        if (o < lo || o > hi)
+                        {
+                            enter = exit + 1;
+                        }
+                        continue;
+                    }
+                    float t1 = (lo - o) / v, t2 = (hi - o) / v;
+                    enter = Mathf.Max(enter, Mathf.Min(t1, t2));
+                    exit = Mathf.Min(exit, Mathf.Max(t1, t2));
+                }
+                if (enter <= exit)
+                {
+                    hits.Add(new KeyValuePair<float, RaycastHit>(enter, new RaycastHit { collider = c, point = Closest(c.bounds, origin + d * enter) }));
+                }
+            }
+            return hits.OrderBy(h => h.Key).Select(h => h.Value).ToArray();
+        }
+
+        static bool First(RaycastHit[] hits, out RaycastHit hitInfo)
+        {
+            hitInfo = hits.FirstOrDefault();
+            return hits.Length > 0;
         }
 
         public static void IgnoreLayerCollision(int layer1, int layer2)

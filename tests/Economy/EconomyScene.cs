@@ -64,6 +64,43 @@ namespace Tests.Economy
             return popup;
         }
 
+        /// <summary>
+        /// The shop scene's root: the shop with its item template, the draggable panel holding the
+        /// grid, the header and a tab for each category, and the coin window.
+        /// </summary>
+        public static ShopGUI Shop()
+        {
+            Application.LoadLevel("shop");
+            EngineHost.RunFrame();
+            GameObject root = new GameObject("Shop");
+            root.SetActive(false);
+            ShopGUI shop = root.AddComponent<ShopGUI>();
+            GameObject item = GameHost.Child(root, "ItemContainer", false);
+            ShopItemContainer container = item.AddComponent<ShopItemContainer>();
+            container.IconContainer = GameHost.Child(item, "Icon").AddComponent<UISprite>();
+            container.description = GameHost.Child(item, "Description").AddComponent<TextMesh>();
+            container.cost = GameHost.Child(item, "Cost").AddComponent<TextMesh>();
+            container.nameText = GameHost.Child(item, "Name").AddComponent<TextMesh>();
+            GameHost.Child(item, "BuyBtn").AddComponent<UIButtonMessage>().functionName = "Buy";
+            shop.itemContainer = item;
+            shop.itemBoughtContainer = GameHost.Child(root, "ItemBought");
+            shop.draggableParent = GameHost.Child(root, "Panel").AddComponent<UIDraggablePanel>();
+            GameHost.Child(shop.draggableParent.gameObject, "Grid").AddComponent<UIGrid>();
+            shop.header = GameHost.Child(root, "Header").AddComponent<ShopHeader>();
+            shop.header.title = GameHost.Child(shop.header.gameObject, "Title").AddComponent<TextMesh>();
+            shop.header.infoText = GameHost.Child(shop.header.gameObject, "Info").AddComponent<TextMesh>();
+            shop.header.draggablePanel = shop.draggableParent;
+            foreach (ShopItemCategory category in new[] { ShopItemCategory.CLOTHES, ShopItemCategory.BOOSTER, ShopItemCategory.LIFES, ShopItemCategory.FLOWER_DUST })
+            {
+                ShopTab tab = GameHost.Child(GameHost.Child(root, "Tab" + category), "Button").AddComponent<ShopTab>();
+                tab.category = category;
+                shop.initalTab = shop.initalTab ?? tab;
+            }
+            shop.coinWindow = CoinWindow().gameObject;
+            root.SetActive(true);
+            return shop;
+        }
+
         /// <summary>The coin window with its pack frame and bought-coins animation.</summary>
         public static CoinWindow CoinWindow()
         {

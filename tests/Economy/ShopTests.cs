@@ -1,5 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Tests.Game;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.Economy
@@ -7,12 +11,33 @@ namespace Tests.Economy
     public class ShopTests
     {
         /// <summary>Opens the confirm popup for the product as the shop's buttons do, presses Buy and waits for the server's coins.</summary>
-        private static void Buy(ConfirmPopup popup, ProductID product, int coinsAfter)
+        internal static void Buy(ConfirmPopup popup, ProductID product, int coinsAfter)
         {
             History.Instance.PushHistory(new NavigateConfirmPopup(popup, ProductFactory.GetShopItem(product)));
             Assert.True(popup.gameObject.activeSelf);
             popup.transform.Find("BuyButton").gameObject.SendMessage("OnClick");
             Assert.True(GameHost.RunUntil(() => AdventureFrameworkGrandWizard.Instance.user.Coins == coinsAfter && !popup.gameObject.activeSelf, 3));
+        }
+
+        [Fact]
+        public void TheShopShowsEveryProductOfItsTabsWithItsIconAndATabScrollsToItsFirstProduct()
+        {
+            EconomyScene.SignInToTheFirstLevel();
+            ShopGUI shop = EconomyScene.Shop();
+            List<IProduct> listed = ProductFactory.GetAllItems().Where(p => p.Category != 0).ToList();
+            Func<ShopItemContainer[]> shown = () => shop.draggableParent.GetComponentsInChildren<ShopItemContainer>();
+            Assert.True(GameHost.RunUntil(() => shown().Length == listed.Count && !shop.isChanging, 3), "the shop showed " + shown().Length + " of " + listed.Count + " products");
+            foreach (ShopItemContainer container in shown().Where(c => c.item.IconIsResource))
+            {
+                Assert.NotNull(container.transform.Find(container.item.IconPath + "(Clone)"));
+            }
+
+            ShopTab boosters = shop.GetComponentsInChildren<ShopTab>().Single(t => t.category == ShopItemCategory.BOOSTER);
+            boosters.gameObject.SendMessage("OnClick");
+            Transform firstBooster = shown().Where(c => c.item.Category == (int)ShopItemCategory.BOOSTER).OrderByDescending(c => c.transform.position.y).First().transform;
+            Assert.Equal(boosters, shop.selectedTab);
+            Assert.True(GameHost.RunUntil(() => Mathf.Approximately(shop.draggableParent.transform.localPosition.y, -firstBooster.localPosition.y + 340), 3), "the panel did not scroll to the boosters");
+            Assert.True(GameHost.RunUntil(() => shop.header.title.text == "Boosters", 2));
         }
 
         [Fact]

@@ -27,13 +27,19 @@ namespace Tests.Gameplay
             GameStateContainer.currentState = GameState.PAUSED;
             Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == "game_scene"), "game_scene was not loaded");
             LevelData.levelIndexToLoad = level;
+            return Enter(() => Application.LoadLevel("game_scene"));
+        }
+
+        /// <summary>Makes game_scene's objects when the given start loads it, and runs frames until the level is set up.</summary>
+        public static LevelData Enter(System.Action start)
+        {
             LevelData data = null;
-            System.Action<string> loaded = name => data = Make();
+            System.Action<string> loaded = name => data = data ?? Make();
             EngineHost.LevelLoaded += loaded;
-            Application.LoadLevel("game_scene");
-            EngineHost.RunFrame();
+            start();
+            GameHost.RunUntil(() => data != null, 3);
             EngineHost.LevelLoaded -= loaded;
-            Assert.True(GameHost.RunUntil(() => data.CannonIsReddy, 5), "the level did not start");
+            Assert.True(GameHost.RunUntil(() => data != null && data.CannonIsReddy, 5), "the level did not start");
             return data;
         }
 

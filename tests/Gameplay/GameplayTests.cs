@@ -203,5 +203,52 @@ namespace Tests.Gameplay
             // Six seconds after it came in, the fan stops (and starts again) to blow it off.
             Assert.True(GameHost.RunUntil(() => !stream.activeSelf, 3));
         }
+
+        [Fact]
+        public void DynamiteLoadedFromTheBoostButtonIsFiredAndItsBlastClearsThePegsWithinItsRadiusOnly()
+        {
+            LevelData data = GameScene.Play(11);
+            BoostManager.AddBoostOnLine(1, GameBoost.INGAME_DYNAMITE);
+            Assert.True(GameHost.RunUntil(() => BoostManager.BoostCount(GameBoost.INGAME_DYNAMITE) == 1, 2));
+            // The level's three in-game boost buttons, each with its icon and count.
+            GameObject bar = new GameObject("IngameBoosts");
+            bar.SetActive(false);
+            IngameBoostButtons buttons = bar.AddComponent<IngameBoostButtons>();
+            UIButton[] slots = new UIButton[3];
+            for (int i = 0; i < 3; i++)
+            {
+                slots[i] = GameHost.Child(bar, "Boost" + (i + 1)).AddComponent<UIButton>();
+                GameHost.Child(slots[i].gameObject, "Icon").AddComponent<UISprite>();
+                GameHost.Child(slots[i].gameObject, "Count").AddComponent<TextMesh>();
+            }
+            buttons.Boost1 = slots[0];
+            buttons.Boost2 = slots[1];
+            buttons.Boost3 = slots[2];
+            bar.SetActive(true);
+            EngineHost.RunFrame();
+
+            buttons.UseBoost1();
+            Assert.Equal(GameBoost.INGAME_DYNAMITE, data.mainCannon.currentBoost);
+            Assert.Equal("0", slots[0].GetComponentInChildren<TextMesh>().text);
+            GameScene.Shoot();
+            DynamiteStick stick = Object.FindObjectOfType<DynamiteStick>();
+            Assert.NotNull(stick);
+            Assert.Equal(GameBoost.NONE, data.mainCannon.currentBoost);
+            Assert.Equal(0, BoostManager.BoostCount(GameBoost.INGAME_DYNAMITE));
+
+            // It lands on the middle peg of the top row: its neighbours 4.8 away go with it, the
+            // row below, 6 away, stays.
+            PegBase[] before = Pegs();
+            GameObject target = before.First(p => p.transform.position.x < 0 && p.transform.position.x > -3 && p.transform.position.y > 8).gameObject;
+            GameScene.Fly(0.6f);
+            stick.transform.position = target.transform.position;
+            GameScene.Collide(stick.gameObject, target);
+            PegBase[] left = Pegs();
+            Assert.Equal(before.Length - 3, left.Length);
+            Assert.DoesNotContain(target.GetComponent<PegBase>(), left);
+            Assert.All(before.Except(left), p => Assert.True(Vector3.Distance(p.transform.position, target.transform.position) < 5));
+            Assert.True(data.currentScore > 0);
+            Assert.True(GameHost.RunUntil(() => !stick, 1));
+        }
     }
 }

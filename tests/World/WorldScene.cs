@@ -7,7 +7,7 @@ namespace Tests.World
 {
     /// <summary>
     /// The world scene as the host loads it: its root objects (camera, background, owl, tutorial
-    /// bubble, the level and highscore popups, the main menu) with the components and fields the
+    /// bubble, the boost handler, the level and highscore popups, the main menu) with the components and fields the
     /// map scripts read. The worlds themselves come from the game's own prefab views.
     /// </summary>
     internal static class WorldScene
@@ -49,6 +49,8 @@ namespace Tests.World
             SettingsMenu settings = settingsObject.AddComponent<SettingsMenu>();
             settings.musicButton = Checkbox("MusicButton", settingsObject, "ToggleMusic");
             settings.soundButton = Checkbox("SoundButton", settingsObject, "ToggleSound");
+
+            Make("BoostManager", null).AddComponent<BoostHandler>();
 
             GameObject menuObject = Make("MainMenu", null);
             MainMenu menu = menuObject.AddComponent<MainMenu>();

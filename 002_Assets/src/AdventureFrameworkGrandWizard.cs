@@ -353,6 +353,12 @@ public class AdventureFrameworkGrandWizard : SweetMonoBehaviour
         {
             return;
         }
+        if (request.response.status == 401)
+        {
+            WasInvalidToken = true;
+            NotificationPopupManager.Show(new InvalidTokenErrorPopup());
+            return;
+        }
 
         JSONObject json = new JSONObject(request.response.Text);
         FillUserInfo(json);

@@ -207,6 +207,14 @@ namespace Backend
             };
         }
 
+        /// <summary>
+        /// Forgets every token, as a restarted server would; for tests.
+        /// </summary>
+        public void ForgetTokens()
+        {
+            tokens.Clear();
+        }
+
         private object Authenticate(string uniqueId, string facebookId)
         {
             if (string.IsNullOrEmpty(uniqueId))

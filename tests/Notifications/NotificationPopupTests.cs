@@ -43,5 +43,30 @@ namespace Tests.Notifications
             view.transform.Find("Panel/CloseButton").gameObject.SendMessage("OnClick");
             Assert.True(GameHost.RunUntil(() => !view.gameObject.activeSelf, 1));
         }
+
+        [Fact]
+        public void ATokenTheServerForgotShowsTheSignedOutPopupWhoseCloseSignsInAgain()
+        {
+            AdventureFrameworkGrandWizard wizard = GameHost.SignIn();
+            Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == "game_scene"));
+            string token = wizard.AuthToken;
+            GameHost.Server.ForgetTokens();
+
+            // The call LifeManager.Watch makes when a life is due.
+            wizard.RefreshUserInfo(false);
+            Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<NotificationPopupView>() != null, 2));
+            NotificationPopupView view = Object.FindObjectOfType<NotificationPopupView>();
+            Assert.Equal("Signed out", view.Title.text);
+            Assert.True(AdventureFrameworkGrandWizard.WasInvalidToken);
+
+            view.transform.Find("Panel/CloseButton").gameObject.SendMessage("OnClick");
+            Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == "loadScreen", 1));
+            // The loadScreen scene's root object, as the scene makes it on loading.
+            new GameObject("AdventureFrameworkGrandWizard").AddComponent<AdventureFrameworkGrandWizard>();
+
+            Assert.True(GameHost.RunUntil(() => wizard.IsAuthenticated && wizard.AuthToken != token && Application.loadedLevelName == "game_scene"));
+            Assert.False(AdventureFrameworkGrandWizard.WasInvalidToken);
+            Assert.Equal(wizard.user.UserId, (long)GameHost.ServerReply("User/GetUserInfo/")["UserId"]);
+        }
     }
 }

@@ -362,12 +362,31 @@ public class MainMenu : SweetMonoBehaviour
 		{
 			NavigateLevelPopup navigator = new NavigateLevelPopup(popup, levelButton.Settings, levelButton.LevelIndex, false ); 
 	        History.Instance.PushHistory(navigator);
+	        OpenGameModePopup(levelButton);
 		}
 		else
 		{
             NavigateNoLives navigator = new NavigateNoLives(noLivesPopup, OnLifeBought);
 			History.Instance.PushHistory(navigator);
 		}
+    }
+
+    /// <summary>
+    /// Opens the game-mode popup once per goal kind, on a level whose goal no earlier level has:
+    /// levels count up from 1, bonus levels (negative) from -1 among themselves. The shown kinds
+    /// are kept in the user's prefs.
+    /// </summary>
+    private void OpenGameModePopup(ILevelButton levelButton)
+    {
+        string key = "GameModeUnlocked" + levelButton.Settings.Goal;
+        int sign = System.Math.Sign(levelButton.LevelIndex);
+        for (int i = 1; i < Mathf.Abs(levelButton.LevelIndex); i++)
+        {
+            if (MapSettingsManager.Instance.GetLevelSettings(sign * i).Goal == levelButton.Settings.Goal) return;
+        }
+        if (UserPrefs.GetInt(key) == 1) return;
+        UserPrefs.SetInt(key, 1);
+        gameModePopup.OpenPopup(levelButton.Settings.Objective);
     }
 
     private void OnLifeBought()

@@ -148,6 +148,42 @@ namespace Tests.World
             Assert.False(MusicManager.Instance.worldMusicLoop.isPlaying);
         }
 
+        [Fact]
+        public void TheFirstLevelOfANewGoalOpensTheGameModePopupOnce()
+        {
+            GameHost.SignIn();
+            for (int level = 1; level <= 6; level++)
+            {
+                LevelService.UpdateLevel(level, 3, 1000);
+            }
+            MainMenu menu = WorldScene.Load();
+            GameModeUnlockedPopup modePopup = menu.gameModePopup;
+
+            // Level 5 is the first Reach Score level.
+            WorldScene.Button(5).gameObject.SendMessage("OnClick");
+            Assert.True(GameHost.RunUntil(() => modePopup.gameObject.activeSelf, 2), "the game-mode popup did not open");
+            Assert.True(menu.popup.gameObject.activeSelf);
+            Assert.Equal("New goal: Reach Score", modePopup.info.text);
+            Assert.Equal("Score enough points", modePopup.description1.text);
+            Assert.Equal("before you run out of nuts.", modePopup.description2.text);
+            Assert.True(GameHost.RunUntil(() => Time.timeScale == 0, 1), "the map did not pause under the popup");
+
+            modePopup.transform.Find("CloseButton").gameObject.SendMessage("OnClick");
+            Assert.False(modePopup.gameObject.activeSelf);
+            Assert.Equal(1, Time.timeScale);
+
+            // Level 5 again, then level 6, whose Blue Pegs goal level 4 had first.
+            foreach (int level in new[] { 5, 6 })
+            {
+                menu.popup.ClosePopup();
+                Assert.False(menu.popup.gameObject.activeSelf);
+                WorldScene.Button(level).gameObject.SendMessage("OnClick");
+                Assert.True(GameHost.RunUntil(() => menu.popup.gameObject.activeSelf, 2), "level " + level + " did not open");
+                Assert.Equal("level " + level, menu.popup.LevelName.text);
+                Assert.False(modePopup.gameObject.activeSelf, "level " + level + " opened the game-mode popup");
+            }
+        }
+
         /// <summary>A press, a horizontal drag of that many pixels, and a release, a frame each.</summary>
         private static void Swipe(float pixels)
         {

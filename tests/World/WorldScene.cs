@@ -52,6 +52,7 @@ namespace Tests.World
 
             GameObject menuObject = Make("MainMenu", null);
             MainMenu menu = menuObject.AddComponent<MainMenu>();
+            menu.gameModePopup = GameModePopup();
             menu.popup = LevelPopup(HighscorePopup());
             menu.mainGUI = Make("MainGUI", null);
             menu.leftArrow = Make("LeftArrow", menu.mainGUI.transform);
@@ -78,6 +79,22 @@ namespace Tests.World
                 }
             }
             return null;
+        }
+
+        /// <summary>The hidden game-mode popup: its icon, goal texts and the close button sending Close.</summary>
+        private static GameModeUnlockedPopup GameModePopup()
+        {
+            GameObject root = new GameObject("GameModeUnlockedPopup");
+            root.SetActive(false);
+            GameModeUnlockedPopup popup = root.AddComponent<GameModeUnlockedPopup>();
+            popup.icon = GameHost.Child(root, "Icon").AddComponent<UISprite>();
+            popup.info = GameHost.Child(root, "Info").AddComponent<TextMesh>();
+            popup.description1 = GameHost.Child(root, "Description1").AddComponent<TextMesh>();
+            popup.description2 = GameHost.Child(root, "Description2").AddComponent<TextMesh>();
+            UIButtonMessage close = GameHost.Child(root, "CloseButton").AddComponent<UIButtonMessage>();
+            close.target = root;
+            close.functionName = "Close";
+            return popup;
         }
 
         /// <summary>A settings checkbox telling the menu its state, with the off icon the menu switches.</summary>

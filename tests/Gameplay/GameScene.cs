@@ -293,7 +293,7 @@ namespace Tests.Gameplay
         }
 
         /// <summary>The avatar the popups copy: kept inactive, as a prefab is not in the scene.</summary>
-        private static GameObject AvatarTemplate(GameObject parent)
+        public static GameObject AvatarTemplate(GameObject parent)
         {
             GameObject avatar = GameHost.Child(parent, "AvatarSystem", false);
             Avatar a = avatar.AddComponent<Avatar>();

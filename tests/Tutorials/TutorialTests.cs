@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Assets.Cysavan.AdventureFramework.i18n;
 using Tests.Game;
+using Tests.Gameplay;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Tests.Tutorials
 {
@@ -37,6 +40,7 @@ namespace Tests.Tutorials
         {
             Assert.Equal(new[]
             {
+                (TutorialActionType.SHOW_OBJECTIVE_HELP, "0"),
                 (TutorialActionType.TEXT, "tutorial.levelOneSwipe1"),
                 (TutorialActionType.PRESS_NEXT, "1"),
                 (TutorialActionType.DEVICE, "tutorial.levelOneAim.device"),
@@ -46,8 +50,10 @@ namespace Tests.Tutorials
             {
                 (TutorialActionType.AVATAR, "none"),
                 (TutorialActionType.CHATBOX, "medium"),
+                (TutorialActionType.RUNVISUAL, "highlight_flowerdust"),
                 (TutorialActionType.TEXT, "tutorial.First_time_complete_level_eight.1"),
                 (TutorialActionType.TAP, "1"),
+                (TutorialActionType.ENDVISUAL, "highlight_flowerdust"),
             }, Actions(new TutorialParser("First_time_complete_level_eight")));
 
             // The dialogue box peeks at the first action, so a tutorial with no script would stall it.
@@ -59,6 +65,29 @@ namespace Tests.Tutorials
                 }
             }
             Assert.True(new TutorialParser("No_such_tutorial").IsFinished());
+        }
+
+        [Fact]
+        public void TheLevelOneTutorialOpensTheLevelHelpAndWhenItClosesTheAimTutorial()
+        {
+            LevelData level = GameScene.Play(1);
+            LevelHelpPopup help = LevelTutorialScene.LevelHelp(level);
+            AimTutorial aim = LevelTutorialScene.AimTutorial();
+            DialogueBox box = DialogueBox.Instance();
+
+            Assert.True(GameHost.RunUntil(() => help.IsShowing, 5));
+            Assert.False(box.DialogueCamera.gameObject.activeSelf);
+            Assert.False(aim.Hand.activeSelf);
+            Tap();
+
+            Assert.True(GameHost.RunUntil(() => aim.Hand.activeSelf, 3));
+            Assert.False(help.ObjectivePopup.activeSelf);
+            Assert.True(box.DialogueCamera.gameObject.activeSelf);
+            // The aim tutorial shows the cannon through a mask while the hand aims it.
+            Assert.Equal(LayerMask.NameToLayer("MaskLayer"), level.mainCannon.gameObject.layer);
+            Assert.True(GameHost.RunUntil(() => box.Text.text == TextResource.GetString("tutorial.levelOneSwipe1") && box.NextButton.activeInHierarchy, 6));
+            Tap();
+            Assert.True(GameHost.RunUntil(() => aim.HandPress.activeSelf, 3));
         }
 
         [Fact]

@@ -22,7 +22,8 @@ namespace Vectrosity
 
         public VectorLine(string name, Vector3[] points, Material material, float width, LineType lineType)
         {
-            vectorObject = new GameObject(name);
+            // Vectrosity names the object a line is drawn on "Vector " and the line's name.
+            vectorObject = new GameObject("Vector " + name);
             this.material = material;
             lineWidth = width;
             Resize(points);

@@ -91,6 +91,44 @@ namespace Tests.Tutorials
         }
 
         [Fact]
+        public void TheFlowerPopIntroductionMasksTheCannonUntilNextThenAFlowerPopMasksTheNut()
+        {
+            LevelData level = GameScene.Play(3);
+            // Level three's file holds only goal flowers and rubber pegs: a flower that can carry
+            // the nut is set on the board as a level file places it.
+            Object.Instantiate(GameLibrary.GetPeg("Peg"), new Vector3(0, 0, 49), Quaternion.identity);
+            // The level's scene: its mask aid, showing the cannon frozen on the flowers, and the
+            // listener that opens the second flower-pop tutorial on the first flower hit.
+            new GameObject("Mask").AddComponent<DarkenAndHighlightChildren>().MaskCannon = true;
+            new GameObject("PegHitListener").AddComponent<PegHitListener>().tutorial = TutorialInvokeTypes.Second_time_flower_pop_introduktion;
+            DialogueBox box = DialogueBox.Instance();
+            GameObject cannon = level.mainCannon.gameObject;
+
+            Assert.True(GameHost.RunUntil(() => box.NextButton.activeInHierarchy, 6));
+            Assert.Equal(LayerMask.NameToLayer("MaskLayer"), cannon.layer);
+            Assert.False(box.BGAlphaLayer.activeSelf);
+            // A tutorial that starts with its mask gets no dark backdrop.
+            Assert.Equal(Color.clear, box.BGAlphaLayer.renderer.material.color);
+            Tap();
+            Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<MaskingHelper>() == null, 5));
+            Assert.Equal(LayerMask.NameToLayer("Default"), cannon.layer);
+            Assert.True(box.BGAlphaLayer.activeSelf);
+            Assert.True(GameHost.RunUntil(() => !box.DialogueCamera.gameObject.activeSelf, 3));
+
+            // The nut carried into a flower pops it; the tutorial masks that nut.
+            GameObject nut = level.comboPeg[0];
+            Assert.NotNull(nut);
+            Ball ball = GameScene.Shoot();
+            GameScene.Hit(ball, nut);
+            GameScene.Hit(ball, Object.FindObjectsOfType<NormalPeg>().First(p => p.pegType == PegType.NORMAL && !p.IsCombo()).gameObject);
+
+            Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<MaskingHelper>() != null, 3));
+            GameObject masked = Object.FindObjectOfType<MaskingHelper>().MaskedObjects[0];
+            Assert.Same(nut, masked.transform.parent.parent.gameObject);
+            Assert.Equal(LayerMask.NameToLayer("MaskLayer"), masked.layer);
+        }
+
+        [Fact]
         public void AfterTheFirstWinOfLevelNineTheWorldShowsItsTutorialOnceThenGoesToTheLockerRoom()
         {
             GameHost.SignIn();

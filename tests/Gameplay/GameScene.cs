@@ -317,5 +317,18 @@ namespace Tests.Gameplay
             GameHost.Child(objective, "Line").AddComponent<UISprite>();
             return objective;
         }
+
+        /// <summary>The peg on the board at the given point, or null.</summary>
+        internal static PegBase PegAt(float x, float y)
+        {
+            foreach (PegBase peg in Object.FindObjectsOfType<PegBase>())
+            {
+                if (Vector2.Distance(peg.transform.position, new Vector2(x, y)) < 0.5f)
+                {
+                    return peg;
+                }
+            }
+            return null;
+        }
     }
 }

@@ -37,6 +37,9 @@ namespace Backend
 
         private static readonly object Ok = new { };
 
+        /// <summary>Set by tests only: Google coin purchases are then paid.</summary>
+        public static bool TestPurchasesSucceed;
+
         private readonly List<UserState> users = new List<UserState>();
         private readonly Dictionary<string, UserState> byUniqueId = new Dictionary<string, UserState>();
         private readonly Dictionary<string, UserState> tokens = new Dictionary<string, UserState>();
@@ -134,11 +137,15 @@ namespace Backend
 
             routes["shop/PurchaseItem"] = (u, b) => Purchase(u, (int)b["ItemId"], false);
             routes["shop/PurchaseDust"] = (u, b) => Purchase(u, (int)b["ItemId"], true);
-            // The web store's payment is not taken here, so its purchases answer unpaid.
+            // No payment is taken here, so coin purchases answer unpaid; Google's pay only when a test sets TestPurchasesSucceed.
             routes["shop/PurchaseCoinsSweet"] = (u, b) => new { TransactionId = (string)b["TransactionId"], ResponseValue = -1, u.Coins };
             routes["shop/PurchaseCoinsGoogle"] = (u, b) =>
             {
                 string item = (string)b["ItemId"], transaction = (string)b["TransactionId"];
+                if (!TestPurchasesSucceed)
+                {
+                    return new { TransactionId = transaction, ResponseValue = -1, u.Coins };
+                }
                 if (!string.IsNullOrEmpty(transaction) && !transactions.Add(transaction))
                 {
                     return Fail(400, "duplicatetransactionexception");

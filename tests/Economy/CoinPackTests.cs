@@ -1,4 +1,5 @@
 using System;
+using Backend;
 using Tests.Game;
 using UnityEngine;
 using Xunit;
@@ -32,6 +33,7 @@ namespace Tests.Economy
             GoogleIABManager.purchaseSucceededEvent += keep;
             ShopManager.OnCoinsPurchaseFail += fail;
             GoogleIAB.TestPurchasesSucceed = true;
+            GameServer.TestPurchasesSucceed = true;
             try
             {
                 CoinWindow window;
@@ -51,6 +53,7 @@ namespace Tests.Economy
             finally
             {
                 GoogleIAB.TestPurchasesSucceed = false;
+                GameServer.TestPurchasesSucceed = false;
                 GoogleIABManager.purchaseSucceededEvent -= keep;
                 ShopManager.OnCoinsPurchaseFail -= fail;
             }

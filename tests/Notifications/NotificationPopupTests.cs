@@ -1,4 +1,3 @@
-using Assets.Cysavan.AdventureFramework.NotificationPopup;
 using Tests.Game;
 using UnityEngine;
 using Xunit;
@@ -7,38 +6,24 @@ namespace Tests.Notifications
 {
     public class NotificationPopupTests
     {
-        /// <summary>A caller's notification, as the game's own error popups are.</summary>
-        private sealed class Note : INotificationPopup
-        {
-            public Note(string title)
-            {
-                Title = title;
-            }
-
-            public string Title { get; private set; }
-            public string Description { get { return Title + " happened."; } }
-            public string SpriteName { get { return "SadSquirrel"; } }
-            public NotificationType Type { get { return NotificationType.Error; } }
-        }
-
         [Fact]
-        public void TwoNotificationsQueuedOnTheLoadScreenShowOneAfterTheOtherAndCloseThroughHistory()
+        public void TwoNotificationsRaisedOnTheLoadScreenShowOneAfterTheOtherInOneViewAndCloseThroughHistory()
         {
             GameHost.Start();
-            NotificationPopupManager.Show(new Note("First"));
-            NotificationPopupManager.Show(new Note("Second"));
+            // The connect button, tapped as the game starts: the login fails, and so does the
+            // start's retry for a connected player; each raises the Facebook error.
+            FacebookWrapper.FacebookConnect();
 
             Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == "game_scene"));
             Assert.Null(Object.FindObjectOfType<NotificationPopupView>());
             Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<NotificationPopupView>() != null, 1));
             NotificationPopupView view = Object.FindObjectOfType<NotificationPopupView>();
-            Assert.Equal("Second", view.Title.text);
             EngineHost.RunFrame();
-            Assert.Equal("First", view.Title.text);
-            Assert.Equal("First happened.", view.Description.text);
-            Assert.Equal("SadSquirrel", view.Sprite.spriteName);
+            Assert.Single(Object.FindObjectsOfType<NotificationPopupView>());
+            Assert.Equal("Facebook error", view.Title.text);
+            Assert.Equal("Could not connect to Facebook. Please try again later.", view.Description.text);
+            Assert.Equal("FBICON", view.Sprite.spriteName);
             Assert.Equal(GameState.PAUSED, GameStateContainer.currentState);
-            Assert.Same(view, Object.FindObjectOfType<NotificationPopupView>());
 
             view.transform.Find("Panel/CloseButton").gameObject.SendMessage("OnClick");
             Assert.True(GameHost.RunUntil(() => !view.gameObject.activeSelf, 1));

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using Assets.Cysavan.AdventureFramework;
+using Assets.Cysavan.AdventureFramework.Social;
 using Assets.Cysavan.Flowerpop.GUI.IngamePopups;
 using Tests.Game;
 using UnityEngine;
@@ -38,6 +40,12 @@ namespace Tests.Social
             Assert.Equal(800, nemesis.TheirScore.Score);
             Assert.Equal(1, nemesis.YourRank);
             Assert.Equal(2, nemesis.TheirRank);
+
+            // Both players' pictures are on this device already, where the loader keeps them, so none is fetched.
+            string pictures = Application.persistentDataPath + FacebookProfileImageLoader.imageFileLocation;
+            Directory.CreateDirectory(pictures);
+            File.WriteAllBytes(Path.Combine(pictures, "fb-bea"), new byte[0]);
+            File.WriteAllBytes(Path.Combine(pictures, "fb-al"), new byte[0]);
 
             // As the level complete popup hands it on when it closes.
             FriendBeatenPopup popup = SocialScene.FriendBeatenPopup();

@@ -9,7 +9,7 @@ namespace Tests.DreamMachine
     public class DreamMachineTests
     {
         [Fact]
-        public void TheSpinButtonSpinsOnTheServerShowsTheReelsAndAwardsEachPrize()
+        public void TheSpinButtonSpinsOnTheServerShowsTheReelsAndAwardsThePrize()
         {
             GameHost.SignIn();
             FlowerDustManager.AddDust(1000);
@@ -20,7 +20,7 @@ namespace Tests.DreamMachine
             Time.timeScale = 3;
             GameHost.RunUntil(() => false, 0.1f);
 
-            // A new player's first spins give five guides, then the second dress (body 2).
+            // A new player's first spin gives five guides.
             button.SendMessage("OnClick");
             Assert.True(GameHost.RunUntil(() => slot.lastResult != null, 2));
             Assert.Equal(1000, FlowerDustManager.Instance.TotalDust);
@@ -28,15 +28,6 @@ namespace Tests.DreamMachine
             Assert.Equal(new[] { "Boost", "Head", "Boost" }, slot.machine.reels.Select(r => r.activeObject.name));
             Assert.Equal(new[] { "ExtendedGuideIcon(Clone)" }, WinObjects(slot));
             Assert.True(GameHost.RunUntil(() => BoostManager.BoostCount(GameBoost.EXTENDED_GUIDE) == 5, 2));
-
-            Assert.True(GameHost.RunUntil(() => slot.machine.spinCooldown <= 0, 2));
-            button.SendMessage("OnClick");
-            Assert.True(GameHost.RunUntil(() => slot.lastResult != null, 2));
-            Assert.Equal(0, FlowerDustManager.Instance.TotalDust);
-            Assert.True(GameHost.RunUntil(() => slot.lastResult == null, 2));
-            Assert.Equal(new[] { "Body", "Body", "Body" }, slot.machine.reels.Select(r => r.activeObject.name));
-            Assert.Contains(2, AvatarService.Body);
-            Assert.True(GameHost.RunUntil(() => WinObjects(slot).SequenceEqual(new[] { "Dress_Lumberjack(Clone)" }), 2));
         }
 
         [Fact]

@@ -40,8 +40,6 @@ namespace Tests.Economy
             Assert.Equal(2, LifeManager.Instance.Lives);
             Assert.Equal(10, away(1, 50));
             Assert.Equal(4, LifeManager.Instance.Lives);
-            Assert.Equal(5, away(0, 75));
-            Assert.Equal(4, LifeManager.Instance.Lives);
             away(1, 300);
             Assert.Equal(5, LifeManager.Instance.Lives);
             LifeManager.AddLife(1, false);

@@ -24,6 +24,8 @@ namespace Tests.Game
 
             Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == "locker_room"));
             Assert.Equal(1, wizard.user.CurrentLevel);
+            Assert.Equal(3, LevelService.NumberOfStars(1));
+            Assert.Equal(1200, LevelService.Highscore(1));
         }
 
         [Fact]

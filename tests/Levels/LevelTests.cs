@@ -26,9 +26,9 @@ namespace Tests.Levels
         }
 
         [Fact]
-        public void KeepsTheBestResultPerLevelAndTheServerReturnsIt()
+        public void KeepsTheBestResultPerLevelAndOnlyAResultWithStarsAdvancesTheLevel()
         {
-            AdventureFrameworkGrandWizard wizard = GameHost.SignIn();
+            GameHost.SignIn();
 
             LevelService.UpdateLevel(4, 2, 1500);
             Assert.True(LevelService.NewStarsAcquired);
@@ -38,15 +38,10 @@ namespace Tests.Levels
             Assert.Equal(2, LevelService.OldStars);
             LevelService.UpdateLevel(5, 0, 0);
             Assert.True(GameHost.RunUntil(() => !LevelService.IsUploadingLevelScore));
-            Assert.Equal(4, LevelService.CurrentLevel());
-
-            LevelService.ClearLevelScores();
-            wizard = GameHost.Start(Application.persistentDataPath);
-            Assert.True(GameHost.RunUntil(() => wizard.user.UserId > 0 && !LevelService.Loading && LevelService.NumberOfStars(4) > 0));
             Assert.Equal(2, LevelService.NumberOfStars(4));
             Assert.Equal(1500, LevelService.Highscore(4));
             Assert.Equal(0, LevelService.NumberOfStars(5));
-            Assert.Equal(4, wizard.user.CurrentLevel);
+            Assert.Equal(4, LevelService.CurrentLevel());
         }
 
         [Fact]

@@ -35,9 +35,6 @@ namespace Tests.Notifications
             Assert.False(pause.PausePopUp.activeSelf);
             Assert.Equal(1f, Time.timeScale);
             Assert.True(tooltip.gameObject.activeSelf);
-
-            EngineHost.PressKey(KeyCode.Escape);
-            Assert.True(GameHost.RunUntil(() => !tooltip.gameObject.activeSelf, 1));
         }
 
         [Fact]

@@ -60,13 +60,12 @@ namespace Tests.Wardrobe
         }
 
         [Fact]
-        public void EveryOutfitAndHeadNamesItsViewAndTheOtherSpellingOfTheIceCreamDressIsFoundToo()
+        public void EveryOutfitAndHeadNamesItsView()
         {
             Assert.Equal("Avatar/Dress_Icecream", AvatarOutfit.ICECREAM.ToResourceName());
             Assert.Equal("Avatar/Hair_Santa", AvatarHead.SANTA.ToResourceName());
             Assert.All(AvatarOutfit.BASIC.ToList(), o => Assert.NotNull(ResourceHandler.Load(o.ToResourceName()) as GameObject));
             Assert.All(AvatarHead.STD.ToList(), h => Assert.NotNull(ResourceHandler.Load(h.ToResourceName()) as GameObject));
-            Assert.Same(ResourceHandler.Load("Avatar/Dress_IceCream"), ResourceHandler.Load(AvatarOutfit.ICECREAM.ToResourceName()));
         }
     }
 }

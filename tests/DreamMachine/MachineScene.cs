@@ -1,4 +1,6 @@
+using Tests.Economy;
 using Tests.Game;
+using Tests.Tutorials;
 using UnityEngine;
 
 namespace Tests.DreamMachine
@@ -13,8 +15,7 @@ namespace Tests.DreamMachine
         public static SlotMachine Make()
         {
             new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-            // The scene's sound player, made from the game's view of it.
-            Object.Instantiate(Resources.Load("Audio/AudioManager_object")).name = "AudioManager";
+            EconomyScene.SoundPlayer();
             GameObject root = new GameObject("DreamMachine");
             root.SetActive(false);
             global::DreamMachine machine = root.AddComponent<global::DreamMachine>();
@@ -26,15 +27,7 @@ namespace Tests.DreamMachine
             machine.avatarSystem.Extras = new GameObject[0];
             machine.winMessage = GameHost.Child(root, "WinMessage").AddComponent<TutorialPopup>();
             machine.winMessage.lerpCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
-            GameObject tutorials = new GameObject("TutorialManager");
-            tutorials.SetActive(false);
-            TutorialManager bubble = tutorials.AddComponent<TutorialManager>();
-            bubble.bubbleAnchor = GameHost.Child(bubble.gameObject, "BubbleAnchor").AddComponent<UIAnchor>();
-            bubble.tutorialBubble = GameHost.Child(bubble.bubbleAnchor.gameObject, "Bubble");
-            bubble.bubbleText = GameHost.Child(bubble.bubbleAnchor.gameObject, "BubbleText").AddComponent<BubbleText>();
-            bubble.bubbleText.text = bubble.bubbleText.gameObject.AddComponent<TextMesh>();
-            bubble.bubbleText.textBox = GameHost.Child(bubble.tutorialBubble, "TextBox").AddComponent<BoxCollider>();
-            tutorials.SetActive(true);
+            WorldTutorialScene.Manager();
             machine.canSpinEffects = new GameObject[0];
             machine.canSpinObjects = new GameObject[0];
             machine.cantSpinObjects = new GameObject[0];

@@ -1,6 +1,4 @@
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using Newtonsoft.Json.Linq;
 using Tests.Game;
 using UnityEngine;
@@ -16,7 +14,6 @@ namespace Tests.Economy
     /// </summary>
     public static class EconomyScene
     {
-
         /// <summary>A new player signed in, in the first level's scene, where the test's objects then live.</summary>
         public static AdventureFrameworkGrandWizard SignInToTheFirstLevel()
         {
@@ -48,7 +45,7 @@ namespace Tests.Economy
             Object.Instantiate(Resources.Load("Audio/AudioManager_object")).name = "AudioManager";
         }
 
-        /// <summary>The confirm popup (inactive until opened) with its Buy button.</summary>
+        /// <summary>The confirm popup (inactive until opened) with its coin holder and Buy button.</summary>
         public static ConfirmPopup ConfirmPopup()
         {
             GameObject root = new GameObject("ConfirmPopup");
@@ -60,6 +57,7 @@ namespace Tests.Economy
             popup.price = GameHost.Child(root, "Price").AddComponent<TextMesh>();
             popup.itemName = GameHost.Child(root, "Name").AddComponent<TextMesh>();
             popup.description = GameHost.Child(root, "Description").AddComponent<TextMesh>();
+            popup.CoinHolder = GameHost.Child(root, "CoinHolder", false);
             Button(root, "BuyButton", "Buy");
             return popup;
         }

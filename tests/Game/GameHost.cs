@@ -93,11 +93,11 @@ namespace Tests.Game
             return JObject.Parse(reply.Content.ReadAsStringAsync().Result);
         }
 
-        /// <summary>A new object under parent, as a scene holds it.</summary>
+        /// <summary>A new object under parent (a root object when parent is null), as a scene holds it.</summary>
         public static GameObject Child(GameObject parent, string name, bool active = true)
         {
             GameObject g = new GameObject(name);
-            g.transform.parent = parent.transform;
+            g.transform.parent = parent != null ? parent.transform : null;
             g.SetActive(active);
             return g;
         }

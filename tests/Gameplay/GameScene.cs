@@ -1,5 +1,6 @@
 using Assets.Cysavan.Flowerpop.GUI.IngamePopups;
 using Assets.Cysavan.Flowerpop.GUI.IngamePopups.LevelComplete;
+using Tests.Economy;
 using Tests.Game;
 using UnityEngine;
 using Xunit;
@@ -44,8 +45,7 @@ namespace Tests.Gameplay
             camera.transform.position = new Vector3(0, 5, 0);
             if (Object.FindObjectOfType<AudioManager>() == null)
             {
-                // The scene's sound player, made from the game's view of it.
-                Object.Instantiate(Resources.Load("Audio/AudioManager_object")).name = "AudioManager";
+                EconomyScene.SoundPlayer();
             }
             if (FlowerDustManager.Instance == null)
             {

@@ -1,7 +1,4 @@
-using System.Net.Http;
-using System.Text;
 using Assets.Cysavan.Flowerpop.GUI.IngamePopups;
-using Newtonsoft.Json.Linq;
 using Tests.Game;
 using UnityEngine;
 using Xunit;
@@ -15,7 +12,6 @@ namespace Tests.Social
     /// </summary>
     public static class SocialScene
     {
-
         /// <summary>A new player signed in and past the load screen; like a fresh process, with no gifts or requests in memory.</summary>
         public static AdventureFrameworkGrandWizard NewPlayer()
         {
@@ -35,8 +31,7 @@ namespace Tests.Social
         /// <summary>The banner that slides in with a pending gift; tapping it accepts the gift.</summary>
         public static GiftPopup GiftBanner()
         {
-            GameObject root = new GameObject("GiftPopup");
-            root.SetActive(false);
+            GameObject root = GameHost.Child(null, "GiftPopup", false);
             GiftPopup banner = root.AddComponent<GiftPopup>();
             banner.container = GameHost.Child(root, "Container");
             banner.friend = GameHost.Child(banner.container, "FriendImage").AddComponent<FriendImage>();
@@ -50,8 +45,7 @@ namespace Tests.Social
         /// <summary>The popup shown over the level complete popup when a friend was beaten.</summary>
         public static FriendBeatenPopup FriendBeatenPopup()
         {
-            GameObject root = new GameObject("FriendBeatenPopup");
-            root.SetActive(false);
+            GameObject root = GameHost.Child(null, "FriendBeatenPopup", false);
             FriendBeatenPopup popup = root.AddComponent<FriendBeatenPopup>();
             popup.popupCamera = GameHost.Child(root, "PopupCamera");
             popup.popupCamera.AddComponent<Camera>();

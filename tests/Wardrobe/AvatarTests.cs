@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using Tests.Game;
-using Tests.Social;
 using UnityEngine;
 using Xunit;
 
@@ -22,7 +21,7 @@ namespace Tests.Wardrobe
             string device = Application.persistentDataPath;
 
             // Online: the Halloween chest is opened, then its outfit claimed, and sent at once.
-            HalloweenPopup halloween = WardrobeScene.HalloweenPopup();
+            HalloweenPopup halloween = WardrobeScene.ChestPopup<HalloweenPopup>();
             halloween.Show();
             Assert.True(halloween.IsOpen);
             halloween.OpenChest();
@@ -35,7 +34,7 @@ namespace Tests.Wardrobe
 
             // Before sign-in: the Christmas head is queued, then uploaded once signed in.
             AdventureFrameworkGrandWizard wizard = GameHost.Start(device);
-            ChristmasPopup christmas = WardrobeScene.ChristmasPopup();
+            ChristmasPopup christmas = WardrobeScene.ChestPopup<ChristmasPopup>();
             christmas.Show();
             christmas.OpenChest();
             christmas.OpenChest();

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Tests.Economy;
 using Tests.Game;
 using UnityEngine;
 using Xunit;
@@ -37,7 +38,7 @@ namespace Tests.Wardrobe
         /// <summary>The wardrobe, closed (inactive) until the camera reaches it.</summary>
         public static global::Wardrobe Wardrobe()
         {
-            Object.Instantiate(Resources.Load("Audio/AudioManager_object")).name = "AudioManager";
+            EconomyScene.SoundPlayer();
             GameObject root = new GameObject("Wardrobe");
             root.SetActive(false);
             global::Wardrobe wardrobe = root.AddComponent<global::Wardrobe>();
@@ -61,7 +62,7 @@ namespace Tests.Wardrobe
             wardrobe.BodyLocks = new[] { GameHost.Child(root, "BodyLock0", false), GameHost.Child(root, "BodyLock1", false) };
             wardrobe.TextFrameHead = Frames(root, "TextFrameHead");
             wardrobe.TextFrameBody = Frames(root, "TextFrameBody");
-            wardrobe.ConfirmPopup = ConfirmPopup();
+            wardrobe.ConfirmPopup = EconomyScene.ConfirmPopup();
             GameObject camera = new GameObject("LockerRoomCamera") { tag = "MainCamera" };
             wardrobe.lockerRoomCamera = camera.AddComponent<Camera>();
             LockerRoom lockerRoom = camera.AddComponent<LockerRoom>();
@@ -75,27 +76,11 @@ namespace Tests.Wardrobe
             return wardrobe;
         }
 
-        /// <summary>The Christmas chest, shown once Show has run.</summary>
-        public static ChristmasPopup ChristmasPopup()
+        /// <summary>A seasonal chest, ChristmasPopup or HalloweenPopup (their fields are the same), shown once Show has run.</summary>
+        public static T ChestPopup<T>() where T : Component
         {
-            GameObject root = Chest("ChristmasPopup");
-            ChristmasPopup popup = root.AddComponent<ChristmasPopup>();
-            popup.AvatarTween = root.transform.Find("Avatar").GetComponent<TweenScale>();
-            popup.ChestGlow = root.transform.Find("ChestGlow").GetComponent<ParticleSystem>();
-            popup.ChestAnimation = root.transform.Find("Chest").GetComponent<Animation>();
-            popup.FrameTextArray = Children(root, "FrameText0", "FrameText1", "FrameText2");
-            popup.ButtonTextArray = Children(root, "ButtonText0", "ButtonText1");
-            popup.BackgroundFade = root.transform.Find("BackgroundFade").gameObject;
-            popup.Button = root.transform.Find("Button").gameObject;
-            root.SetActive(true);
-            return popup;
-        }
-
-        /// <summary>The Halloween chest, shown once Show has run.</summary>
-        public static HalloweenPopup HalloweenPopup()
-        {
-            GameObject root = Chest("HalloweenPopup");
-            HalloweenPopup popup = root.AddComponent<HalloweenPopup>();
+            GameObject root = Chest(typeof(T).Name);
+            dynamic popup = root.AddComponent<T>();
             popup.AvatarTween = root.transform.Find("Avatar").GetComponent<TweenScale>();
             popup.ChestGlow = root.transform.Find("ChestGlow").GetComponent<ParticleSystem>();
             popup.ChestAnimation = root.transform.Find("Chest").GetComponent<Animation>();
@@ -146,26 +131,6 @@ namespace Tests.Wardrobe
             }
             GameHost.Child(frames[2], "CoinText").AddComponent<TextMesh>();
             return frames;
-        }
-
-        /// <summary>The confirm popup (inactive until opened) with its Buy button.</summary>
-        private static ConfirmPopup ConfirmPopup()
-        {
-            GameObject root = new GameObject("ConfirmPopup");
-            root.SetActive(false);
-            ConfirmPopup popup = root.AddComponent<ConfirmPopup>();
-            popup.inTweener = GameHost.Child(root, "Panel").AddComponent<TweenScale>();
-            popup.inTweener.duration = 0.1f;
-            popup.inTweenerCoin = GameHost.Child(root, "CoinHolderTween").AddComponent<TweenScale>();
-            popup.IconContainer = GameHost.Child(popup.inTweener.gameObject, "Icon").AddComponent<UISprite>();
-            popup.price = GameHost.Child(root, "Price").AddComponent<TextMesh>();
-            popup.itemName = GameHost.Child(root, "Name").AddComponent<TextMesh>();
-            popup.description = GameHost.Child(root, "Description").AddComponent<TextMesh>();
-            popup.CoinHolder = GameHost.Child(root, "CoinHolder", false);
-            UIButtonMessage buy = GameHost.Child(root, "BuyButton").AddComponent<UIButtonMessage>();
-            buy.target = root;
-            buy.functionName = "Buy";
-            return popup;
         }
     }
 }

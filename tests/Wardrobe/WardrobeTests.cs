@@ -1,5 +1,4 @@
 using Tests.Game;
-using Tests.Social;
 using UnityEngine;
 using Xunit;
 

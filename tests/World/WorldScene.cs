@@ -1,5 +1,5 @@
-using System;
 using Tests.Game;
+using Tests.Tutorials;
 using UnityEngine;
 using Xunit;
 
@@ -22,44 +22,38 @@ namespace Tests.World
             EngineHost.RunFrame();
             Assert.Equal("world", Application.loadedLevelName);
 
-            GameObject camera = Make("Main Camera", null);
+            GameObject camera = GameHost.Child(null, "Main Camera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
 
-            GameObject background = Make("Background", null);
+            GameObject background = GameHost.Child(null, "Background");
             foreach (BackgroundType type in new[] { BackgroundType.EPIC_FOREST, BackgroundType.WINDMILL_FOREST, BackgroundType.CASTLE_HILL, BackgroundType.ROCKY_MOUNTAIN, BackgroundType.CREEPY_TOWN })
             {
-                Make(type.ToString(), background.transform);
+                GameHost.Child(background, type.ToString());
             }
-            Make("Error", background.transform, false).AddComponent<GUIText>();
+            GameHost.Child(background, "Error", false).AddComponent<GUIText>();
             background.AddComponent<Background>();
 
-            GameObject owl = Make("DawnOwl", null);
-            owl.AddComponent<DawnOwl>().TextBubble = Make("TextBubble", owl.transform, false);
+            GameObject owl = GameHost.Child(null, "DawnOwl");
+            owl.AddComponent<DawnOwl>().TextBubble = GameHost.Child(owl, "TextBubble", false);
 
-            GameObject tutorials = Make("TutorialManager", null);
-            GameObject bubble = Make("Bubble", tutorials.transform, false);
-            BubbleText bubbleText = bubble.AddComponent<BubbleText>();
-            bubbleText.text = bubble.AddComponent<TextMesh>();
-            TutorialManager tutorialManager = tutorials.AddComponent<TutorialManager>();
-            tutorialManager.tutorialBubble = bubble;
-            tutorialManager.bubbleText = bubbleText;
+            WorldTutorialScene.Manager();
 
-            GameObject settingsObject = Make("SettingsMenu", null);
+            GameObject settingsObject = GameHost.Child(null, "SettingsMenu");
             SettingsMenu settings = settingsObject.AddComponent<SettingsMenu>();
             settings.musicButton = Checkbox("MusicButton", settingsObject, "ToggleMusic");
             settings.soundButton = Checkbox("SoundButton", settingsObject, "ToggleSound");
 
-            GameObject menuObject = Make("MainMenu", null);
+            GameObject menuObject = GameHost.Child(null, "MainMenu");
             MainMenu menu = menuObject.AddComponent<MainMenu>();
             menu.popup = LevelPopup(HighscorePopup());
-            menu.mainGUI = Make("MainGUI", null);
-            menu.leftArrow = Make("LeftArrow", menu.mainGUI.transform);
-            menu.rightArrow = Make("RightArrow", menu.mainGUI.transform);
-            menu.DailyBonusWindow = Make("DailyBonus", null, false).AddComponent<DailyBonus>();
-            menu.CanSpinPopup = Make("CanSpinPopup", null, false).AddComponent<CanSpinPopup>();
+            menu.mainGUI = GameHost.Child(null, "MainGUI");
+            menu.leftArrow = GameHost.Child(menu.mainGUI, "LeftArrow");
+            menu.rightArrow = GameHost.Child(menu.mainGUI, "RightArrow");
+            menu.DailyBonusWindow = GameHost.Child(null, "DailyBonus", false).AddComponent<DailyBonus>();
+            menu.CanSpinPopup = GameHost.Child(null, "CanSpinPopup", false).AddComponent<CanSpinPopup>();
             // The avatar prefab: an asset outside the scene, like the inactive template here.
-            menu.avatar = Make("Avatar", null, false);
+            menu.avatar = GameHost.Child(null, "Avatar", false);
             menu.avatar.AddComponent<Avatar>();
 
             Assert.True(GameHost.RunUntil(() => MainMenu.worlds != null && MainMenu.worlds.CurrentWorld != null, 5), "the map was not built");
@@ -83,8 +77,8 @@ namespace Tests.World
         /// <summary>A settings checkbox telling the menu its state, with the off icon the menu switches.</summary>
         private static UICheckbox Checkbox(string name, GameObject receiver, string functionName)
         {
-            GameObject button = Make(name, receiver.transform);
-            Make("OffIcon_GUI", button.transform, false);
+            GameObject button = GameHost.Child(receiver, name);
+            GameHost.Child(button, "OffIcon_GUI", false);
             UICheckbox checkbox = button.AddComponent<UICheckbox>();
             checkbox.eventReceiver = receiver;
             checkbox.functionName = functionName;
@@ -93,75 +87,67 @@ namespace Tests.World
 
         private static HighscorePopup HighscorePopup()
         {
-            GameObject root = Make("HighscorePopup", null, false);
+            GameObject root = GameHost.Child(null, "HighscorePopup", false);
             HighscorePopup popup = root.AddComponent<HighscorePopup>();
-            popup.fbButton = Make("FacebookButton", root.transform);
-            popup.loadingIcon = Make("Loading", root.transform);
-            popup.ConnectText = Make("ConnectText", root.transform);
-            popup.InviteText = Make("InviteText", root.transform);
-            popup.inviteAFriendIcon = Make("InviteIcon", root.transform);
-            popup.BestScoreHolder = Make("BestScore", root.transform);
-            popup.ScoreText = Make("Score", popup.BestScoreHolder.transform).AddComponent<TextMesh>();
+            popup.fbButton = GameHost.Child(root, "FacebookButton");
+            popup.loadingIcon = GameHost.Child(root, "Loading");
+            popup.ConnectText = GameHost.Child(root, "ConnectText");
+            popup.InviteText = GameHost.Child(root, "InviteText");
+            popup.inviteAFriendIcon = GameHost.Child(root, "InviteIcon");
+            popup.BestScoreHolder = GameHost.Child(root, "BestScore");
+            popup.ScoreText = GameHost.Child(popup.BestScoreHolder, "Score").AddComponent<TextMesh>();
             popup.GradientsHolder = new GameObject[0];
-            popup.highscoreBoxParent = Make("Boxes", root.transform);
-            popup.highscoreBoxPrefab = Make("HighscoreBox", null, false);
-            popup.highscoreBoxPrefab.AddComponent<HighscoreListPosition>().Image = Make("Image", popup.highscoreBoxPrefab.transform).AddComponent<FriendImage>();
+            popup.highscoreBoxParent = GameHost.Child(root, "Boxes");
+            popup.highscoreBoxPrefab = GameHost.Child(null, "HighscoreBox", false);
+            popup.highscoreBoxPrefab.AddComponent<HighscoreListPosition>().Image = GameHost.Child(popup.highscoreBoxPrefab, "Image").AddComponent<FriendImage>();
             return popup;
         }
 
         private static LevelPopup LevelPopup(HighscorePopup highscores)
         {
-            GameObject root = Make("LevelPopup", null, false);
+            GameObject root = GameHost.Child(null, "LevelPopup", false);
             LevelPopup popup = root.AddComponent<LevelPopup>();
             popup.HighscorePopup = highscores;
-            popup.LevelName = Make("LevelName", root.transform).AddComponent<TextMesh>();
+            popup.LevelName = GameHost.Child(root, "LevelName").AddComponent<TextMesh>();
             popup.TargetScore = new GameObject[3];
             popup.Stars = new UISprite[3];
             for (int i = 0; i < 3; i++)
             {
-                popup.TargetScore[i] = Make("TargetScore" + (i + 1), root.transform);
-                Make("Text", popup.TargetScore[i].transform).AddComponent<TextMesh>();
-                popup.Stars[i] = Make("Star" + (i + 1), root.transform).AddComponent<UISprite>();
+                popup.TargetScore[i] = GameHost.Child(root, "TargetScore" + (i + 1));
+                GameHost.Child(popup.TargetScore[i], "Text").AddComponent<TextMesh>();
+                popup.Stars[i] = GameHost.Child(root, "Star" + (i + 1)).AddComponent<UISprite>();
             }
-            popup.Score = Make("ScoreIcon", root.transform);
-            popup.Flower = Make("FlowerIcon", root.transform);
-            popup.Star = Make("StarIcon", root.transform);
-            popup.ClearAll = Make("ClearAllIcon", root.transform);
-            popup.Acorn = Make("AcornIcon", root.transform);
-            popup.GoalTextOneLine = Make("GoalTextOneLine", root.transform);
-            Make("Text", popup.GoalTextOneLine.transform).AddComponent<TextMesh>();
-            popup.GoalTextTwoLine = Make("GoalTextTwoLine", root.transform);
-            Make("TextLine_1", popup.GoalTextTwoLine.transform).AddComponent<TextMesh>();
-            Make("TextLine_2", popup.GoalTextTwoLine.transform).AddComponent<TextMesh>();
+            popup.Score = GameHost.Child(root, "ScoreIcon");
+            popup.Flower = GameHost.Child(root, "FlowerIcon");
+            popup.Star = GameHost.Child(root, "StarIcon");
+            popup.ClearAll = GameHost.Child(root, "ClearAllIcon");
+            popup.Acorn = GameHost.Child(root, "AcornIcon");
+            popup.GoalTextOneLine = GameHost.Child(root, "GoalTextOneLine");
+            GameHost.Child(popup.GoalTextOneLine, "Text").AddComponent<TextMesh>();
+            popup.GoalTextTwoLine = GameHost.Child(root, "GoalTextTwoLine");
+            GameHost.Child(popup.GoalTextTwoLine, "TextLine_1").AddComponent<TextMesh>();
+            GameHost.Child(popup.GoalTextTwoLine, "TextLine_2").AddComponent<TextMesh>();
 
-            GameObject friends = Make("FriendsOnLevel", root.transform);
+            GameObject friends = GameHost.Child(root, "FriendsOnLevel");
             FriendsOnLevel friendsOnLevel = friends.AddComponent<FriendsOnLevel>();
-            friendsOnLevel.TopContainer = Make("Top", friends.transform);
-            friendsOnLevel.MiddleContainer = Make("Middle", friends.transform);
-            friendsOnLevel.BottomContainer = Make("Bottom", friends.transform);
+            friendsOnLevel.TopContainer = GameHost.Child(friends, "Top");
+            friendsOnLevel.MiddleContainer = GameHost.Child(friends, "Middle");
+            friendsOnLevel.BottomContainer = GameHost.Child(friends, "Bottom");
             popup.friendsOnLevel = friendsOnLevel;
 
             for (int i = 0; i < 3; i++)
             {
-                GameObject slot = Make("Boost" + (i + 1), root.transform);
+                GameObject slot = GameHost.Child(root, "Boost" + (i + 1));
                 slot.transform.localPosition = new Vector3(i - 1, -2, 0);
-                Make("Quantity", slot.transform).AddComponent<TextMesh>();
-                Make("Checkbox", slot.transform).AddComponent<UICheckbox>();
-                Make("Lock", slot.transform);
-                Make("BoosterBG", slot.transform);
-                Make("BoosterBG_Locked", slot.transform);
-                Make("FlatBG_GUI", slot.transform);
+                GameHost.Child(slot, "Quantity").AddComponent<TextMesh>();
+                GameHost.Child(slot, "Checkbox").AddComponent<UICheckbox>();
+                GameHost.Child(slot, "Lock");
+                GameHost.Child(slot, "BoosterBG");
+                GameHost.Child(slot, "BoosterBG_Locked");
+                GameHost.Child(slot, "FlatBG_GUI");
                 slot.AddComponent<BoostCheckbox>();
             }
             return popup;
-        }
-
-        private static GameObject Make(string name, Transform parent, bool active = true)
-        {
-            GameObject g = new GameObject(name);
-            g.transform.parent = parent;
-            g.SetActive(active);
-            return g;
         }
     }
 }

@@ -62,6 +62,8 @@ namespace Tests.Game
             Log.Clear();
             EngineHost.LogHandler = line => { lock (Log) { Log.Add(line); } };
             EngineHost.SetLoadedLevel("loadScreen");
+            // The game state is a static too: a new test starts with its default, as a new process would.
+            GameStateContainer.currentState = default(GameState);
         }
 
         /// <summary>Fresh, then the loadScreen scene's root object, as the Player makes it.</summary>

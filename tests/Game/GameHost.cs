@@ -62,6 +62,8 @@ namespace Tests.Game
             Log.Clear();
             EngineHost.LogHandler = line => { lock (Log) { Log.Add(line); } };
             EngineHost.SetLoadedLevel("loadScreen");
+            // The game state is a static too: a new test starts with its default, as a new process would.
+            GameStateContainer.currentState = default(GameState);
         }
 
         /// <summary>Fresh, then the loadScreen scene's root object, as the Player makes it.</summary>
@@ -93,11 +95,11 @@ namespace Tests.Game
             return JObject.Parse(reply.Content.ReadAsStringAsync().Result);
         }
 
-        /// <summary>A new object under parent, as a scene holds it.</summary>
+        /// <summary>A new object under parent (a root object when parent is null), as a scene holds it.</summary>
         public static GameObject Child(GameObject parent, string name, bool active = true)
         {
             GameObject g = new GameObject(name);
-            g.transform.parent = parent.transform;
+            g.transform.parent = parent != null ? parent.transform : null;
             g.SetActive(active);
             return g;
         }

@@ -277,7 +277,8 @@ namespace Tests.Gameplay
             popup.highscorePopup = Highscores(root);
         }
 
-        private static HighscorePopup Highscores(GameObject parent)
+        /// <summary>The highscore popup (inactive until opened) with its box template, under parent.</summary>
+        internal static HighscorePopup Highscores(GameObject parent)
         {
             GameObject root = GameHost.Child(parent, "Highscores");
             root.SetActive(false);

@@ -1,4 +1,5 @@
 using Tests.Game;
+using Tests.Gameplay;
 using Tests.Tutorials;
 using UnityEngine;
 using Xunit;
@@ -49,7 +50,7 @@ namespace Tests.World
             GameObject menuObject = GameHost.Child(null, "MainMenu");
             MainMenu menu = menuObject.AddComponent<MainMenu>();
             menu.gameModePopup = GameModePopup();
-            menu.popup = LevelPopup(HighscorePopup());
+            menu.popup = LevelPopup(GameScene.Highscores(null));
             menu.mainGUI = GameHost.Child(null, "MainGUI");
             menu.leftArrow = GameHost.Child(menu.mainGUI, "LeftArrow");
             menu.rightArrow = GameHost.Child(menu.mainGUI, "RightArrow");
@@ -102,24 +103,6 @@ namespace Tests.World
             checkbox.eventReceiver = receiver;
             checkbox.functionName = functionName;
             return checkbox;
-        }
-
-        private static HighscorePopup HighscorePopup()
-        {
-            GameObject root = GameHost.Child(null, "HighscorePopup", false);
-            HighscorePopup popup = root.AddComponent<HighscorePopup>();
-            popup.fbButton = GameHost.Child(root, "FacebookButton");
-            popup.loadingIcon = GameHost.Child(root, "Loading");
-            popup.ConnectText = GameHost.Child(root, "ConnectText");
-            popup.InviteText = GameHost.Child(root, "InviteText");
-            popup.inviteAFriendIcon = GameHost.Child(root, "InviteIcon");
-            popup.BestScoreHolder = GameHost.Child(root, "BestScore");
-            popup.ScoreText = GameHost.Child(popup.BestScoreHolder, "Score").AddComponent<TextMesh>();
-            popup.GradientsHolder = new GameObject[0];
-            popup.highscoreBoxParent = GameHost.Child(root, "Boxes");
-            popup.highscoreBoxPrefab = GameHost.Child(null, "HighscoreBox", false);
-            popup.highscoreBoxPrefab.AddComponent<HighscoreListPosition>().Image = GameHost.Child(popup.highscoreBoxPrefab, "Image").AddComponent<FriendImage>();
-            return popup;
         }
 
         private static LevelPopup LevelPopup(HighscorePopup highscores)

@@ -1,3 +1,4 @@
+using System.Linq;
 using Assets.Cysavan.Flowerpop.GUI.IngamePopups;
 using Assets.Cysavan.Flowerpop.GUI.IngamePopups.LevelComplete;
 using Tests.Game;
@@ -316,6 +317,24 @@ namespace Tests.Gameplay
             GameHost.Child(objective, "Background").AddComponent<UISprite>();
             GameHost.Child(objective, "Line").AddComponent<UISprite>();
             return objective;
+        }
+
+        /// <summary>The pegs still on the board and not hit to death, left to right.</summary>
+        internal static PegBase[] Pegs()
+        {
+            return Object.FindObjectsOfType<PegBase>().Where(p => p.gameObject.activeInHierarchy && !p.isDestroyed && !p.ScheduledForKill()).OrderBy(p => p.transform.position.x).ToArray();
+        }
+
+        /// <summary>A flower peg that is not a goal and not the combo peg.</summary>
+        internal static PegBase Flower()
+        {
+            return Pegs().First(p => p is NormalPeg n && p.pegType == PegType.NORMAL && !p.isRequired && !n.IsCombo());
+        }
+
+        /// <summary>The level's objective counter, as the HUD shows it.</summary>
+        internal static string Progress(LevelData data)
+        {
+            return data.mapSettings.Objective.ProgressCounterText(data.mapSettings);
         }
     }
 }

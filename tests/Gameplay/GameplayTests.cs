@@ -8,23 +8,6 @@ namespace Tests.Gameplay
 {
     public class GameplayTests
     {
-        /// <summary>The pegs still on the board and not hit to death, left to right.</summary>
-        private static PegBase[] Pegs()
-        {
-            return Object.FindObjectsOfType<PegBase>().Where(p => p.gameObject.activeInHierarchy && !p.isDestroyed && !p.ScheduledForKill()).OrderBy(p => p.transform.position.x).ToArray();
-        }
-
-        /// <summary>A flower peg that is not a goal and not the combo peg.</summary>
-        private static PegBase Flower()
-        {
-            return Pegs().First(p => p is NormalPeg n && p.pegType == PegType.NORMAL && !p.isRequired && !n.IsCombo());
-        }
-
-        private static string Progress(LevelData data)
-        {
-            return data.mapSettings.Objective.ProgressCounterText(data.mapSettings);
-        }
-
         private static GameObject Popup(string name)
         {
             return GameObject.Find("GUI").transform.Find(name).gameObject;
@@ -35,7 +18,7 @@ namespace Tests.Gameplay
         {
             LevelData data = GameScene.Play(11);
             GUIController hud = GUIController.CurrentGUI;
-            PegBase[] pegs = Pegs();
+            PegBase[] pegs = GameScene.Pegs();
             Assert.Equal(12, pegs.Length);
 
             Ball ball = GameScene.Shoot();
@@ -49,7 +32,7 @@ namespace Tests.Gameplay
             Assert.Equal(700 + 20 * 28, data.currentScore);
             Assert.True(hud.OneStar.activeSelf);
             Assert.False(hud.TwoStars.activeSelf);
-            Assert.Equal("7/12", Progress(data));
+            Assert.Equal("7/12", GameScene.Progress(data));
             for (int i = 7; i < 12; i++)
             {
                 GameScene.Hit(ball, pegs[i].gameObject);
@@ -81,7 +64,7 @@ namespace Tests.Gameplay
             for (int shot = 0; shot < balls; shot++)
             {
                 Ball ball = GameScene.Shoot();
-                GameScene.Hit(ball, Flower().gameObject);
+                GameScene.Hit(ball, GameScene.Flower().gameObject);
                 GameScene.Fly(0.6f);
                 GameScene.Drop(ball);
                 // The turn ends once the ball is gone: the hits of the shot are counted again from 0.
@@ -102,14 +85,14 @@ namespace Tests.Gameplay
         public void BluePegsLevelIsWonWhenTheyAreClearAndTheScoreReachedThenShotsLeftAndPegsTurnToBonus()
         {
             LevelData data = GameScene.Play(10);
-            Assert.Equal("0/6", Progress(data));
+            Assert.Equal("0/6", GameScene.Progress(data));
 
             Ball ball = GameScene.Shoot();
-            foreach (PegBase blue in Pegs().Where(p => p.isRequired))
+            foreach (PegBase blue in GameScene.Pegs().Where(p => p.isRequired))
             {
                 GameScene.Hit(ball, blue.gameObject);
             }
-            Assert.Equal("6/6", Progress(data));
+            Assert.Equal("6/6", GameScene.Progress(data));
             Assert.True(data.mapSettings.Objective.IsObjectiveReached);
             // Blue pegs cleared, yet 1200 + 420 is short of the target of 1700: not won yet.
             Assert.Equal(1620, data.currentScore);
@@ -118,7 +101,7 @@ namespace Tests.Gameplay
             Assert.Equal(ObjectiveProgress.Status.Complete, progress.ObjectiveTwoStatus);
             Assert.NotEqual(GameState.WIN_BONUS_MODE, GameStateContainer.currentState);
 
-            GameScene.Hit(ball, Flower().gameObject);
+            GameScene.Hit(ball, GameScene.Flower().gameObject);
             Assert.Equal(GameState.WIN_BONUS_MODE, GameStateContainer.currentState);
             int score = data.currentScore;
             int ballsLeft = data.NumBalls;
@@ -145,25 +128,25 @@ namespace Tests.Gameplay
         {
             // Golden nuts are collected when they fall out at the bottom.
             LevelData data = GameScene.Play(13);
-            Assert.Equal("0/2", Progress(data));
+            Assert.Equal("0/2", GameScene.Progress(data));
             foreach (GoldenNutPeg nut in Object.FindObjectsOfType<GoldenNutPeg>())
             {
                 GameScene.Collide(nut.gameObject, GameObject.FindGameObjectWithTag("Finish"));
             }
             Assert.True(GameHost.RunUntil(() => data.currentScore == 2000, 2));
-            Assert.Equal("2/2", Progress(data));
+            Assert.Equal("2/2", GameScene.Progress(data));
             Assert.True(data.mapSettings.Objective.IsObjectiveReached);
             Assert.NotEqual(GameState.WIN_BONUS_MODE, GameStateContainer.currentState);
 
             // Stars are crushed by a hit and counted; the level goes on while balls are left.
             data = GameScene.Play(-1);
-            Assert.Equal("0/4", Progress(data));
+            Assert.Equal("0/4", GameScene.Progress(data));
             Ball ball = GameScene.Shoot();
             foreach (StarPeg star in Object.FindObjectsOfType<StarPeg>().Where(s => !s.IsCombo()).Take(4))
             {
                 GameScene.Hit(ball, star.gameObject);
             }
-            Assert.Equal("4/4", Progress(data));
+            Assert.Equal("4/4", GameScene.Progress(data));
             Assert.True(data.mapSettings.Objective.IsObjectiveReached);
             Assert.NotEqual(GameState.WIN_BONUS_MODE, GameStateContainer.currentState);
         }
@@ -238,12 +221,12 @@ namespace Tests.Gameplay
 
             // It lands on the middle peg of the top row: its neighbours 4.8 away go with it, the
             // row below, 6 away, stays.
-            PegBase[] before = Pegs();
+            PegBase[] before = GameScene.Pegs();
             GameObject target = before.First(p => p.transform.position.x < 0 && p.transform.position.x > -3 && p.transform.position.y > 8).gameObject;
             GameScene.Fly(0.6f);
             stick.transform.position = target.transform.position;
             GameScene.Collide(stick.gameObject, target);
-            PegBase[] left = Pegs();
+            PegBase[] left = GameScene.Pegs();
             Assert.Equal(before.Length - 3, left.Length);
             Assert.DoesNotContain(target.GetComponent<PegBase>(), left);
             Assert.All(before.Except(left), p => Assert.True(Vector3.Distance(p.transform.position, target.transform.position) < 5));

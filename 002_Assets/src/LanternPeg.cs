@@ -35,14 +35,14 @@ public class LanternPeg : PegBase {
 
     /// <summary>
     /// Polled every 0.1s rather than each frame. A lantern that rises above y 27 wraps 45 units
-    /// down, then steps down by twice its height until its sphere overlaps nothing.
+    /// down, then steps down by twice its height until its sphere overlaps nothing but itself.
     /// </summary>
     IEnumerator CheckBounds() {
         while (true) {
             yield return new WaitForSeconds(0.1f);
             if (transform.position.y > 27) {
                 transform.position -= Vector3.up * 45;
-                while (Physics.OverlapSphere(transform.position, collider.bounds.extents.y).Length > 0) {
+                while (Physics.OverlapSphere(transform.position, collider.bounds.extents.y).Length > 1) {
                     transform.position -= Vector3.up * collider.bounds.size.y * 2;
                 }
             }

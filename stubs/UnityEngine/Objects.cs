@@ -82,7 +82,10 @@ namespace UnityEngine
                     }
                 }
             }
-            return found.ToArray();
+            // An array of the type asked for, as the engine gives, so callers may cast it.
+            Object[] typed = (Object[])Array.CreateInstance(type, found.Count);
+            found.CopyTo(typed);
+            return typed;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o); }

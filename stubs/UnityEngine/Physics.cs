@@ -150,7 +150,8 @@ namespace UnityEngine
                     enter = Mathf.Max(enter, Mathf.Min(t1, t2));
                     exit = Mathf.Min(exit, Mathf.Max(t1, t2));
                 }
-                if (enter <= exit)
+                // A ray does not find the collider it starts inside.
+                if (enter <= exit && (radius > 0 || enter > 0))
                 {
                     hits.Add(new KeyValuePair<float, RaycastHit>(enter, new RaycastHit { collider = c, point = Closest(c.bounds, origin + d * enter) }));
                 }

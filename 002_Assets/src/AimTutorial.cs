@@ -112,7 +112,7 @@ public class AimTutorial : SweetMonoBehaviour
         {
             return;
         }
-        if (GameStateContainer.currentState == GameState.WON_LEVEL)
+        if (GameStateContainer.currentState == GameState.WIN_BONUS_MODE)
         {
             this.Stop();
             return;

@@ -16,6 +16,5 @@ public enum GameState
     LOCATIONMAP,
     WIN,
     WIN_BONUS_MODE,
-    WON_LEVEL,
     LOSE,
 }

@@ -48,7 +48,8 @@ namespace Tests.Gameplay
             Assert.True(lantern.stopped);
             Assert.False(lantern.halo.activeSelf);
             Assert.False(lantern.trail.enableEmission);
-            Assert.Same(lantern.unlitMaterial, lantern.meshRenderer.material);
+            // The renderer draws its own copy of the assigned material.
+            Assert.Equal(lantern.unlitMaterial.name + "(Clone)", lantern.meshRenderer.material.name);
             GameScene.Hit(ball, lantern.gameObject);
             Assert.True(lantern.stopped);
 
@@ -56,7 +57,7 @@ namespace Tests.Gameplay
             GameScene.Hit(ball, lantern.gameObject);
             Assert.False(lantern.stopped);
             Assert.True(lantern.halo.activeSelf);
-            Assert.Same(lantern.litMaterial, lantern.meshRenderer.material);
+            Assert.Equal(lantern.litMaterial.name + "(Clone)", lantern.meshRenderer.material.name);
 
             // Lit, it rises; past the top it comes back 45 lower.
             Time.timeScale = 4;

@@ -34,9 +34,26 @@ namespace Tests.Tutorials
         /// <summary>The aim tutorial, under the HUD camera as the loader puts it.</summary>
         public static AimTutorial AimTutorial()
         {
-            GameObject aim = (GameObject)Object.Instantiate(Resources.Load("Tutorials/AimTutorial"));
-            aim.transform.parent = GameObject.Find("GUI Camera").transform;
-            return aim.GetComponent<AimTutorial>();
+            return Loaded("Tutorials/AimTutorial").GetComponent<AimTutorial>();
+        }
+
+        /// <summary>The flower-pop bonus tutorial, which the loader puts under the HUD camera on level three in variant b.</summary>
+        public static FlowerPopBonusTutorial FlowerPopBonus()
+        {
+            return Loaded("Tutorials/FlowerPopBonus").GetComponent<FlowerPopBonusTutorial>();
+        }
+
+        /// <summary>The level's "mask" aid, showing the cannon through the mask.</summary>
+        public static void CannonMask()
+        {
+            new GameObject("Mask").AddComponent<DarkenAndHighlightChildren>().MaskCannon = true;
+        }
+
+        private static GameObject Loaded(string path)
+        {
+            GameObject loaded = (GameObject)Object.Instantiate(Resources.Load(path));
+            loaded.transform.parent = GameObject.Find("GUI Camera").transform;
+            return loaded;
         }
     }
 }

@@ -88,19 +88,28 @@ namespace Tests.Tutorials
             Assert.True(GameHost.RunUntil(() => box.Text.text == TextResource.GetString("tutorial.levelOneSwipe1") && box.NextButton.activeInHierarchy, 6));
             Tap();
             Assert.True(GameHost.RunUntil(() => aim.HandPress.activeSelf, 3));
+
+            // The hit that wins the level stops the tutorial: hands and animation hidden, mask released.
+            Assert.True(GameHost.RunUntil(() => box.NextButton.activeInHierarchy, 6));
+            Tap();
+            Ball ball = GameScene.Shoot();
+            foreach (PegBase peg in GameScene.Pegs())
+            {
+                GameScene.Hit(ball, peg.gameObject);
+            }
+            Assert.Equal(GameState.WIN_BONUS_MODE, GameStateContainer.currentState);
+            Assert.True(GameHost.RunUntil(() => !aim.Hand.activeSelf && !aim.HandPress.activeSelf && !aim.tutorialAnimation.activeSelf && Object.FindObjectOfType<MaskingHelper>() == null, 3));
         }
 
         [Fact]
-        public void TheFlowerPopIntroductionMasksTheCannonUntilNextThenAFlowerPopMasksTheNut()
+        public void TheFlowerPopIntroductionMasksTheCannonUntilNextThenAFlowerPopMasksTheNutThenTheBonusTutorialFollows()
         {
             LevelData level = GameScene.Play(3);
-            // Level three's file holds only goal flowers and rubber pegs: a flower that can carry
-            // the nut is set on the board as a level file places it.
-            Object.Instantiate(GameLibrary.GetPeg("Peg"), new Vector3(0, 0, 49), Quaternion.identity);
-            // The level's scene: its mask aid, showing the cannon frozen on the flowers, and the
-            // listener that opens the second flower-pop tutorial on the first flower hit.
-            new GameObject("Mask").AddComponent<DarkenAndHighlightChildren>().MaskCannon = true;
+            // The level's scene: its mask aid, showing the cannon frozen on the flowers, the listener
+            // that opens the second flower-pop tutorial on the first flower hit, and the bonus tutorial.
+            LevelTutorialScene.CannonMask();
             new GameObject("PegHitListener").AddComponent<PegHitListener>().tutorial = TutorialInvokeTypes.Second_time_flower_pop_introduktion;
+            FlowerPopBonusTutorial bonus = LevelTutorialScene.FlowerPopBonus();
             DialogueBox box = DialogueBox.Instance();
             GameObject cannon = level.mainCannon.gameObject;
 
@@ -115,7 +124,7 @@ namespace Tests.Tutorials
             Assert.True(box.BGAlphaLayer.activeSelf);
             Assert.True(GameHost.RunUntil(() => !box.DialogueCamera.gameObject.activeSelf, 3));
 
-            // The nut carried into a flower pops it; the tutorial masks that nut.
+            // The level's own flowers carry the nut; carried into a flower it pops it, and the tutorial masks that nut.
             GameObject nut = level.comboPeg[0];
             Assert.NotNull(nut);
             Ball ball = GameScene.Shoot();
@@ -123,9 +132,47 @@ namespace Tests.Tutorials
             GameScene.Hit(ball, Object.FindObjectsOfType<NormalPeg>().First(p => p.pegType == PegType.NORMAL && !p.IsCombo()).gameObject);
 
             Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<MaskingHelper>() != null, 3));
-            GameObject masked = Object.FindObjectOfType<MaskingHelper>().MaskedObjects[0];
+            MaskingHelper mask = Object.FindObjectOfType<MaskingHelper>();
+            GameObject masked = mask.MaskedObjects[0];
+            Assert.Equal("AcornPeg", masked.name);
             Assert.Same(nut, masked.transform.parent.parent.gameObject);
             Assert.Equal(LayerMask.NameToLayer("MaskLayer"), masked.layer);
+            // The first mask faded out its own copy of the grey material: this one fades in to the material's alpha.
+            float alpha = ((Material)Resources.Load("MaskGreyMaterial")).color.a;
+            Assert.True(alpha > 0);
+            Assert.True(GameHost.RunUntil(() => mask.GetComponentInChildren<Maskable>().renderer.material.color.a == alpha, 2));
+
+            Assert.True(GameHost.RunUntil(() => box.NextButton.activeInHierarchy, 6));
+            Tap();
+            Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<MaskingHelper>() == null, 3));
+            Assert.Equal(LayerMask.NameToLayer("Default"), masked.layer);
+            Assert.True(GameHost.RunUntil(() => box.Text.text == TextResource.GetString("tutorial.Third_time_flower_pop_introduktion.1"), 3));
+            Assert.True(bonus.Tutorial.activeSelf);
+        }
+
+        [Fact]
+        public void TheHiveTutorialFiresAtTheHiveThenMasksTheBeesItSendsOut()
+        {
+            LevelData level = GameScene.Play(12);
+            // The level's scene: its mask aid, the shot the tutorial fires and the bee mask.
+            LevelTutorialScene.CannonMask();
+            new GameObject("AutoShoot").AddComponent<TutorialAutoShoot>().name = "autoshoot";
+            new GameObject("MaskBees").AddComponent<MaskBees>();
+            DialogueBox box = DialogueBox.Instance();
+
+            Assert.True(GameHost.RunUntil(() => box.NextButton.activeInHierarchy && level.comboPeg[0] != null, 6));
+            Tap();
+            Assert.True(GameHost.RunUntil(() => Object.FindObjectOfType<Ball>() != null, 3));
+            // The fired ball starts on the next frame and carries the nut into the hive.
+            EngineHost.RunFrame();
+            Ball ball = Object.FindObjectOfType<Ball>();
+            GameScene.Hit(ball, level.comboPeg[0]);
+            GameScene.Hit(ball, Object.FindObjectOfType<HivePeg>().gameObject);
+
+            Assert.True(GameHost.RunUntil(() => box.Text.text.Replace("\n", " ") == TextResource.GetString("tutorial.First_time_hive_peg_introduction.2"), 5));
+            AngryBeePeg[] bees = Object.FindObjectsOfType<AngryBeePeg>();
+            Assert.NotEmpty(bees);
+            Assert.All(bees, bee => Assert.Equal(LayerMask.NameToLayer("MaskLayer"), bee.GetComponentInChildren<Renderer>().gameObject.layer));
         }
 
         [Fact]

@@ -172,7 +172,7 @@ namespace Tests.World
             Assert.False(modePopup.gameObject.activeSelf);
             Assert.Equal(1, Time.timeScale);
 
-            // Level 5 again, then level 6, whose Blue Pegs goal level 4 had first.
+            // Level 5 again, then level 6, whose Blue Pegs goal level 3 had first.
             foreach (int level in new[] { 5, 6 })
             {
                 menu.popup.ClosePopup();

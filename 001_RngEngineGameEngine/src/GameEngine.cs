@@ -66,13 +66,24 @@ namespace RngEngine.GameEngine
                 }
                 catch (Exception e)
                 {
-                    FileInfo file = new FileInfo(@"c:\rng-error.log");
-                    // OpenOrCreate without seeking writes from the start of the file, overwriting
-                    // earlier bytes instead of appending.
-                    using (FileStream stream = file.Open(FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read))
-                    using (StreamWriter writer = new StreamWriter(stream))
+                    try
                     {
-                        writer.WriteLine(DateTime.Now + ": Module " + moduleKey + " failed with the following exception:\r\n" + e.ToString());
+                        FileInfo file = new FileInfo(@"c:\rng-error.log");
+                        // OpenOrCreate without seeking writes from the start of the file, overwriting
+                        // earlier bytes instead of appending.
+                        using (FileStream stream = file.Open(FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read))
+                        using (StreamWriter writer = new StreamWriter(stream))
+                        {
+                            writer.WriteLine(DateTime.Now + ": Module " + moduleKey + " failed with the following exception:\r\n" + e.ToString());
+                        }
+                    }
+                    catch (IOException)
+                    {
+                        // Logging is best effort; the next module is still tried.
+                    }
+                    catch (UnauthorizedAccessException)
+                    {
+                        // Logging is best effort; the next module is still tried.
                     }
                 }
             }

@@ -45,6 +45,14 @@ namespace Tests.Library
             request.RngModuleKeys.Add("fixed");
             Assert.Equal(5m, engine.GenerateResult(request, Guid.NewGuid().ToString()).TotalWin);
 
+            // Another failure writing the error log at the same time does not stop the fallback.
+            using (File.Open(@"c:\rng-error.log", FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
+            {
+                var whileLogged = new RngRequest(xml, new[] { 1 }, 1m, "broken");
+                whileLogged.RngModuleKeys.Add("fixed");
+                Assert.Equal(5m, engine.GenerateResult(whileLogged, Guid.NewGuid().ToString()).TotalWin);
+            }
+
             var onlyBroken = new RngRequest(xml, new[] { 1 }, 1m, "broken");
             var error = Assert.Throws<Exception>(() => engine.GenerateResult(onlyBroken, Guid.NewGuid().ToString()));
             Assert.Equal("None of the selected RNG modules are available.", error.Message);

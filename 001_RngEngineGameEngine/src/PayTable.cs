@@ -79,10 +79,10 @@ namespace RngEngine.GameEngine
                     select l));
 
                 // Free lines are added even when not requested; a free line that is also requested
-                // is checked twice.
+                // is checked once.
                 linesToCheck.AddRange((
                     from l in Lines
-                    where l.Free
+                    where l.Free && !rngRequest.LineNumbers.Contains(l.Id)
                     select l));
             }
                 

@@ -54,6 +54,9 @@ namespace Tests.Library
             Assert.Equal(3m, payout.Amount);
             Assert.Equal(3m, response.TotalWin);
 
+            var freeLineRequested = TestPayTables.Spin(TestPayTables.Xml(1, false, lines, Pay(9, 3, 2), scatter), new[] { 9, 0, 9, 0, 9 }, new[] { 1, 10 }, 0.5m);
+            Assert.Equal(10, Assert.Single(freeLineRequested.LinePayouts).LineId);
+
             var noLines = TestPayTables.Spin(TestPayTables.Xml(1, false, lines, Pay(9, 3, 2), scatter), new[] { 9, 0, 9, 0, 9 }, new int[0]);
             Assert.Empty(noLines.LinePayouts);
             Assert.Equal(0m, noLines.TotalWin);

@@ -310,6 +310,17 @@ public class AdventureFrameworkGrandWizard : SweetMonoBehaviour
             return;
         }
         JSONObject json = new JSONObject(request.response.Text);
+        // Success is false for an empty body, one containing "exception" in any case, or one
+        // without a token.
+        bool userAuthenticated = !(String.IsNullOrEmpty(request.response.Text) || request.response.Text.ToLower().Contains("exception")) && json["Token"] != null;
+        if (!userAuthenticated)
+        {
+            if (UserAuthenticated != null)
+            {
+                UserAuthenticated(this, new UserAuthenticatedEventArgs() { Success = false });
+            }
+            return;
+        }
         AuthToken = json["Token"].str;
 
         if (FB.IsLoggedIn)
@@ -324,8 +335,6 @@ public class AdventureFrameworkGrandWizard : SweetMonoBehaviour
 
         if (UserAuthenticated != null)
         {
-            // Success is false for an empty body or one containing "exception" in any case.
-            bool userAuthenticated = !(request.response == null || String.IsNullOrEmpty(request.response.Text) || request.response.Text.ToLower().Contains("exception"));
             UserAuthenticated(this, new UserAuthenticatedEventArgs() { Success = userAuthenticated });
         }
 

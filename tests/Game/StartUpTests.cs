@@ -48,6 +48,17 @@ namespace Tests.Game
         }
 
         [Fact]
+        public void ASignInTheServerRefusesStartsWithoutAuthenticationAtOnce()
+        {
+            AdventureFrameworkGrandWizard wizard = GameHost.Start();
+            // The server refuses an empty device id with an error body that holds no token.
+            PlayerPrefs.SetString("MobileId", string.Empty);
+
+            Assert.True(GameHost.RunUntil(() => Application.loadedLevelName == "game_scene", 5));
+            Assert.False(wizard.IsAuthenticated);
+        }
+
+        [Fact]
         public void LocalizedTextComesFromTheEnglishTableOrMarksAMissingKey()
         {
             GameHost.Start();

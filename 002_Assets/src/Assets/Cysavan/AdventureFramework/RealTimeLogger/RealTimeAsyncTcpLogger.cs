@@ -90,8 +90,8 @@ namespace Assets.Cysavan.AdventureFramework.RealTimeLogger
         {
             try
             { 
-                // Only the first address returned is used.
-                trackingServer = Dns.EndGetHostEntry(ar).AddressList[0];
+                // Only the first IPv4 address returned is used.
+                trackingServer = Array.Find(Dns.EndGetHostEntry(ar).AddressList, a => a.AddressFamily == AddressFamily.InterNetwork);
 
                 if (verbose)
                 {

@@ -461,7 +461,7 @@ public class Ball : SweetMonoBehaviour, ITeleportabel {
 					// motion cancels it.
 					if(going && GameStateContainer.currentState == GameState.RUNNING) {
 						GameStateContainer.currentState = GameState.RUNNING_CHECKFORSLOWMO_SPECIAL;
-					} else 	if (GameStateContainer.currentState == GameState.RUNNING_CHECKFORSLOWMO_SPECIAL || GameStateContainer.currentState == GameState.RUNNING_SLOWMO_SPECIAL){
+					} else 	if (!going && (GameStateContainer.currentState == GameState.RUNNING_CHECKFORSLOWMO_SPECIAL || GameStateContainer.currentState == GameState.RUNNING_SLOWMO_SPECIAL)){
 						GameStateContainer.currentState = GameState.RUNNING;
 					}
 				}

@@ -80,8 +80,8 @@ public class BeeProjectile : SweetMonoBehaviour {
             }
         }
 
-        // If the peg has no PegBase, peg is null and this line throws.
-        if(peg.pegType == PegType.SMALLCANDY) {
+        // If the peg has no PegBase, peg is null and the small candy check is skipped.
+        if(peg != null && peg.pegType == PegType.SMALLCANDY) {
             other.GetComponent<SmallCandyPeg>().Destroy();
         }
 

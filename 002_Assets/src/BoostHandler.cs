@@ -36,9 +36,9 @@ public class BoostHandler : SweetMonoBehaviour
 
 		// If there is already a BoostManager in the game, don't let this one be the singleton.
 		GameObject result = GameObject.Find("BoostManager");
-		// Whatever object is named BoostManager supplies the instance, even if it is not this
-		// object.
-		if(result != null)
+		// When no instance is set yet, whatever object is named BoostManager supplies it, even if
+		// it is not this object.
+		if(result != null && instance == null)
 			instance = result.GetComponent<BoostHandler>();
 		
 		// Avoid degenerative copies.

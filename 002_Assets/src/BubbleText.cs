@@ -52,7 +52,7 @@ public class BubbleText : SweetMonoBehaviour
             this.textSpeed = 1f;
             this.charsPerStep = 3;
         }
-        if (Input.GetButtonUp("Fire1"))
+        if (Input.GetButtonUp("Fire1") && this.charsPerStep != 1)
         {
             this.textSpeed = this.savedTextSpeed;
             this.charsPerStep = 1;

@@ -76,9 +76,8 @@ public class DialogueBox : SweetMonoBehaviour
 
 	public void EnQueue(DialogueInfo info, string t)
 	{
-		// Records the type of the most recently queued dialogue, not the one on screen, so the
-		// checks after a Next press follow the latest enqueue.
-		currentTutorialType = t;
+		// Stores the type with the dialogue; it becomes current when that dialogue starts running.
+		info.tutorialType = t;
 
 		queuedDialogues.Enqueue(info);
 	}
@@ -178,6 +177,7 @@ public class DialogueBox : SweetMonoBehaviour
 		DialogueCamera.gameObject.SetActive(true);
 
 		currentDialogue = dialogue;
+		currentTutorialType = dialogue.tutorialType;
 
 		BGAlphaLayer.collider.enabled = true;
 		
@@ -665,6 +665,7 @@ public class DialogueInfo
 {
 	public TutorialParser parser;
 	public float Yposition;
+	public string tutorialType;
 	
 	public DialogueInfo(TutorialParser _parser, float _Yposition)
 	{

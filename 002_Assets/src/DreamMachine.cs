@@ -437,6 +437,8 @@ public class DreamMachine : SweetMonoBehaviour
 			Destroy(currentWinObject);
 		}
 		
+		isDestroyingCurrentWinObject = false;
+		
 		foreach(MachineReel reel in reels)
 		{
 			reel.HideIcon();		

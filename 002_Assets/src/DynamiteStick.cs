@@ -19,6 +19,7 @@ public class DynamiteStick : SweetMonoBehaviour {
     public LayerMask mapLayer;
     private Vector3 previousPosition;
     private float idleTime = 0f;
+    private bool exploded = false;
     const string RICOCHET_AUDIO_NAME = "Dynamite Impact";
     private void Awake() {
         previousPosition = rigidbody.position;
@@ -83,6 +84,10 @@ public class DynamiteStick : SweetMonoBehaviour {
     /// Run destruction algorithm
     private void explode()
     {
+        if(exploded) {
+            return;
+        }
+        exploded = true;
         float totalHealth = 0; float totalHit = 0;
         foreach(Collider other in Physics.OverlapSphere(transform.position, Radius))
         {

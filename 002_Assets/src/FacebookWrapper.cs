@@ -45,6 +45,7 @@ public class FacebookWrapper : SweetMonoBehaviour
 
     // Timescale stuff
     private static float savedTimeScale = 1.0f;
+    private static bool pausedByHide = false;
 
     public static bool IsFacebookConnected { get; private set; }
     private static bool hasRunLogin = false;
@@ -227,14 +228,19 @@ public class FacebookWrapper : SweetMonoBehaviour
     {
         // Only a nonzero scale is saved, so savedTimeScale never becomes 0. For example, 1.0 is
         // saved, the scale is 0 while hidden, and 1.0 is put back on show.
-        if (!isGameShown && !Mathf.Approximately(Time.timeScale, 0))
+        if (!isGameShown)
         {
-            savedTimeScale = Time.timeScale;
-            Time.timeScale = 0;
+            if (!Mathf.Approximately(Time.timeScale, 0))
+            {
+                savedTimeScale = Time.timeScale;
+                Time.timeScale = 0;
+                pausedByHide = true;
+            }
         }
-        else
+        else if (pausedByHide)
         {
             Time.timeScale = savedTimeScale;
+            pausedByHide = false;
         }
     }
 

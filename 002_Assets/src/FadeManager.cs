@@ -34,6 +34,10 @@ public class FadeManager
         t.to = 0f;
         foreach (Transform tr in fadeInPlane.GetComponentsInChildren<Transform>())
         {
+            if (tr == fadeInPlane.transform)
+            {
+                continue;
+            }
             TweenAlpha tw = TweenAlpha.Begin(tr.gameObject, time / 3f, 0f);
             tw.from = 1f;
             tw.to = 0f;
@@ -62,6 +66,10 @@ public class FadeManager
         t.to = 1f;
         foreach (Transform tr in fadeOutPlane.GetComponentsInChildren<Transform>())
         {
+            if (tr == fadeOutPlane.transform)
+            {
+                continue;
+            }
             TweenAlpha tw = TweenAlpha.Begin(tr.gameObject, time / 3f, 0f);
             tw.from = 0f;
             tw.to = 1f;

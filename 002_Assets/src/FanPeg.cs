@@ -62,6 +62,7 @@ public class FanPeg : NormalPeg
 	public void TurnOnFan()
 	{
 		this.fanState = FanState.On;
+		airStreamScript.BlowingBackwards = false;
 		AirStream.SetActive(true);
 		rotorAnimation.Play();
 		rotorAnimation["Take 001"].speed = 2.5F;

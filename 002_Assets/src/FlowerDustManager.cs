@@ -127,9 +127,12 @@ public class FlowerDustManager : SweetMonoBehaviour
         }
         else
         {
-            // When online this only caches nothing; the server is updated through UseDust only
-            // when the amount is negative.
+            // Cached while offline or not signed in; otherwise the gain is sent to the server.
             AddDustOffline(amount);
+            if(Application.internetReachability != NetworkReachability.NotReachable && AdventureFrameworkGrandWizard.Instance.IsAuthenticated)
+            {
+                AddDust(amount);
+            }
         }
 		UserPrefs.SetInt("FlowerDust", val);
         if(val >= FlowerDustManager.MAX_TOTALDUST)
@@ -544,14 +547,16 @@ public class FlowerDustManager : SweetMonoBehaviour
     }
 
     /// <summary>
-    /// On any response the cache is cleared and the local total is taken from the server's Amount.
+    /// On a response with an Amount the cache is cleared and the local total is taken from it.
     /// </summary>
     private static void dustConsumed(HTTP.Request request)
     {
         if(request.response == null)
             return;
-        PlayerPrefs.SetInt("cachedDust", 0);
         JSONObject obj = new JSONObject(request.response.Text);
+        if(obj["Amount"] == null)
+            return;
+        PlayerPrefs.SetInt("cachedDust", 0);
         Instance.TotalDust = (int)obj["Amount"].n;
     }
 }

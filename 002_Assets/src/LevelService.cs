@@ -108,10 +108,6 @@ public static class LevelService
         {
             return;
         }
-        if (dust > 0)
-        {
-            FlowerDustManager.AddDust(dust);
-        }
         Hashtable data = new Hashtable(4);
         data.Add("Token", AdventureFrameworkGrandWizard.Instance.AuthToken);
         data.Add("Level", level);

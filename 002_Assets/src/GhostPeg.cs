@@ -216,8 +216,14 @@ public class GhostPeg : PegBase, LevelSerializer.SerializeManually {
         jsonObj.Add(new JProperty("health", health));
         jsonObj.Add(new JProperty("TrappedPegIsGoldenNut", TrappedPegIsGoldenNut));
         JArray wayPointArr = new JArray();
-        // The waypoint array is always written empty, while Deserialize expects "wayPoints" to be
-        // present and reads ids from it.
+
+        if(WaypointIds != null) {
+            foreach(int id in WaypointIds) {
+                wayPointArr.Add(id);
+            }
+        }
+
+        // Deserialize expects "wayPoints" to be present and reads ids from it.
         jsonObj.Add(new JProperty("wayPoints", wayPointArr));
         return jsonObj;
     }

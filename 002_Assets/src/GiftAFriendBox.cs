@@ -44,6 +44,7 @@ public class GiftAFriendBox : SweetMonoBehaviour
 
         if (info.Gift != null)
         {
+            giftIcon.enabled = true;
             giftIcon.spriteName = GiftManager.GetGiftIcon((GiftTypes)info.Gift.GiftType);
         }
         else
@@ -64,7 +65,7 @@ public class GiftAFriendBox : SweetMonoBehaviour
         imageSetTime = Time.time + 0.01f;
         imageIsSet = false; 
 
-        ToggleCheckBox(true);
+        ToggleCheckBox(false);
     }
 
     private void Update()

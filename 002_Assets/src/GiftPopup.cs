@@ -11,6 +11,7 @@ public class GiftPopup : SweetMonoBehaviour
     public TextMesh friendName;
     public UISprite giftIcon;
     long giftId;
+    bool localGift;
     Texture2D squirrlyIcon;
     float timer;
     bool giftAccepted;
@@ -66,10 +67,11 @@ public class GiftPopup : SweetMonoBehaviour
     public void OpenPopup(GiftInfo gift)
     {
         // From == -1 has no sending friend. It is shown with the local squirrly image and handled
-        // by id -1.
+        // by its own id.
+        localGift = gift.From == -1;
         if (gift.From == -1)
         {
-            ShowGift(-1, string.Empty, "squirrly", (GiftTypes)gift.GiftType);
+            ShowGift(gift.GiftId, string.Empty, "squirrly", (GiftTypes)gift.GiftType);
             return;
         }
 
@@ -116,9 +118,9 @@ public class GiftPopup : SweetMonoBehaviour
         giftAccepted = true;
         var t = TweenPosition.Begin(container, 0.5f, new Vector3(0, 400f, 0));
         t.method = UITweener.Method.EaseIn;
-        // Id -1 never goes through GiftManager.AcceptGift. The life is added here and the entry
+        // Local gifts never go through GiftManager.AcceptGift. The life is added here and the entry
         // removed from PendingGifts directly.
-        if (giftId == -1)
+        if (localGift)
         {
             LifeManager.AddLife(1, true);
             GiftManager.PendingGifts.Remove(giftId);

@@ -214,7 +214,7 @@ public class HighscorePopup : SweetMonoBehaviour
     }
     /// <summary>
     /// The icon appears only if loading takes longer than 0.4 seconds, and it stays up for at least
-    /// 0.7 seconds. If loading has still not finished by then, loading starts again.
+    /// 0.7 seconds. If loading has still not finished by then, it stays up until loading finishes.
     /// </summary>
     IEnumerator ShowLoadingIcon(int level)
     {
@@ -236,14 +236,11 @@ public class HighscorePopup : SweetMonoBehaviour
             yield return null;
         }
         
-        if(!finishedLoading)
+        while(!finishedLoading)
         {
-            StartCoroutine(loadHighScores(level));
+            yield return null;
         }
-        else
-        {
-            loadingIcon.SetActive(false);
-        }
+        loadingIcon.SetActive(false);
     }
     void fillDataFromHighscores(LevelHighscores nativeScores)
     {

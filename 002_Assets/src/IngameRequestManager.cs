@@ -70,13 +70,8 @@ public class IngameRequestManager
                     g.GiftValue = 1;
                     break;
             }
-            // Ids are bumped until free so Add never throws on a repeated id; a bumped id no
-            // longer matches the server's.
-            while (PendingRequests.ContainsKey(g.GiftId))
-            {
-                g.GiftId++;
-            }
-            PendingRequests.Add(g.GiftId, g);
+            // A repeated id replaces the earlier entry, so ids keep matching the server's.
+            PendingRequests[g.GiftId] = g;
         }
     }
 

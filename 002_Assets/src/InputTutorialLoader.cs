@@ -38,8 +38,8 @@ public class InputTutorialLoader : SweetMonoBehaviour
             go.transform.localPosition = new Vector3(-780, -380, 0);
         }
 
-        // MainHUD is read without a null check here, unlike above.
-        if (LevelData.MainHUD.currentLevelIndex == 3)
+        // The level index resolved above is used here as well.
+        if (lvlIndex == 3)
         {
             if (LevelData.ABLevelVariant == "b")
             {

@@ -310,14 +310,18 @@ public class LevelData : SweetMonoBehaviour
 		float spawnTime = 0;
 
 		// totalPegs must equal the number of startSpawnPeg calls below. PegActivationComplete only
-		// fires when activatedPegs reaches it exactly, and pegs skipped by the null checks never
-		// count.
+		// fires when activatedPegs reaches it exactly, so objects without an IPeg are still
+		// counted.
 		totalPegs = pegs.Length;
 		foreach (GameObject p in pegs)
 		{
 			if (p == null) continue;
 			var peg = (IPeg) p.GetComponent(typeof (IPeg));
-			if (peg == null) continue;
+			if (peg == null)
+			{
+				startSpawnPeg(p, spawnTime);
+				continue;
+			}
 			if (!peg.CanBeChanged())
 			{
 				startSpawnPeg(p, spawnTime);
@@ -819,6 +823,13 @@ public class LevelData : SweetMonoBehaviour
 			timer -= Time.deltaTime + 0.2f;
 			yield return new WaitForSeconds(0.2f);
 			goldenNuts = FindObjectsOfType<GoldenNutPeg>();
+		}
+		if (GameStateContainer.currentState == GameState.WIN_BONUS_MODE || GameStateContainer.currentState == GameState.WIN)
+			yield break;
+		if (objective.CheckWinConditions())
+		{
+			StartEndBonus();
+			yield break;
 		}
 		Lose();
 	}

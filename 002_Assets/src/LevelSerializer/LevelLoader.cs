@@ -155,9 +155,9 @@ namespace LevelSerializer {
                     string valueS = prop.Value.ToString();
 
                     int i = 0;
-                    // Any value that parses as an int is set as an int, so a float field holding a
-                    // whole number receives an int.
-                    if (int.TryParse(valueS, out i)) {
+                    // Any value that parses as an int is set as an int, unless the field is a string,
+                    // so a float field holding a whole number receives an int.
+                    if (tProp != typeof(string) && int.TryParse(valueS, out i)) {
                         fieldInfo.SetValue(component, i);
                     } else {
                         var value = Convert.ChangeType(valueS, tProp);

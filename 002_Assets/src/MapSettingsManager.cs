@@ -47,9 +47,12 @@ public class MapSettingsManager
     public static MapSettings Reset(int key)
     {
         JObject allMaps = JObject.Parse(LevelIO.ReadMapSettings());
-        // Rereads the file and replaces only this key's entry; a missing key leaves a null JObject
-        // for the constructor.
-        Instance.maps[key] = new MapSettings((JObject) allMaps["" + key], key);
+        // Rereads the file and replaces only this key's entry; a key missing from the file gets the
+        // same default settings as GetLevelSettings.
+        JToken saved = allMaps["" + key];
+        Instance.maps[key] = saved != null
+            ? new MapSettings((JObject) saved, key)
+            : new MapSettings(5, "level " + key, new LevelStars(), LevelGoals.ClearBluePegs);
         return Instance.maps[key];
     }
 
@@ -97,7 +100,7 @@ public class MapSettingsManager
 
     /// <summary>
     /// Returns the first gap after a run 1,2,3... in key enumeration order; a first key other than
-    /// 1 returns 1, and an unbroken run returns -99999.
+    /// 1 returns 1, and an unbroken run returns the index after its last key.
     /// </summary>
     public int NewLevelIndex()
     {
@@ -114,7 +117,7 @@ public class MapSettingsManager
             }
         }
 
-        return -99999;
+        return max + 1;
     }
 
     public static MapSettingsManager Instance

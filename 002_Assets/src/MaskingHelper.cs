@@ -69,6 +69,7 @@ public class MaskingHelper : SweetMonoBehaviour
 
     public static MaskingHelper CreateMask(Camera originalCamera, List<GameObject> maskedObjects, string originalLayer, float depth, string[] optionalLayers = null) {
         GameObject camHelperObj = Instantiate(originalCamera.gameObject) as GameObject;
+        camHelperObj.tag = "Untagged";
         var camHelper = camHelperObj.GetComponent<Camera>();
         MaskingHelper helperScript = camHelperObj.AddComponent<MaskingHelper>();
         camHelper.depth = depth;

@@ -118,11 +118,11 @@ public class MovingObject : SweetMonoBehaviour, SerializeManually
             {
                 if (currentWPIndex == 0)
                     movingRight = true;
-                if (currentWPIndex == waypoints.Length - 1)
+                else if (currentWPIndex == waypoints.Length - 1)
                     movingRight = false;
             }
 
-            currentWPIndex += movingRight ? 1 : -1;
+            currentWPIndex += waypoints.Length > 1 ? (movingRight ? 1 : -1) : 0;
 
             // With looping, index runs past the last waypoint only moving right, and wraps to 0.
             if (loopMovement && currentWPIndex == waypoints.Length)

@@ -66,6 +66,7 @@ public class MusicManager : SweetMonoBehaviour {
 	
 	private float soundChangeSpeed = 0.5f;
 	private float maxMusicVolume = 0.25f;
+	private float musicTargetVolume = 0.25f;
 	
 	/// <summary>
 	/// Fades run here at 0.5 volume per second; from the 0.25 cap a full fade takes about half a
@@ -92,16 +93,16 @@ public class MusicManager : SweetMonoBehaviour {
 			bonusMusicLoop.volume = music.volume = music.volume - soundChangeSpeed * Time.deltaTime;
 		}
 		if (!playBonus) {
-			// Outside the bonus, fades back up toward the cap and clamps any overshoot from a
-			// large frame time.
-			if (music.volume < maxMusicVolume || bonusMusicLoop.volume < maxMusicVolume) {
+			// Outside the bonus, fades back up toward the chosen volume and clamps any overshoot
+			// from a large frame time.
+			if (music.volume < musicTargetVolume || bonusMusicLoop.volume < musicTargetVolume) {
 				bonusMusicLoop.volume = music.volume = music.volume + soundChangeSpeed * Time.deltaTime;
 				
-				if (music.volume > maxMusicVolume) {
-					music.volume = maxMusicVolume;
+				if (music.volume > musicTargetVolume) {
+					music.volume = musicTargetVolume;
 				}
-				if (bonusMusicLoop.volume > maxMusicVolume) {
-					bonusMusicLoop.volume = maxMusicVolume;
+				if (bonusMusicLoop.volume > musicTargetVolume) {
+					bonusMusicLoop.volume = musicTargetVolume;
 				}
 			}
 		}
@@ -137,6 +138,7 @@ public class MusicManager : SweetMonoBehaviour {
 		if (volume > maxMusicVolume) {
 			volume = maxMusicVolume;
 		}
+		musicTargetVolume = volume;
 		if (!playBonus) {
 			ambience.volume = music.volume = volume;
 		}
@@ -174,6 +176,7 @@ public class MusicManager : SweetMonoBehaviour {
 		}
 		
 		worldMusicLoop.Stop();
+		musicTargetVolume = maxMusicVolume;
 		music.volume = maxMusicVolume;
 		ambience.volume = 0.15f;
 		music.pitch = 1f;

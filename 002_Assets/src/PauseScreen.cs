@@ -30,6 +30,9 @@ public class PauseScreen : MonoBehaviour, IPopup
     }
 
     public void Open() {
+        if (IsPaused) {
+            return;
+        }
         var navigate = new NavigatePopup(this);
         History.Instance.PushHistory(navigate);
     }

@@ -102,8 +102,8 @@ public class PeggleCamera : SweetMonoBehaviour {
             return;
         }
 
-        MusicManager.Instance.SetVolume(0.25f);
-        AudioManager.Instance.SetVolume(0.25f);
+        MusicManager.Instance.SetVolume(1f);
+        AudioManager.Instance.SetVolume(1f);
         slowmoSound.Stop();
         if (!AudioManager.IsMuted)
         {

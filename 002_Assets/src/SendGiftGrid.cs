@@ -66,7 +66,7 @@ public class SendGiftGrid : SweetMonoBehaviour
         // The recycled tile takes highest, then both cursors step one slot up. From right to left,
         // the row stays the same. From left to right, the row moves up one.
         lowest += MoveUp(lowest.x < 0);
-        highest += MoveUp(lowest.x < 0);
+        highest += MoveUp(highest.x < 0);
     }
 
     public void MoveToBottom(GameObject go)

@@ -280,6 +280,7 @@ public class SlotMachine : SweetMonoBehaviour {
 
 		// handle current win (won already, but without handling)
 		if(lastResult != null) {
+			CancelInvoke("HandleWin");
 			HandleWin();
 			return;
 		}

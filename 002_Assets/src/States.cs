@@ -138,6 +138,12 @@ public class BlendStateHelper : SweetMonoBehaviour
         BsControl = Shapes[0].GetComponent<BlendShapeControl>();        
     }
 
+    private void OnDisable()
+    {
+        // Deactivation stops the blend loop, so let the next UpdateHealth start a new one.
+        isLerping = false;
+    }
+
     private IEnumerator BlendLerp()
     {
         // Only one blend loop runs at a time; later hits just move lerpTarget.

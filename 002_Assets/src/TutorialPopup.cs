@@ -50,10 +50,11 @@ public class TutorialPopup : SweetMonoBehaviour {
 
     private void Update()
     {
-        if (oneShot)
+        if (oneShot && runningTutorial == this)
         {
             if (Input.GetButtonDown("Fire1") || Input.GetKeyDown(KeyCode.Escape))
             {
+                oneShot = false;
                 this.StopAllCoroutines();
                 runningTutorial = null;
                 bubbleText.text.text = "";

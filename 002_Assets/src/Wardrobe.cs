@@ -443,11 +443,12 @@ public class Wardrobe : SweetMonoBehaviour
         if (AvatarService.Head.Contains(avatarSystem.SelectedHead) == false)
             avatarSystem.SelectedHead = 0;
 
-        // This call uses the default greyscale argument. SetUnOwned later shows the real avatar,
-        // so this hidden centre copy only matters while it slides aside.
-        mBody = InstantiateApparel(avatarSystem.Bodies[avatarSystem.SelectedBody]);
+        // The selection is owned at this point, so these copies keep their normal materials.
+        // SetUnOwned later shows the real avatar, so this hidden centre copy only matters while it
+        // slides aside.
+        mBody = InstantiateApparel(avatarSystem.Bodies[avatarSystem.SelectedBody], false);
         mBody.SetActive(false);
-        mHead = InstantiateApparel(avatarSystem.Heads[avatarSystem.SelectedHead]);
+        mHead = InstantiateApparel(avatarSystem.Heads[avatarSystem.SelectedHead], false);
         mHead.SetActive(false);
 
         //Authorize unlocked body outfits

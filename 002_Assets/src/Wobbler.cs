@@ -59,7 +59,7 @@ public class Wobbler : SweetMonoBehaviour {
         // With rotAmount 0 the rotation is left alone, so other code can rotate this object.
         if(rotAmount != 0)
         {            
-            transform.localEulerAngles = Vector3.Lerp(transform.localEulerAngles, new Vector3(rotationPivot.x, h, rotationPivot.z), Time.deltaTime * lerpSpeed);
+            transform.localRotation = Quaternion.Lerp(transform.localRotation, Quaternion.Euler(rotationPivot.x, h, rotationPivot.z), Time.deltaTime * lerpSpeed);
         }
 
         //height

@@ -376,7 +376,7 @@ public class WorldContainer
     }
 
     /// <summary>
-    /// Same mapping but without the current-level shift, and 181–400 all map to 19.
+    /// Same mapping but without the current-level shift.
     /// </summary>
     public static int GetCORRECTWorldByLevelNumber(int levelNumber) {
         if (levelNumber < 0) {
@@ -455,9 +455,25 @@ public class WorldContainer
         {
             return 18;
         }
-        else if (levelNumber <= 400)
+        else if (levelNumber <= 190)
         {
             return 19;
+        }
+        else if (levelNumber <= 200)
+        {
+            return 20;
+        }
+        else if (levelNumber <= 210)
+        {
+            return 21;
+        }
+        else if (levelNumber <= MAX_LEVEL)
+        {
+            return 22;
+        }
+        else if (levelNumber <= 400)
+        {
+            return 23;
         }
 
         return 10; //fallback

@@ -14,7 +14,7 @@ public class CanSpinPopup : SweetMonoBehaviour, IPopup
 	/// </summary>
 	public bool ShouldOpen()
 	{
-		if(hasShownCanSpinPopup && FlowerDustManager.Instance.TotalDust < 1000)
+		if(hasShownCanSpinPopup && FlowerDustManager.Instance.TotalDust < SlotManager.SPIN_COST)
 		{
 			hasShownCanSpinPopup = false;
 		}

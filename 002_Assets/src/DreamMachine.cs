@@ -96,7 +96,7 @@ public class DreamMachine : SweetMonoBehaviour
 		
 		// With less than 1000 dust, a player at level 9 is sent to play. Everyone else gets the
 		// out-of-dust popup.
-		if(FlowerDustManager.Instance.TotalDust < 1000)
+		if(FlowerDustManager.Instance.TotalDust < SlotManager.SPIN_COST)
 		{
 			AudioManager.Instance.PlaySound("Click w. No Spins Left");
 			
@@ -176,7 +176,7 @@ public class DreamMachine : SweetMonoBehaviour
 
         // Once a level-9 player has less than 1000 dust left after the win, the game moves on to
         // the world after 3.75 s.
-        if (FlowerDustManager.Instance.TotalDust < 1000 && AdventureFrameworkGrandWizard.Instance.user != null && AdventureFrameworkGrandWizard.Instance.user.CurrentLevel == 9)
+        if (FlowerDustManager.Instance.TotalDust < SlotManager.SPIN_COST && AdventureFrameworkGrandWizard.Instance.user != null && AdventureFrameworkGrandWizard.Instance.user.CurrentLevel == 9)
 		{
 			Invoke("GoPlay", 3.75f);
 		}
@@ -363,7 +363,7 @@ public class DreamMachine : SweetMonoBehaviour
 	{	
 		// Jumps straight to the dust level without easing. Dust above 5000 is not clamped here,
 		// unlike in ChangeDust.
-		currentPosition = targetPosition = FlowerDustManager.Instance.TotalDust / 5000f;
+		currentPosition = targetPosition = FlowerDustManager.Instance.TotalDust / (float)FlowerDustManager.MAX_TOTALDUST;
 		
 		SetCanSpinEffectsIfDust();
 	}
@@ -423,9 +423,9 @@ public class DreamMachine : SweetMonoBehaviour
 	/// </summary>
 	public void ChangeDust(int amount)
 	{
-		float dust = Mathf.Clamp(FlowerDustManager.Instance.TotalDust + amount, 0, 5000);
+		float dust = Mathf.Clamp(FlowerDustManager.Instance.TotalDust + amount, 0, FlowerDustManager.MAX_TOTALDUST);
 		
-		targetPosition = dust / 5000f;
+		targetPosition = dust / FlowerDustManager.MAX_TOTALDUST;
 		
 		SetCanSpinEffectsIfDust();
 	}

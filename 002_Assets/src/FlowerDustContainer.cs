@@ -27,7 +27,7 @@ internal class FlowerDustContainer : SweetMonoBehaviour
         totalDust = FlowerDustManager.Instance.TotalDust;
         // The meter is full at 5000 dust; 2500 dust gives a fill of 0.5 and blend weight 0.5, and
         // values above 5000 push the weight below 0.
-        var fluidFillLevel = FlowerDustManager.Instance.TotalDust / 5000.0f;
+        var fluidFillLevel = FlowerDustManager.Instance.TotalDust / (float)FlowerDustManager.MAX_TOTALDUST;
 
         foreach (var target in GetComponentsInChildren<BlendShapeControl>().SelectMany(control => control.blendShapes).ToArray())
         {
@@ -37,9 +37,9 @@ internal class FlowerDustContainer : SweetMonoBehaviour
         var fluidParticleObj = gameObject.FindChildByName("FluidParticle");
         // At 1000 dust or more the particles show and the meter pulses, growing with the fill: at
         // 0.5 the target scale is about 1.125 by 1.0625.
-        fluidParticleObj.SetActive(FlowerDustManager.Instance.TotalDust >= 1000);
+        fluidParticleObj.SetActive(FlowerDustManager.Instance.TotalDust >= SlotManager.SPIN_COST);
 
-        if (FlowerDustManager.Instance.TotalDust >= 1000)
+        if (FlowerDustManager.Instance.TotalDust >= SlotManager.SPIN_COST)
         {
             var targetScaleX = Mathf.Lerp(1.05f, 1.2f, fluidFillLevel);
             var targetScaleY = Mathf.Lerp(1.025f, 1.1f, fluidFillLevel);

@@ -96,7 +96,7 @@ public class LevelButton : SweetMonoBehaviour, ILevelButton
         {
             isUnlocked = false;
         }
-        else if (nextLevel == LevelIndex && LevelIndex <= 220)
+        else if (nextLevel == LevelIndex && LevelIndex <= WorldContainer.MAX_LEVEL)
         {
             currentLevelGlow.SetActive(true);
         }
@@ -145,7 +145,7 @@ public class LevelButton : SweetMonoBehaviour, ILevelButton
         {
             currentObject = notUnlocked;
         }
-        else if (nextLevel == LevelIndex && LevelIndex <= 220)
+        else if (nextLevel == LevelIndex && LevelIndex <= WorldContainer.MAX_LEVEL)
         {
             currentObject.renderer.material = Resources.Load("CurrentLevelMat") as Material;
         }
@@ -198,7 +198,7 @@ public class LevelButton : SweetMonoBehaviour, ILevelButton
 
     void OnClick()
     {
-        if (isUnlocked && WorldAction.AllowFastProgress() && LevelIndex <= 220)
+        if (isUnlocked && WorldAction.AllowFastProgress() && LevelIndex <= WorldContainer.MAX_LEVEL)
             StartCoroutine(ClickEffect());
     }
 

@@ -366,7 +366,7 @@ public class LockerRoom : SweetMonoBehaviour
 
 	public void OpenMachine()
 	{
-		MetricsManager.MetaVisitMachine(FlowerDustManager.Instance.TotalDust >= 1000);
+		MetricsManager.MetaVisitMachine(FlowerDustManager.Instance.TotalDust >= SlotManager.SPIN_COST);
         dreamMachine.GetComponent<DreamMachine>().OnEnable();
 	}
 	

@@ -106,7 +106,7 @@ public class MainMenu : SweetMonoBehaviour
 		
 		// For the useCase where a user just barely finished a world's last level
 		// and we want to prevent skipping a world but focus on it
-		if ( preventSkipping && WorldAction.DidJustFinishLastLevelOnAWorld && WorldContainer.GetCurrentWorld() <= 23 ) 
+		if ( preventSkipping && WorldAction.DidJustFinishLastLevelOnAWorld && WorldContainer.GetCurrentWorld() <= WorldContainer.MAX_WORLD ) 
 	    {
             // Steps back one world so the just finished world stays in view instead of skipping
             // ahead; the 23 limit keeps this to worlds up to 23.

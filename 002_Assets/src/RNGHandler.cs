@@ -48,7 +48,7 @@ public class RNGHandler
         
         // The 1000 dust cost is subtracted before the outcome is known, and nothing here checks
         // the balance first.
-        FlowerDustManager.Instance.TotalDust -= 1000;
+        FlowerDustManager.Instance.TotalDust -= SlotManager.SPIN_COST;
         RngEngine.GameEngine.RngResponse response = engine.GenerateResult(request,"default");
 
         RNGResult r = RNGPrizeHelper.HandleRNGWin(ud,response);

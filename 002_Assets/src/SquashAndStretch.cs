@@ -119,7 +119,7 @@ public class SquashAndStretch : SweetMonoBehaviour
 			isBouncing = true;
 		
 			// Rotates the holder in z so its squash axis lines up with the first contact normal.
-			bounceTransform.transform.eulerAngles = new Vector3(bounceTransform.transform.eulerAngles.x, bounceTransform.transform.eulerAngles.y, Mathf.Atan2(-col.contacts[0].normal.x, col.contacts[0].normal.y)*180/Mathf.PI);
+			bounceTransform.transform.eulerAngles = new Vector3(bounceTransform.transform.eulerAngles.x, bounceTransform.transform.eulerAngles.y, Mathf.Atan2(-col.contacts[0].normal.x, col.contacts[0].normal.y)*Mathf.Rad2Deg);
 			
 			meshParent.transform.parent = bounceTransform.transform;
 			

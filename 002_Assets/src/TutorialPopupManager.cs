@@ -151,7 +151,7 @@ public class TutorialPopupManager {
     public static void ManualMachineActivation()
     {
         // Runs only while the FlowerDust flag is 0 and the dust is at least 1000.
-        if (UserPrefs.GetInt("FlowerDustTutorial", 0) != 0 || FlowerDustManager.Instance.TotalDust < 1000) 
+        if (UserPrefs.GetInt("FlowerDustTutorial", 0) != 0 || FlowerDustManager.Instance.TotalDust < SlotManager.SPIN_COST) 
         {
             return;
         }
@@ -166,7 +166,7 @@ public class TutorialPopupManager {
     {
         // Needs flag 1, which is set after level 8, and at least 1000 dust. Setting the flag to 2
         // at the end makes it run only once.
-        if (UserPrefs.GetInt("FlowerDustTutorial", 0) == 1 && FlowerDustManager.Instance.TotalDust >= 1000)
+        if (UserPrefs.GetInt("FlowerDustTutorial", 0) == 1 && FlowerDustManager.Instance.TotalDust >= SlotManager.SPIN_COST)
         {
             LockerRoom lockerRoom = GameObject.Find("LockerRoomCamera").GetComponent<LockerRoom>();
             foreach (CameraPosition position in lockerRoom.positions)

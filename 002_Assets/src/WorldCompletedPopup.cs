@@ -181,7 +181,7 @@ public class WorldCompletedPopup : SweetMonoBehaviour, IPopup
         }
 
 	    // Avatar placement on the main menu is skipped when the current level is in world 23.
-	    if (WorldContainer.GetCORRECTWorldByLevelNumber(UserPrefs.GetInt("CurrentLevel") ) != 23)
+	    if (WorldContainer.GetCORRECTWorldByLevelNumber(UserPrefs.GetInt("CurrentLevel") ) != WorldContainer.MAX_WORLD)
 	    {
 	        FindObjectOfType<MainMenu>().RotateLeftAndPlaceAvatar(UserPrefs.GetInt("CurrentLevel") + 1);
 	    }

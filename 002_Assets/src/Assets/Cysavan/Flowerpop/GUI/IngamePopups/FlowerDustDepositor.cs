@@ -39,7 +39,7 @@ namespace Assets.Cysavan.Flowerpop.GUI.IngamePopups
             // Machine level is measured against a total of 5000: it starts at TotalDust/5000 and
             // rises by CurrentDust/5000. For example TotalDust 1000 and CurrentDust 500 go from
             // 0.2 to 0.3.
-            _dreamMachineInitialPosition = FlowerDustManager.Instance.TotalDust / 5000f;
+            _dreamMachineInitialPosition = FlowerDustManager.Instance.TotalDust / (float)FlowerDustManager.MAX_TOTALDUST;
             _dreamMachineDelta = FlowerDustManager.Instance.CurrentDust / 5000f;
 
             SetDreamMachineLevel(0);

@@ -31,7 +31,7 @@ public class AdventureFrameworkGrandWizard : SweetMonoBehaviour
     public Hashtable TokenJSON;
 
     public TextMesh debugText;
-    private float preloadTimeout = 5.5f;
+    private float preloadTimeout = MAX_TIME_TO_LOAD;
     private const float MAX_TIME_TO_LOAD = 5.5f;
     private float asyncLoadingPercent;
     [HideInInspector]

@@ -129,7 +129,7 @@ public class Avatar : SweetMonoBehaviour {
                 float diff = (Input.mousePosition.x - lastX) / 1f;
                 lastX = Input.mousePosition.x;
                 spinSpeed -= diff;
-                spinSpeed = Mathf.Clamp(spinSpeed, -150, maxSpeed);
+                spinSpeed = Mathf.Clamp(spinSpeed, -maxSpeed, maxSpeed);
                 if (Mathf.Abs(spinSpeed) < 5) {
                     spinSpeed = 0;
                 }

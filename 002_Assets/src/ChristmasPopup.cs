@@ -105,7 +105,7 @@ public class ChristmasPopup : SweetMonoBehaviour, ISeasonal
     public void Show()
     {
         // The popup is skipped for players at CurrentLevel 0 or who already own this head.
-        head = 23;
+        head = (int)AvatarHead.SANTA;
         if (UserPrefs.GetInt("CurrentLevel", 0) == 0 || AvatarService.Head.Contains(head))
         {
             Hide();

@@ -95,7 +95,7 @@ public class GiftManager {
     private static void giftsLoaded(HTTP.Request request)
     {
         // Progress is added even when the request failed.
-        AdventureFrameworkGrandWizard.Instance.backendLoadingPercent += 8.3f;
+        AdventureFrameworkGrandWizard.Instance.backendLoadingPercent += AdventureFrameworkGrandWizard.percentPerBackendRequest;
         if (request.response == null)
         {
             return;

@@ -142,7 +142,7 @@ public class SendGiftPopup : SweetMonoBehaviour
         {
             var gift = new GiftInfo
             {
-                GiftType = 2,
+                GiftType = (int)GiftTypes.Lives,
                 GiftValue = 1,
             };
             giftBoxInfos.Add(new GiftBoxInfo(user.Name, user.FacebookId, gift, user.UserId));

@@ -94,8 +94,7 @@ namespace RngEngine.GameEngine
                 throw new Exception("None of the selected RNG modules are available.");
             }
 
-            var response = payTable.Get(request, randomNumbers);
-            return response;
+            return payTable.Get(request, randomNumbers);
         }
 
         internal IRngModule GetRng(string moduleKey)

@@ -22,11 +22,11 @@ public class BatNut : SweetMonoBehaviour {
 	private float xModifier = 0.2f;
 	
 	void Start() {
-		wings = GetComponentsInChildren<Animation>() as Animation[];
+		wings = GetComponentsInChildren<Animation>();
 		xModifier = horizontalSpeedModifier;
 		
 		nutCollider = GetComponentInChildren<BatNutCollider>().gameObject;
-		GameObject[] walls = GameObject.FindGameObjectsWithTag("Wall") as GameObject[];
+		GameObject[] walls = GameObject.FindGameObjectsWithTag("Wall");
 		
 		foreach (GameObject wall in walls) {
 			if (wall.transform.position.x < 0)

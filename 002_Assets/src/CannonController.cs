@@ -46,8 +46,7 @@ public abstract class CannonController
 		// level, so the turret never points upward.
 		relativePos.y = Mathf.Min(0, relativePos.y);
 		
-		var targetRotation = Quaternion.LookRotation(relativePos, cannon.rotatePosition.transform.up);
-		return targetRotation;
+		return Quaternion.LookRotation(relativePos, cannon.rotatePosition.transform.up);
 	}
 
 	/// The cannon's turret changes rotation slowly, rather than suddenly facing the new target. Therefore, we need to check if it actually

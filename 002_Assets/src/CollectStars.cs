@@ -137,8 +137,6 @@ public class CollectStars : SweetMonoBehaviour
     {
         Vector3 dir = (end - start);
         Vector3 cross = Vector3.Cross(Vector3.Normalize(dir), Camera.main.transform.forward);
-        Vector3 point = start + (dir / 2.0f) + (cross * 10.0f) - Camera.main.transform.forward * 5.0f;
-
-        return point;
+        return start + (dir / 2.0f) + (cross * 10.0f) - Camera.main.transform.forward * 5.0f;
     }
 }

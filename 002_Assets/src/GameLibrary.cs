@@ -125,8 +125,7 @@ public class GameLibrary : SweetMonoBehaviour
             }
         }
         // Falls back to Resources.Load, which returns null when nothing of that name exists.
-        GameObject go = (GameObject)Resources.Load(name);
-        return go;
+        return (GameObject)Resources.Load(name);
 
     }
 }

@@ -93,8 +93,7 @@ public static class LevelService
     /// </summary>
     public static void UpdateLevel(int level, int newStars, int score)
     {
-        int dust = FlowerDustManager.Instance.CurrentDust;
-        FlowerDustManager.Instance.TotalDust = FlowerDustManager.Instance.ChangeTotalDust(dust);
+        FlowerDustManager.Instance.TotalDust = FlowerDustManager.Instance.ChangeTotalDust(FlowerDustManager.Instance.CurrentDust);
         CompletedLevel = level;
         OldStars = NumberOfStars(level);
         NewStarsAcquired = newStars > OldStars;

@@ -186,10 +186,9 @@ public class LockerRoom : SweetMonoBehaviour
 	
 	public bool IsFinished()
 	{
-		bool finish = true;
 		// Returns true once the position tween has disabled itself, meaning the pan is done. It
 		// throws before any Pan has run.
-		return !(posManager.enabled == finish);
+		return !posManager.enabled;
 	}
 	
 	public void Pan(string targetPositionName, float secondsToPan, UITweener.Method method)

@@ -61,7 +61,7 @@ public class PeggleCamera : SweetMonoBehaviour {
                     } else {
                         camera.fieldOfView = EffectCamera.fieldOfView = minFOV;
                     }
-                    to = Quaternion.LookRotation(trackObject.transform.position - (Vector3)this.transform.position);
+                    to = Quaternion.LookRotation(trackObject.transform.position - this.transform.position);
                     this.transform.rotation = Quaternion.Slerp(this.transform.rotation, to, Time.deltaTime * 35);
                 }
                 return;

@@ -58,7 +58,7 @@ public class RNGPrizeHelper
         }
         if (response.TotalWin == 15000)
         {
-            r.Extra = handleAvatarWin(ud, (int)2);            
+            r.Extra = handleAvatarWin(ud, 2);            
         }
         else if (response.TotalWin == 14000)
         {
@@ -187,10 +187,7 @@ public class RNGPrizeHelper
 
     private static int handleAvatarWin(UserDetails ud, int avatarType)
     {
-        int winIndex = decideItemUnlock(ud, avatarType);
-
-
-        return winIndex;
+        return decideItemUnlock(ud, avatarType);
     }
 
 }

@@ -150,9 +150,7 @@ public class Teleport : SweetMonoBehaviour, SerializeManually
         float x = Mathf.Round(transform.position.x * 100f) / 100f;
         float y = Mathf.Round(transform.position.y*100f)/100f;
 
-        string result = x + string.Empty + y;
-
-        return result;
+        return x + string.Empty + y;
     }
 
     public JObject Serialize()

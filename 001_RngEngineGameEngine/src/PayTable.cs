@@ -388,9 +388,7 @@ namespace RngEngine.GameEngine
         public BonusSymbol GetBonusSymbol(int symbol)
         {
             // Linear scan per call; null when the symbol is not a bonus symbol.
-            BonusSymbol bonusSymbol = (from s in BonusSymbols where s.Symbol == symbol select s).FirstOrDefault();
-
-            return bonusSymbol;
+            return (from s in BonusSymbols where s.Symbol == symbol select s).FirstOrDefault();
         }
 
         public decimal GetMultipler(int symbol, int amount)
@@ -508,10 +506,10 @@ namespace RngEngine.GameEngine
             }
 
             // parse lines
-            XElement xineLines = settings.Descendants("lines").First();
+            XElement linesElement = settings.Descendants("lines").First();
 
             // Lines are sized to the number of reel columns and the result-rows value.
-            ret.Lines = xineLines.Descendants("line").Select(line => new Line(line, ret.Matrix.Length, ret.Rows)).ToArray();
+            ret.Lines = linesElement.Descendants("line").Select(line => new Line(line, ret.Matrix.Length, ret.Rows)).ToArray();
 
             // parse payout combinations
             XElement combinations = settings.Descendants("combinations").First();

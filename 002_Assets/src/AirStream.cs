@@ -143,8 +143,8 @@ public class AirStream : MonoBehaviour
 	{
 		AirStreamTrail[] airStreamTrailObjects = gameObject.GetComponentsInChildren<AirStreamTrail>();
 
-		foreach(AirStreamTrail defect in airStreamTrailObjects){
-			defect.KillGameObject();
+		foreach(AirStreamTrail trail in airStreamTrailObjects){
+			trail.KillGameObject();
 		}
 	}
 }

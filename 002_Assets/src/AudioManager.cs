@@ -27,10 +27,10 @@ public class AudioManager : SweetMonoBehaviour {
     public void Awake() {
 		// An object named "AudioManager" already in the scene takes over as the instance. Any
 		// other copy destroys itself.
-		GameObject ___GO = GameObject.Find("AudioManager");
+		GameObject existingObject = GameObject.Find("AudioManager");
 
-		if(___GO != null) {
-			instance = ___GO.GetComponent<AudioManager>();
+		if(existingObject != null) {
+			instance = existingObject.GetComponent<AudioManager>();
 		}
 		
         if (instance != null && instance != this) {
@@ -62,9 +62,9 @@ public class AudioManager : SweetMonoBehaviour {
 
         // Clips started through PlayClipAtPoint live on temporary objects named "One shot audio",
         // so muting finds them by that name.
-        var temp = GameObject.FindObjectsOfType(typeof(AudioSource));
-        if (temp != null) {
-            foreach (var t in temp) {
+        var audioSources = GameObject.FindObjectsOfType(typeof(AudioSource));
+        if (audioSources != null) {
+            foreach (var t in audioSources) {
                 if (t.name == "One shot audio") {
                     ((AudioSource)t).volume = 0;
                 }
@@ -83,9 +83,9 @@ public class AudioManager : SweetMonoBehaviour {
         // volume.
         if (IsMuted)
             return;
-        var temp = GameObject.FindObjectsOfType(typeof(AudioSource));
-        if (temp != null) {
-            foreach (var t in temp) {
+        var audioSources = GameObject.FindObjectsOfType(typeof(AudioSource));
+        if (audioSources != null) {
+            foreach (var t in audioSources) {
                 if (t.name == "One shot audio") {
                     ((AudioSource)t).volume = volume;
                 }

@@ -155,7 +155,7 @@ public class AvatarService
     /// </summary>
     private static void avatarsLoaded(HTTP.Request request)
     {
-        AdventureFrameworkGrandWizard.Instance.backendLoadingPercent += 8.3f;
+        AdventureFrameworkGrandWizard.Instance.backendLoadingPercent += AdventureFrameworkGrandWizard.percentPerBackendRequest;
         if (request.response == null) return;
 
         var j = new JSONObject(request.response.Text);
@@ -224,23 +224,23 @@ public class AvatarService
 
         addBaseAvatars();
 
-        var ress = r.Split("|".ToCharArray());
-        if (ress.Length <= 0) return;
+        var entries = r.Split("|".ToCharArray());
+        if (entries.Length <= 0) return;
 
-        foreach (var s in ress)
+        foreach (var s in entries)
         {
-            var x = s.Split("=".ToCharArray());
-            if (x[0] == "h")
+            var keyValue = s.Split("=".ToCharArray());
+            if (keyValue[0] == "h")
             {
-                addItem(Head, int.Parse(x[1]));
+                addItem(Head, int.Parse(keyValue[1]));
             }
-            else if (x[0] == "b")
+            else if (keyValue[0] == "b")
             {
-                addItem(Body, int.Parse(x[1]));
+                addItem(Body, int.Parse(keyValue[1]));
             }
-            else if (x[0] == "e")
+            else if (keyValue[0] == "e")
             {
-                addItem(Extra, int.Parse(x[1]));
+                addItem(Extra, int.Parse(keyValue[1]));
             }
         }
 

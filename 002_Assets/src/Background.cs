@@ -9,9 +9,8 @@ public class Background : SweetMonoBehaviour
     }
     public void SetBackgroundForCurrentWorld(string backgroundName)
     {
-        // This flag is true while no child has matched, despite its name; it is cleared on the
-        // first name match.
-        var backgroundFound = true;
+        // This flag is true while no child has matched; it is cleared on the first name match.
+        var backgroundMissing = true;
         foreach (Transform background in transform)
         {
             // The comparison ignores case, and every non-matching child is deactivated, so at most
@@ -19,7 +18,7 @@ public class Background : SweetMonoBehaviour
             if (background.name.ToLower() == backgroundName.ToLower())
             {
                 background.gameObject.SetActive(true);
-                backgroundFound = false;
+                backgroundMissing = false;
                 continue;
             }
 
@@ -28,7 +27,7 @@ public class Background : SweetMonoBehaviour
 
         // With no match, all children are off and an "Error" child reports the missing name, so
         // that child must exist.
-        if (backgroundFound)
+        if (backgroundMissing)
         {
             var messageContainer = gameObject.FindChildByName("Error");
             messageContainer.SetActive(true);

@@ -156,8 +156,8 @@ public class BoostManager
 
         JSONObject json = new JSONObject(request.response.Text);
         var boostId = (int) json["BoostId"].n;
-        var price = (int) json["Amount"].n;
-        SetBoost((GameBoost)boostId, price);
+        var amount = (int) json["Amount"].n;
+        SetBoost((GameBoost)boostId, amount);
 
 
     }
@@ -173,11 +173,8 @@ public class BoostManager
             return false;
         }
 
-        int boostEvent = (int)LateUploadEventType.WIN_BOOST;
-        int boostType = (int)boost;
-
         //going offline
-        LateUploadManager.LogEvent((LateUploadEventType)boostEvent, boostType.ToString(), amount.ToString());
+        LateUploadManager.LogEvent(LateUploadEventType.WIN_BOOST, ((int)boost).ToString(), amount.ToString());
 
         // Offline, InitialRefresh loads the stored counts synchronously, so the amount is added on
         // top of them.
@@ -339,9 +336,7 @@ public class BoostManager
     public static int GetUnlockLevel(GameBoost boost)
     {
         var level = 0;
-        var containsKey = BoostUnlocks.TryGetValue(boost, out level);
-
-        if (containsKey)
+        if (BoostUnlocks.TryGetValue(boost, out level))
         {
             return level;
         }

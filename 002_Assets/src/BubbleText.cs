@@ -93,10 +93,9 @@ public class BubbleText : SweetMonoBehaviour
                     charsThisStep = 0;
                 }
             }
-            TextMesh textMesh = this.text;
             if (t[i].ToString() == " " && this.NewLineCheck(t))
             {
-                textMesh.text = textMesh.text + t[i].ToString() + "\n";
+                this.text.text = this.text.text + t[i].ToString() + "\n";
             }
             else
             {
@@ -117,19 +116,19 @@ public class BubbleText : SweetMonoBehaviour
     
     private bool NewLineCheck(string t)
     {
-        string[] array = t.Split(new char[]
+        string[] words = t.Split(new char[]
 		{
 			" "[0]
 		});
-        string[] array2 = this.text.text.Split(new char[]
+        string[] shownWords = this.text.text.Split(new char[]
 		{
 			" "[0]
 		});
-        if (array.Length == array2.Length)
+        if (words.Length == shownWords.Length)
         {
             return false;
         }
-        string str = array[array2.Length];
+        string str = words[shownWords.Length];
         this.curLineText.text += str;
         if (this.curLineText.renderer.bounds.size.x > this.textBox.bounds.size.x)
         {
@@ -198,7 +197,7 @@ public class BubbleText : SweetMonoBehaviour
     
     public Vector3 GetUpperLeft()
     {
-        Vector3 b = base.transform.right * -this.textBox.bounds.extents.x + base.transform.up * (this.textBox.bounds.extents.y - this.margin);
-        return this.textBox.bounds.center + b;
+        Vector3 offset = base.transform.right * -this.textBox.bounds.extents.x + base.transform.up * (this.textBox.bounds.extents.y - this.margin);
+        return this.textBox.bounds.center + offset;
     }
 }

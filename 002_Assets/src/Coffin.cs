@@ -26,10 +26,10 @@ public class Coffin : SweetMonoBehaviour
 	{
 		// A separate object keeps the starting rotation, since the coffin's own transform turns
 		// during play.
-		GameObject bT = new GameObject("base transform");
-		bT.transform.position = transform.position;
-		bT.transform.rotation = transform.rotation;
-		baseTransform = bT.transform;
+		GameObject baseTransformObject = new GameObject("base transform");
+		baseTransformObject.transform.position = transform.position;
+		baseTransformObject.transform.rotation = transform.rotation;
+		baseTransform = baseTransformObject.transform;
 	}
 	
 	public void Update()

@@ -10,16 +10,16 @@ public class CoinsHolder : SweetMonoBehaviour {
     {
         // The counter shows the stored "Coins" value, which defaults to 0 when nothing is stored.
         coinText.text = UserPrefs.GetInt("Coins", 0).ToString();
-        temp = RandomNumber();
+        shineTimer = RandomNumber();
     }
 
-    private float temp;
+    private float shineTimer;
     private int rnd;
     void Update()
     {
-        if (temp > 0)
+        if (shineTimer > 0)
         {
-            temp -= Time.deltaTime;
+            shineTimer -= Time.deltaTime;
         }
         else
         {
@@ -27,7 +27,7 @@ public class CoinsHolder : SweetMonoBehaviour {
             // and each shine lasts 2 s.
             NGUITools.SetActive(shineFX, true);
             StartCoroutine(Delay());
-            temp = RandomNumber();
+            shineTimer = RandomNumber();
 
         }
 
@@ -51,7 +51,7 @@ public class CoinsHolder : SweetMonoBehaviour {
     {
         // Setting the timer to zero makes the shine fire on the next Update instead of waiting for
         // the random interval.
-        temp = 0;
+        shineTimer = 0;
     }
 
     int RandomNumber()

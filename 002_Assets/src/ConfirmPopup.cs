@@ -120,8 +120,7 @@ public class ConfirmPopup : SweetMonoBehaviour, ICoinWindowListener
             if (buyCoinsPopup == null) buyCoinsPopup = FindObjectOfType<CoinWindow>();
             NGUITools.SetActive(buyCoinsPopup.gameObject, true);
             History.Instance.PopWithoutNavigate(navigator);
-            var c = new NavigateCoinWindow(buyCoinsPopup, item, this);
-            History.Instance.PushHistory(c);
+            History.Instance.PushHistory(new NavigateCoinWindow(buyCoinsPopup, item, this));
         }
         else
         {
@@ -226,8 +225,7 @@ public class ConfirmPopup : SweetMonoBehaviour, ICoinWindowListener
             if(NoLivesGUI.CurrentNoLives != null && Application.loadedLevelName == "world") {
                 NoLivesGUI.CurrentNoLives.gameObject.SetActive(false);
             }
-            var c = new NavigateCoinWindow(buyCoinsPopup, shopItem, this);
-            History.Instance.PushHistory(c);
+            History.Instance.PushHistory(new NavigateCoinWindow(buyCoinsPopup, shopItem, this));
             return;
         }
         // The check on NOT_ENOUGH_COINS always holds here, because that branch has already
@@ -249,8 +247,8 @@ public class ConfirmPopup : SweetMonoBehaviour, ICoinWindowListener
         if (ItemBoughtContainer)
         {
             var obj = (GameObject)Instantiate(ItemBoughtContainer);
-            var before = ((GameObject)Instantiate(IconBoughtFlash, obj.transform.position, Quaternion.identity));
-            before.SetActive(true);
+            var flash = ((GameObject)Instantiate(IconBoughtFlash, obj.transform.position, Quaternion.identity));
+            flash.SetActive(true);
             obj.SetActive(true);
             if (shopItem.IconIsResource)
             {
@@ -284,36 +282,36 @@ public class ConfirmPopup : SweetMonoBehaviour, ICoinWindowListener
     void SetDescriptionText(string t)
     {
         description.text = string.Empty;
-        var c = t.Split(' ');
+        var words = t.Split(' ');
         int charCount = 0;
         int lastIndex = 0;
 
-        for (int i = 0; i < c.Length; i++)
+        for (int i = 0; i < words.Length; i++)
         {
             // ## Next word will make the sentence longer than allowed
-            if (charCount + c[i].Length > charCap)
+            if (charCount + words[i].Length > charCap)
             {
                 // Flushes the words gathered so far before the word that would overflow, then
                 // starts a new line.
                 for (int ii = lastIndex; ii < i; ii++)
                 {
-                    description.text += c[ii] + " ";
+                    description.text += words[ii] + " ";
                     lastIndex = i;
                     charCount = 0;
                 }
                 description.text += "\n";
             }
             // ## End of -> push last remaining words
-            if (i == c.Length - 1)
+            if (i == words.Length - 1)
             {
                 for (int ii = lastIndex; ii <= i; ii++)
                 {
-                    description.text += c[ii] + " ";
+                    description.text += words[ii] + " ";
                     lastIndex = i;
                     charCount = 0;
                 }
             }
-            charCount += c[i].Length;
+            charCount += words[i].Length;
         }
     }
 }

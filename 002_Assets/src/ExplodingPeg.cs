@@ -28,8 +28,8 @@ public class ExplodingPeg : NormalPeg
 
 	public override void KillPeg()
 	{
-        float pitch = 1.0f;
-        AudioManager.Instance.PlaySoundPitched("Lamp Off", 0.8f, 0.0f, pitch);
+        float volume = 1.0f;
+        AudioManager.Instance.PlaySoundPitched("Lamp Off", 0.8f, 0.0f, volume);
 		animator.enabled = true;
 		StartCoroutine(ExplodePeg());
 	}
@@ -74,7 +74,7 @@ public class ExplodingPeg : NormalPeg
 				// kill.
 				if (peg.ScheduledForKill() && peg.GetPegType() == PegType.NORMAL)
 				{
-					(peg as IPeg).KillPeg();
+					peg.KillPeg();
 				}
 			}
 		}

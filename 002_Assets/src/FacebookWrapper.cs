@@ -460,18 +460,17 @@ public class FacebookWrapper : SweetMonoBehaviour
             }
             catch
             {
-                var idl = (long)item["id"];
-                id = idl.ToString();
+                id = ((long)item["id"]).ToString();
             }
 
             // Each entry must carry picture.data.url. A missing level makes the indexer chain
             // throw.
-            Assets.Cysavan.AdventureFramework.Social.InvitableFriend fred = new Assets.Cysavan.AdventureFramework.Social.InvitableFriend() { 
+            Assets.Cysavan.AdventureFramework.Social.InvitableFriend invitableFriend = new Assets.Cysavan.AdventureFramework.Social.InvitableFriend() { 
                 Id = id,
                 Name = (string)item["first_name"], 
                 PictureUrl = (string)item["picture"]["data"]["url"] };
 
-            FacebookWrapper.NonInstalledFriends.Add(fred);
+            FacebookWrapper.NonInstalledFriends.Add(invitableFriend);
         }
         
         // Also true when the data array is present but empty.

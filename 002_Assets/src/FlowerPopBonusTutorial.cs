@@ -23,10 +23,10 @@ public class FlowerPopBonusTutorial : SweetMonoBehaviour {
     private void ShowStarTutorial() {
         DialogueBox.ShowDialogue(TutorialInvokeTypes.Fourth_time_flower_pop_introduktion, 0.3f);
         UISprite[] componentsInChildren = this.movesContainer.GetComponentsInChildren<UISprite>();
-        foreach (UISprite ssprite in componentsInChildren) {
-            if (ssprite.name == "Glow") {
-                this.movesContainerGlow = ssprite;
-                ssprite.color = new UnityEngine.Color(ssprite.color.r, ssprite.color.g, ssprite.color.b, 1f);
+        foreach (UISprite sprite in componentsInChildren) {
+            if (sprite.name == "Glow") {
+                this.movesContainerGlow = sprite;
+                sprite.color = new UnityEngine.Color(sprite.color.r, sprite.color.g, sprite.color.b, 1f);
             }
         }
         this.hasShownTutorial = true;
@@ -36,7 +36,7 @@ public class FlowerPopBonusTutorial : SweetMonoBehaviour {
         this.movesContainerGlow.color = new UnityEngine.Color(this.movesContainerGlow.color.r, this.movesContainerGlow.color.g, this.movesContainerGlow.color.b, 0f);
     }
 
-    private IEnumerator test() {
+    private IEnumerator EnableCloseAfterDelay() {
         yield return new UnityEngine.WaitForSeconds(1f);
         this.ableToClose = true;
         yield break;
@@ -48,7 +48,7 @@ public class FlowerPopBonusTutorial : SweetMonoBehaviour {
             this.tut.BGAlphaLayer.SetActive(false);
         }
         this.Tutorial.SetActive(true);
-        base.StartCoroutine(this.test());
+        base.StartCoroutine(this.EnableCloseAfterDelay());
     }
 
     public void CloseTutorial() {

@@ -124,9 +124,9 @@ public partial class GoldenNutPeg : PegBase, ITeleportabel, ICollectible {
 
     private void OnCollisionEnter(Collision col) {
         if(col.collider.tag == "ExtraBall") {
-            GameObject p1 = CFX_SpawnSystem.GetNextObject(GameLibrary.GetObject("BonusEnd"),
+            GameObject bonusEffect = CFX_SpawnSystem.GetNextObject(GameLibrary.GetObject("BonusEnd"),
                 transform.position, Quaternion.Euler(270, 180, 180), true);
-            p1.transform.parent = col.transform;
+            bonusEffect.transform.parent = col.transform;
 
             StartCoroutine(AddScoreAndRemovePeg());
         }

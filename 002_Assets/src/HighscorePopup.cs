@@ -106,9 +106,9 @@ public class HighscorePopup : SweetMonoBehaviour
         NGUITools.SetActive(gameObject, true);
         NGUITools.SetActive(inviteAFriendIcon, false);
         NGUITools.SetActive(InviteText, false);
-        foreach (var tempobj in GradientsHolder)
+        foreach (var gradient in GradientsHolder)
         {
-            tempobj.SetActive(false);
+            gradient.SetActive(false);
         }
         
         levelIndex = index;
@@ -192,9 +192,9 @@ public class HighscorePopup : SweetMonoBehaviour
             NGUITools.SetActive(InviteText, true);
             inviteAFriendIcon.transform.localPosition = new Vector3(0f,0,-50f);
                     
-            var invitTmp1 = gameObject.FindChildByName("Icon_Invite_Friend_Parent");
-            invitTmp1.transform.localScale = Vector3.zero;
-            var parentTS = TweenScale.Begin(invitTmp1, 1.0f, new Vector3(1f, 1f, 1f));
+            var inviteIconParent = gameObject.FindChildByName("Icon_Invite_Friend_Parent");
+            inviteIconParent.transform.localScale = Vector3.zero;
+            var parentTS = TweenScale.Begin(inviteIconParent, 1.0f, new Vector3(1f, 1f, 1f));
             parentTS.method = UITweener.Method.BounceIn;
                     
             InviteText.transform.localScale = Vector3.zero;

@@ -48,11 +48,11 @@ public class History : MonoBehaviour
 
     private void Awake()
     {
-        var containers = FindObjectOfType<History>();
+        var existing = FindObjectOfType<History>();
 
-        if (containers != null)
+        if (existing != null)
         {
-            instance = containers;
+            instance = existing;
         }
 
         if (instance != null && instance != this)
@@ -123,9 +123,7 @@ public class History : MonoBehaviour
                 var list = _navigators.ToArray();
                 foreach (var navigator in list)
                 {
-                    var nav = navigator;
-
-                    if (nav == removeThis)
+                    if (navigator == removeThis)
                     {
                         isTypeFound = true;
                         break;
@@ -139,8 +137,7 @@ public class History : MonoBehaviour
             }
         }
 
-        var nav1 = _navigators.Pop();
-        nav1.NavigateBack();
+        _navigators.Pop().NavigateBack();
 
         ShowHistory(removeThis);
     }

@@ -12,27 +12,27 @@ public class LevelButtonLoader : SweetMonoBehaviour {
 
     void Awake()
     {
-        GameObject levelButtonPrefab;
+        GameObject levelButtonObject;
         // A negative levelIndex marks a bonus level and loads the bonus button prefab.
         if (levelIndex >= 0)
         {
-            levelButtonPrefab = (GameObject)Instantiate(GameLibrary.GetObject("LevelButton"),
+            levelButtonObject = (GameObject)Instantiate(GameLibrary.GetObject("LevelButton"),
                                            transform.position, transform.rotation);
             
         }
         else
         {
-            levelButtonPrefab = (GameObject)Instantiate(GameLibrary.GetObject("BonusLevelButton"),
+            levelButtonObject = (GameObject)Instantiate(GameLibrary.GetObject("BonusLevelButton"),
                                            transform.position, transform.rotation);
 
         }
-        levelButtonPrefab.transform.parent = transform;
+        levelButtonObject.transform.parent = transform;
         // Only the sign of each axis is kept, so mirrored prefabs stay mirrored but are scaled to
         // unit size under this parent.
-        levelButtonPrefab.transform.localScale =
-            new Vector3(levelButtonPrefab.transform.localScale.x < 0 ? -1 : 1, levelButtonPrefab.transform.localScale.y < 0 ? -1 : 1, 
-                                  levelButtonPrefab.transform.localScale.z < 0 ? -1 : 1);
-        levelButton = levelButtonPrefab.GetInterface<ILevelButton>();
+        levelButtonObject.transform.localScale =
+            new Vector3(levelButtonObject.transform.localScale.x < 0 ? -1 : 1, levelButtonObject.transform.localScale.y < 0 ? -1 : 1, 
+                                  levelButtonObject.transform.localScale.z < 0 ? -1 : 1);
+        levelButton = levelButtonObject.GetInterface<ILevelButton>();
         if (levelButton == null)
         {
             // If the prefab has no ILevelButton, the level index is never set.

@@ -204,14 +204,14 @@ public class LevelData : SweetMonoBehaviour
 		slowScoreThreshold = targetScore - slowScoreThreshold;
         if (targetScoreText != null)
             if ((string.Empty + targetScore).Length>4){
-                string temp=string.Empty +targetScore;
-                int size= temp.Length;
-                char[] temp2 = new char[size-2];
-                for (int i=0; i < temp2.Length-1; i++){
-                    temp2[i] = temp[i];
+                string scoreText=string.Empty +targetScore;
+                int size= scoreText.Length;
+                char[] shortScoreChars = new char[size-2];
+                for (int i=0; i < shortScoreChars.Length-1; i++){
+                    shortScoreChars[i] = scoreText[i];
                 }
-                temp2[temp2.Length-1] = 'k';
-                targetScoreText.text = new string(temp2);
+                shortScoreChars[shortScoreChars.Length-1] = 'k';
+                targetScoreText.text = new string(shortScoreChars);
             }else{
                 targetScoreText.text = string.Empty + targetScore;
             }
@@ -344,9 +344,9 @@ public class LevelData : SweetMonoBehaviour
 			if (tempPeg != null)
 			{
 				startSpawnPeg(tempPeg, spawnTime);
-				var sbp = (ExplodingPeg) tempPeg.GetComponent(typeof(IPeg));
+				var explodingPeg = (ExplodingPeg) tempPeg.GetComponent(typeof(IPeg));
 				// Exploding pegs made here get a short destroy time.
-				sbp.destroyTime = 0.1f;  
+				explodingPeg.destroyTime = 0.1f;  
 				yield return null;
 				continue;
 			}
@@ -528,15 +528,13 @@ public class LevelData : SweetMonoBehaviour
         if (ballPegs.ForcedPegs > 0)
         {
             ballPegs.ForcedPegs--;
-            var newPeg = peg.TransformTo(GameLibrary.GetPeg(resourceName));
-            return newPeg;
+            return peg.TransformTo(GameLibrary.GetPeg(resourceName));
         }
 		if (ballPegs.MaxPegs > 0 && ballPegs.Chance > 0 && UnityEngine.Random.Range(0f, 100.0f) < ballPegs.Chance)
 		{
 		    ballPegs.Chance -= ballPegs.ChanceDecrease;
 		    ballPegs.MaxPegs--;
-			var newPeg = peg.TransformTo(GameLibrary.GetPeg(resourceName));
-			return newPeg;
+			return peg.TransformTo(GameLibrary.GetPeg(resourceName));
 		}
 		else
 		{
@@ -598,13 +596,13 @@ public class LevelData : SweetMonoBehaviour
 		for(int i = 0; i < comboPeg.Length; i++) {
 			if (comboPeg[i] != null) {				
 				var p = (IPeg) comboPeg[i].GetComponent(typeof (IPeg));
-				var tmp = p as NormalPeg;
-				if (tmp == null) continue;
+				var normalPeg = p as NormalPeg;
+				if (normalPeg == null) continue;
 				
-				tmp.ToggleHalo(false);
+				normalPeg.ToggleHalo(false);
                 // Restores the health that was saved when this peg was made a combo peg. Only one
                 // saved value is kept, so it is correct only for a single combo slot.
-                tmp.health = originalPegHelth;
+                normalPeg.health = originalPegHelth;
 				comboPeg[i] = null;
 			}
 		}
@@ -1045,8 +1043,8 @@ public class LevelData : SweetMonoBehaviour
 		}
 		
 		// Waits for every acorn to be destroyed, but never longer than 10 s.
-		var timer = Time.time;
-		while (Time.time - timer < 10f)
+		var startTime = Time.time;
+		while (Time.time - startTime < 10f)
 		{
 			yield return new WaitForSeconds(0.5f);
 			var allAcornsDead = true;
@@ -1506,7 +1504,7 @@ public class LevelData : SweetMonoBehaviour
 	public static int NumRequiredCollectibleItemsLeft()
 	{
 	    // Scans every MonoBehaviour in the scene on each call.
-	    var objectives = FindObjectsOfType<MonoBehaviour>().Select(mb => (ICollectible)mb.GetComponent(typeof(ICollectible)) as ICollectible).Where(c => c!=null);
+	    var objectives = FindObjectsOfType<MonoBehaviour>().Select(mb => (ICollectible)mb.GetComponent(typeof(ICollectible))).Where(c => c!=null);
 		var requiredItems = 0;
 	    foreach (var o in objectives)
 	    {

@@ -189,8 +189,8 @@ public class MainMenu : SweetMonoBehaviour
     {
         int amountOfStars = 0;
 
-        LevelButtonLoader[] LevelButtonLoaderLoaders = FindObjectsOfType<LevelButtonLoader>();
-        foreach (LevelButtonLoader lbl in LevelButtonLoaderLoaders)
+        LevelButtonLoader[] levelButtonLoaders = FindObjectsOfType<LevelButtonLoader>();
+        foreach (LevelButtonLoader lbl in levelButtonLoaders)
         {
             if (lbl.levelIndex == levelNumber)
             {

@@ -187,9 +187,9 @@ public class MovingObject : SweetMonoBehaviour, SerializeManually
             tVec.x = (float)jObjPos[0];
             tVec.y = (float)jObjPos[1];
             // Each loaded waypoint becomes a new empty GameObject placed at this object's z.
-            var tempPos = new GameObject();
-            tempPos.transform.position = new Vector3(tVec.x, tVec.y, transform.position.z);
-            waypoints[i] = tempPos.transform;
+            var waypointObject = new GameObject();
+            waypointObject.transform.position = new Vector3(tVec.x, tVec.y, transform.position.z);
+            waypoints[i] = waypointObject.transform;
         }
     }
 

@@ -349,8 +349,8 @@ public class PeggleCannon : SweetMonoBehaviour
 		var direction = new Vector3(-movement.y, movement.x, 0);
 		for (float x = -1; x < 1.5; x++)
 		{
-			Vector3 currMovement = batchedSphereCastPoint + (direction.normalized*x)*ballRadius*1.11f;
-			if (Physics.Linecast(currMovement, currMovement + movement, out batchedHitInfo))
+			Vector3 castStart = batchedSphereCastPoint + (direction.normalized*x)*ballRadius*1.11f;
+			if (Physics.Linecast(castStart, castStart + movement, out batchedHitInfo))
 			{
 				if ((batchedHitInfo.collider.tag == "NoHit") || (batchedHitInfo.collider.tag == "Ball"))
 				{

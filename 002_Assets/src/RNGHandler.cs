@@ -37,9 +37,9 @@ public class RNGHandler
 
         // Throws on first access if the Paytables/default resource is missing, because the cast
         // yields null.
-        var jsonText = Resources.Load("Paytables/default") as TextAsset;
+        var payTableAsset = Resources.Load("Paytables/default") as TextAsset;
 
-        request = new RngRequest(jsonText.ToString(),new int[] { 1 },1,"PRNG");
+        request = new RngRequest(payTableAsset.ToString(),new int[] { 1 },1,"PRNG");
 
     }
 
@@ -51,9 +51,7 @@ public class RNGHandler
         FlowerDustManager.Instance.TotalDust -= SlotManager.SPIN_COST;
         RngEngine.GameEngine.RngResponse response = engine.GenerateResult(request,"default");
 
-        RNGResult r = RNGPrizeHelper.HandleRNGWin(ud,response);
-
-        return r;
+        return RNGPrizeHelper.HandleRNGWin(ud,response);
 
     }
 

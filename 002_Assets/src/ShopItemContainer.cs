@@ -69,9 +69,9 @@ public class ShopItemContainer : SweetMonoBehaviour, ICoinWindowListener
 	/// </summary>
 	public void GreyOut()
 	{
-		foreach(UISprite text in GetComponentsInChildren<UISprite>())
+		foreach(UISprite sprite in GetComponentsInChildren<UISprite>())
 		{
-			text.color = new Color(141f/255f, 141f/255f, 236f/255f, 255f/255f);
+			sprite.color = new Color(141f/255f, 141f/255f, 236f/255f, 255f/255f);
 		}
 		
 		GetComponentInChildren<UIButtonMessage>().gameObject.SetActive(false);
@@ -268,11 +268,11 @@ public class ShopItemContainer : SweetMonoBehaviour, ICoinWindowListener
 			
 			// Lives are granted here by ItemID: 34 refills to max and 30 adds one, matching the
 			// catalogue entries.
-			if(item.ItemID == 34)
+			if(item.ItemID == (int)ProductID.Consumable_FullLives)
 			{
 				LifeManager.AddLife(LifeManager.Instance.maxLives, false);
 			}
-			else if(item.ItemID == 30)
+			else if(item.ItemID == (int)ProductID.Consumable_Lives)
 			{
 				LifeManager.AddLife(1, false);
 			}

@@ -25,8 +25,7 @@ public class ShopManager {
     }
 
     public bool CheckIfCanAfford(int cost) {
-        int @int = UserPrefs.GetInt ( "Coins", 0 );
-        return @int >= cost;
+        return UserPrefs.GetInt("Coins", 0) >= cost;
     }
 
     public ShopManager.PurchaseOutcome TryBuyItems(IProduct item) {
@@ -34,51 +33,51 @@ public class ShopManager {
             return ShopManager.PurchaseOutcome.NOT_ENOUGH_COINS;
         }
         
-        bool flag = false;
+        bool purchased = false;
         
-        string text = ((ProductID)item.ItemID).ToString();
-        if (item.ItemID == 30) {
-            flag = this.tryBuyItem(ProductID.Consumable_Lives);
+        string productName = ((ProductID)item.ItemID).ToString();
+        if (item.ItemID == (int)ProductID.Consumable_Lives) {
+            purchased = this.tryBuyItem(ProductID.Consumable_Lives);
         }
-        else if (item.ItemID == 34) {
-            flag = this.tryBuyItem(ProductID.Consumable_FullLives);
+        else if (item.ItemID == (int)ProductID.Consumable_FullLives) {
+            purchased = this.tryBuyItem(ProductID.Consumable_FullLives);
         }
         else if (item.ItemID == 300 || item.ItemID == 301 || item.ItemID == 302 || item.ItemID == 303) {
-            flag = this.tryBuyItem((ProductID)item.ItemID);
+            purchased = this.tryBuyItem((ProductID)item.ItemID);
         }
-        else if (item.ItemID == 33) {
-            flag = this.tryBuyItem(ProductID.Consumable_Extra_Moves);
+        else if (item.ItemID == (int)ProductID.Consumable_Extra_Moves) {
+            purchased = this.tryBuyItem(ProductID.Consumable_Extra_Moves);
         }
-        else if (item.ItemID == 32) {
-            flag = this.tryBuyItem(ProductID.Consumable_Guide);
+        else if (item.ItemID == (int)ProductID.Consumable_Guide) {
+            purchased = this.tryBuyItem(ProductID.Consumable_Guide);
         }
-        else if (item.ItemID == 31) {
-            flag = this.tryBuyItem(ProductID.Consumable_Bigbucket);
+        else if (item.ItemID == (int)ProductID.Consumable_Bigbucket) {
+            purchased = this.tryBuyItem(ProductID.Consumable_Bigbucket);
         }
-        else if (item.ItemID == 36) {
-            flag = this.tryBuyItem(ProductID.Consumable_Two_Balls);
+        else if (item.ItemID == (int)ProductID.Consumable_Two_Balls) {
+            purchased = this.tryBuyItem(ProductID.Consumable_Two_Balls);
         }
-        else if (item.ItemID == 35) {
-            flag = this.tryBuyItem(ProductID.Consumable_Two_Nuts);
+        else if (item.ItemID == (int)ProductID.Consumable_Two_Nuts) {
+            purchased = this.tryBuyItem(ProductID.Consumable_Two_Nuts);
         }
-        else if (text.Contains("FlowerDust_")) {
-            flag = this.tryBuyFlowerDust(item);
+        else if (productName.Contains("FlowerDust_")) {
+            purchased = this.tryBuyFlowerDust(item);
         }
-        else if (text.Contains("Packs_")) {
-            flag = this.TryBuyBoosterPack(item);
+        else if (productName.Contains("Packs_")) {
+            purchased = this.TryBuyBoosterPack(item);
         }
-        else if (text.Contains("AvatarBody_") || text.Contains("AvatarHead_")) {
-            flag = this.TryBuyClothes(item);
+        else if (productName.Contains("AvatarBody_") || productName.Contains("AvatarHead_")) {
+            purchased = this.TryBuyClothes(item);
         }
-        if (flag) {
+        if (purchased) {
             if (Application.internetReachability == NetworkReachability.NotReachable || !AdventureFrameworkGrandWizard.Instance.IsAuthenticated) {
                 LateUploadManager.LogEvent(LateUploadEventType.USE_COINS, item.Cost.ToString(), string.Empty);
-                int @int = UserPrefs.GetInt("Coins", 0);
-                UserPrefs.SetInt("Coins", @int - item.Cost);
+                int coins = UserPrefs.GetInt("Coins", 0);
+                UserPrefs.SetInt("Coins", coins - item.Cost);
             }
             else {
-                int int2 = UserPrefs.GetInt("Coins", 0);
-                UserPrefs.SetInt("Coins", int2 - item.Cost);
+                int coins = UserPrefs.GetInt("Coins", 0);
+                UserPrefs.SetInt("Coins", coins - item.Cost);
             }
             AchievementManager.AchievementProgress("APurchasedItem", 100.0);
             return ShopManager.PurchaseOutcome.SUCCESS;
@@ -106,11 +105,11 @@ public class ShopManager {
         JSONObject jsonobject = new JSONObject(request.response.Text);
         AdventureFrameworkGrandWizard.Instance.user.Coins = (int)jsonobject["Coins"].n;
         UserPrefs.SetInt("Coins", AdventureFrameworkGrandWizard.Instance.user.Coins);
-        int num = (int)jsonobject ["ResponseValue"].n;
-        if (num <= 0) {
+        int productId = (int)jsonobject ["ResponseValue"].n;
+        if (productId <= 0) {
             return;
         }
-        switch ((ProductID)num) {
+        switch ((ProductID)productId) {
         case ProductID.Consumable_Extra_Moves:
         case ProductID.Consumable_Guide:
         case ProductID.Consumable_Bigbucket:
@@ -200,27 +199,27 @@ public class ShopManager {
 
     private bool TryBuyClothes(IProduct item) {
         char[] separator = "_".ToCharArray();
-        string[] array = ((ProductID)item.ItemID).ToString().Split(separator);
-        string text = array[0];
-        string text2 = array[1];
+        string[] nameParts = ((ProductID)item.ItemID).ToString().Split(separator);
+        string itemKind = nameParts[0];
+        string outfitName = nameParts[1];
         int indexOfEnum;
-        switch (text) {
+        switch (itemKind) {
         case "AvatarBody":
-            indexOfEnum = ShopManager.GetIndexOfEnum(Enum.GetNames(typeof(AvatarOutfit)), text2.ToUpper());
+            indexOfEnum = ShopManager.GetIndexOfEnum(Enum.GetNames(typeof(AvatarOutfit)), outfitName.ToUpper());
             if (indexOfEnum < 0) {
                 return false;
             }
             this.unlockItem(null, indexOfEnum, null);
             break;
         case "AvatarHead":
-            indexOfEnum = ShopManager.GetIndexOfEnum(Enum.GetNames(typeof(AvatarHead)), text2.ToUpper());
+            indexOfEnum = ShopManager.GetIndexOfEnum(Enum.GetNames(typeof(AvatarHead)), outfitName.ToUpper());
             if (indexOfEnum < 0) {
                 return false;
             }
             this.unlockItem(indexOfEnum, null, null);
             break;
         case "AvatarExtra":
-            indexOfEnum = ShopManager.GetIndexOfEnum(Enum.GetNames(typeof(AvatarExtra)), text2.ToUpper());
+            indexOfEnum = ShopManager.GetIndexOfEnum(Enum.GetNames(typeof(AvatarExtra)), outfitName.ToUpper());
             if (indexOfEnum < 0) {
                 return false;
             }
@@ -252,30 +251,30 @@ public class ShopManager {
 
     private IProduct getByAvatarId(int? head, int? body) {
         if (head != null) {
-            if (head.Value == 3) {
+            if (head.Value == (int)AvatarHead.PIRATE) {
                 return ProductFactory.GetShopItem(ProductID.AvatarHead_Pirate);
             }
-            if (head.Value == 1) {
+            if (head.Value == (int)AvatarHead.SURFER) {
                 return ProductFactory.GetShopItem(ProductID.AvatarHead_Surfer);
             }
-            if (head.Value == 17) {
+            if (head.Value == (int)AvatarHead.FIFTYS) {
                 return ProductFactory.GetShopItem(ProductID.AvatarHead_Fiftys);
             }
-            if (head.Value == 18) {
+            if (head.Value == (int)AvatarHead.CAT) {
                 return ProductFactory.GetShopItem(ProductID.AvatarHead_Cat);
             }
         }
         if (body != null) {
-            if (body.Value == 3) {
+            if (body.Value == (int)AvatarOutfit.PIRATE) {
                 return ProductFactory.GetShopItem(ProductID.AvatarBody_Pirate);
             }
-            if (body.Value == 1) {
+            if (body.Value == (int)AvatarOutfit.SURFER) {
                 return ProductFactory.GetShopItem(ProductID.AvatarBody_Surfer);
             }
-            if (body.Value == 17) {
+            if (body.Value == (int)AvatarOutfit.FIFTYS) {
                 return ProductFactory.GetShopItem(ProductID.AvatarBody_Fiftys);
             }
-            if (body.Value == 18) {
+            if (body.Value == (int)AvatarOutfit.CAT) {
                 return ProductFactory.GetShopItem(ProductID.AvatarBody_Cat);
             }
         }
@@ -288,8 +287,8 @@ public class ShopManager {
         }
         JSONObject jsonobject = new JSONObject(request.response.Text);
         int coins = (int)jsonobject ["Coins"].n;
-        int num = (int)jsonobject ["ResponseValue"].n;
-        ShopManager.avatarPurchased(coins, null, new int? (num), null);
+        int body = (int)jsonobject ["ResponseValue"].n;
+        ShopManager.avatarPurchased(coins, null, new int? (body), null);
     }
     
     private static void headPurchased(HTTP.Request request) {
@@ -298,8 +297,8 @@ public class ShopManager {
         }
         JSONObject jsonobject = new JSONObject(request.response.Text);
         int coins = (int)jsonobject ["Coins"].n;
-        int num = (int)jsonobject ["ResponseValue"].n;
-        ShopManager.avatarPurchased(coins, new int? (num), null, null);
+        int head = (int)jsonobject ["ResponseValue"].n;
+        ShopManager.avatarPurchased(coins, new int? (head), null, null);
     }
     
     private static void avatarPurchased(int coins, int? head, int? body, int? extra) {
@@ -338,16 +337,16 @@ public class ShopManager {
             return false;
         }
 
-        string text2 = text.Split(Convert.ToChar("_"))[0];
-        string text3 = text.Split(Convert.ToChar("_"))[1];
-        switch (text2)
+        string itemKind = text.Split(Convert.ToChar("_"))[0];
+        string outfitName = text.Split(Convert.ToChar("_"))[1];
+        switch (itemKind)
         {
         case "AvatarBody":
-            return AvatarService.Body.Contains(ShopManager.GetIndexOfEnum(Enum.GetNames(typeof(AvatarOutfit)), text3.ToUpper()));
+            return AvatarService.Body.Contains(ShopManager.GetIndexOfEnum(Enum.GetNames(typeof(AvatarOutfit)), outfitName.ToUpper()));
         case "AvatarHead":
-            return AvatarService.Head.Contains(ShopManager.GetIndexOfEnum(Enum.GetNames(typeof(AvatarHead)), text3.ToUpper()));
+            return AvatarService.Head.Contains(ShopManager.GetIndexOfEnum(Enum.GetNames(typeof(AvatarHead)), outfitName.ToUpper()));
         case "AvatarExtra":
-            return AvatarService.Extra.Contains(ShopManager.GetIndexOfEnum(Enum.GetNames(typeof(AvatarExtra)), text3.ToUpper()));
+            return AvatarService.Extra.Contains(ShopManager.GetIndexOfEnum(Enum.GetNames(typeof(AvatarExtra)), outfitName.ToUpper()));
         default:
             return false;
         }

@@ -95,8 +95,8 @@ public class Snowflake : SweetMonoBehaviour
         {
             var snowflakeSprites = gameObject.FindChildByName("Snowflake");
             isFading = true;
-            Color startPos = snowflakeSprites.renderer.material.color;
-            Color endPos = new Color(.9f, .9f, .9f);
+            Color startColor = snowflakeSprites.renderer.material.color;
+            Color endColor = new Color(.9f, .9f, .9f);
             float t = 0;
             // Three white flashes, each faster: speed is 16·i/3, so 5.3, 10.7 and then 16 per
             // second.
@@ -106,7 +106,7 @@ public class Snowflake : SweetMonoBehaviour
                 while (t < 1f)
                 {
                     t += Time.deltaTime * (16 * (i / 3.0f));
-                    snowflakeSprites.renderer.material.color = Color.Lerp(startPos, endPos, t);
+                    snowflakeSprites.renderer.material.color = Color.Lerp(startColor, endColor, t);
                     yield return null;
                 }
 
@@ -114,7 +114,7 @@ public class Snowflake : SweetMonoBehaviour
                 while (t > 0f)
                 {
                     t -= Time.deltaTime * (16 * (i / 3.0f));
-                    snowflakeSprites.renderer.material.color = Color.Lerp(startPos, endPos, t);
+                    snowflakeSprites.renderer.material.color = Color.Lerp(startColor, endColor, t);
                     yield return null;
                 }
             }

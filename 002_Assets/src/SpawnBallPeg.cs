@@ -10,7 +10,7 @@ public class SpawnBallPeg : NormalPeg
     /// <summary>
     /// Cooldown in seconds between spawn bursts, shared by normal hits and SpawnMiniBalls.
     /// </summary>
-    private float bawnspallCD;
+    private float spawnBallCD;
 
     private Animation anim;
 
@@ -25,9 +25,9 @@ public class SpawnBallPeg : NormalPeg
     {
         //fix z axis of this peg because it will freak out if not done so  
         transform.forward = new Vector3(0, 0, 1); ;
-        if (bawnspallCD > 0)
+        if (spawnBallCD > 0)
         {
-            bawnspallCD -= Time.deltaTime;
+            spawnBallCD -= Time.deltaTime;
         }
         base.Update();
     }
@@ -49,11 +49,11 @@ public class SpawnBallPeg : NormalPeg
             }
         }
 
-        if (bawnspallCD <= 0 && health > 0)
+        if (spawnBallCD <= 0 && health > 0)
         {
             AudioManager.Instance.PlaySound("Cage Peg Impact");
             anim.Play("Take 001");
-            bawnspallCD = 0.5f;
+            spawnBallCD = 0.5f;
             bool flipPos = false;
             for (int i = 0; i < numBalls; i++)
             {
@@ -104,11 +104,11 @@ public class SpawnBallPeg : NormalPeg
 
     public void SpawnMiniBalls()
     {
-        if (bawnspallCD > 0)
+        if (spawnBallCD > 0)
         {
             return;
         }
-        bawnspallCD = 0.5f;
+        spawnBallCD = 0.5f;
         for (int i = 0; i < 5; i++)
         {
             var miniBall = (GameObject)Instantiate(GameLibrary.GetObject("MiniBall"));

@@ -108,13 +108,13 @@ public class SplineAnimator : SweetMonoBehaviour, SerializeManually
             offSet = (float) j["offSet"];
         }
         wrapMode = (WrapMode)(int)j["wrapMode"];
-        int spline = (int)j["spline"];
+        int splineId = (int)j["spline"];
 
         List<SplineAnimator> list;
-        if (!SplineMappings.TryGetValue(spline, out list))
+        if (!SplineMappings.TryGetValue(splineId, out list))
         {
             list = new List<SplineAnimator>();
-            SplineMappings.Add(spline, list);
+            SplineMappings.Add(splineId, list);
         }
 
         list.Add(this);

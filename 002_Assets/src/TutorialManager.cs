@@ -49,14 +49,14 @@ public class TutorialManager : SweetMonoBehaviour
 					
 		TutorialParser parser = new TutorialParser(actions);
 					
-		TutorialPopup temp = new GameObject("OneSmallBubble").AddComponent<TutorialPopup>();
-		temp.transform.position = position;
-		temp.oneShot = true;
-		temp.useEmbeddedAvatar = true;
-		temp.lerpCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
-		temp.tutorialType = TutorialInvokeTypes.Custom;
+		TutorialPopup popup = new GameObject("OneSmallBubble").AddComponent<TutorialPopup>();
+		popup.transform.position = position;
+		popup.oneShot = true;
+		popup.useEmbeddedAvatar = true;
+		popup.lerpCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+		popup.tutorialType = TutorialInvokeTypes.Custom;
 			
-		temp.RunCustomText(parser);
+		popup.RunCustomText(parser);
 		// Setting RUNNING here lets the popup's RunTutorial leave its wait loop, which spins while
 		// the state is TUTORIAL_RUNNING.
 		GameStateContainer.currentState = GameState.RUNNING;

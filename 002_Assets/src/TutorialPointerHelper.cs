@@ -54,13 +54,13 @@ public class TutorialPointerHelper : VisualTutorialAid
 	{
 		renderer.enabled = true;
 		// The position is fixed once in world space, so camera moves afterwards are not followed.
-		Vector3 baseLocalPos = Camera.main.ViewportToWorldPoint(new Vector3(viewPortX,viewPortY, cameraZ));
+		Vector3 baseWorldPos = Camera.main.ViewportToWorldPoint(new Vector3(viewPortX,viewPortY, cameraZ));
 		
 		while(true)
 		{
 			// Moves between the base point and 2 units against the pointer's up direction, one
 			// round trip per second.
-			transform.position = Vector3.Lerp(baseLocalPos, baseLocalPos - transform.up * 2, Mathf.PingPong(Time.time *2, 1) );
+			transform.position = Vector3.Lerp(baseWorldPos, baseWorldPos - transform.up * 2, Mathf.PingPong(Time.time *2, 1) );
 			yield return null;
 		}
 	}

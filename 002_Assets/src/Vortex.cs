@@ -14,7 +14,7 @@ public class Vortex : SweetMonoBehaviour
 
     void Update()
     {
-        var stillTrackingBalls = false;
+        var stillTrackingTargets = false;
         if (targets.Count > totalTargets)
         {
             totalTargets = targets.Count;
@@ -24,7 +24,7 @@ public class Vortex : SweetMonoBehaviour
         {
             if (targetObj == null) continue;
 
-            stillTrackingBalls = true;
+            stillTrackingTargets = true;
             // Speed rises by 0.25 per second for each tracked object, so more targets pull faster.
             speed += 0.25f * Time.deltaTime;
             targetObj.transform.position = Vector3.MoveTowards(targetObj.transform.position, transform.position, speed * Time.deltaTime);
@@ -37,7 +37,7 @@ public class Vortex : SweetMonoBehaviour
             }
         }
 
-        if (!stillTrackingBalls)
+        if (!stillTrackingTargets)
         {
             // Many targets multiply the score: 10 targets give a 2x factor, clamped to 1..10.
             totalScore = totalScore * Mathf.Clamp(totalTargets * 0.2f, 1, 10);

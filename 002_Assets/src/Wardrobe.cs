@@ -105,12 +105,12 @@ public class Wardrobe : SweetMonoBehaviour
         {
             // Only horizontal travel matters. More than 200 pixels either way is a swipe, and
             // anything shorter is treated as a tap.
-            float changeClothes = (Input.mousePosition - startPosition).x;
+            float swipeDistance = (Input.mousePosition - startPosition).x;
 
-            if (Mathf.Abs(changeClothes) > 200f)
+            if (Mathf.Abs(swipeDistance) > 200f)
             {
                 // Swipe right
-                if (changeClothes > 0)
+                if (swipeDistance > 0)
                 {
                     // Unity mouse coordinates start at the bottom, so the lower half of the screen
                     // swipes bodies and the upper half swipes heads.
@@ -869,9 +869,7 @@ public class Wardrobe : SweetMonoBehaviour
 
     private GameObject InstantiateAndAddHighlight(GameObject obj)
     {
-        GameObject go = (GameObject)GameObject.Instantiate(obj);
-
-        return go;
+        return (GameObject)GameObject.Instantiate(obj);
     }
 
     public void Close()
@@ -1077,8 +1075,7 @@ public class Wardrobe : SweetMonoBehaviour
         if (productId != ProductID.None)
         {
 
-            IProduct product = ProductFactory.GetShopItem(productId);
-            return product;
+            return ProductFactory.GetShopItem(productId);
         }
 
         return null;

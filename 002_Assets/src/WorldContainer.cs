@@ -571,14 +571,14 @@ public class WorldContainer
             t = Mathf.Min(1.0f, t);
             // Smoothstep easing: t 0.5 gives 0.5, t 0.25 gives 0.156, with zero speed at both
             // ends.
-            var t_t = t * t * (3 - 2 * t);
+            var easedT = t * t * (3 - 2 * t);
             for (int i = 0; i <= worldObjects.Length - 1; i++)
             {
                 if (worldObjects[i] == null)
                 {
                     continue;
                 }
-                worldObjects[i].transform.position = Vector3.Lerp(startPositions[i], endPositions[i], t_t);
+                worldObjects[i].transform.position = Vector3.Lerp(startPositions[i], endPositions[i], easedT);
 
                 // Yields after each world moves, so the worlds move on different frames within one
                 // step.

@@ -168,10 +168,10 @@ namespace Assets.Cysavan.AdventureFramework.Social
             if (string.IsNullOrEmpty(img.error))
             {
                 // Copies the pixels into a new texture, and Apply(true) builds its mipmaps.
-                Texture2D tex2 = new Texture2D(img.texture.width, img.texture.height);
-                tex2.SetPixels(img.texture.GetPixels());
-                tex2.Apply(true);
-                loaderCallbacks.FileFetchSuccess(image.FacebookId, tex2);
+                Texture2D texture = new Texture2D(img.texture.width, img.texture.height);
+                texture.SetPixels(img.texture.GetPixels());
+                texture.Apply(true);
+                loaderCallbacks.FileFetchSuccess(image.FacebookId, texture);
             }
             else
             {
@@ -205,10 +205,10 @@ namespace Assets.Cysavan.AdventureFramework.Social
 
                     if (string.IsNullOrEmpty(img.error))
                     {
-                        Texture2D tex2 = new Texture2D(img.texture.width, img.texture.height);
-                        tex2.SetPixels(img.texture.GetPixels());
-                        tex2.Apply(true);
-                        loaderCallbacks.FileFetchSuccess(facebookId, tex2);
+                        Texture2D texture = new Texture2D(img.texture.width, img.texture.height);
+                        texture.SetPixels(img.texture.GetPixels());
+                        texture.Apply(true);
+                        loaderCallbacks.FileFetchSuccess(facebookId, texture);
                     }
                     else
                     {

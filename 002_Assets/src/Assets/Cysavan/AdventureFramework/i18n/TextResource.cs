@@ -47,14 +47,14 @@ namespace Assets.Cysavan.AdventureFramework.i18n
 
         public static string GetCurrentLocale()
         {
-            var systemLanguageToStrengthMap = new Dictionary<SystemLanguage, string>
+            var systemLanguageToLocaleMap = new Dictionary<SystemLanguage, string>
             {
                 {SystemLanguage.Swedish, "sv-se"},
                 {SystemLanguage.English, "en-us"}
             };
             string langResult;
             // Any system language other than Swedish or English maps to "en-us".
-            return systemLanguageToStrengthMap.TryGetValue(Application.systemLanguage, out langResult) ? langResult : "en-us";
+            return systemLanguageToLocaleMap.TryGetValue(Application.systemLanguage, out langResult) ? langResult : "en-us";
         }
     }
 }

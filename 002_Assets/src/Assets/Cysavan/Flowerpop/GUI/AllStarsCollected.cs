@@ -36,8 +36,8 @@ namespace Assets.Cysavan.Flowerpop.GUI
 		private void OnStarCounterFull()
 		{
             StartCoroutine(FlyingStarCoroutine());
-            var b = BonusLevelButton.LevelButton as BonusLevelButton;
-            AchievementManager.AchievementProgress("AFullStarsWorld" + Mathf.Abs(b.LevelIndex), 100);
+            var bonusButton = BonusLevelButton.LevelButton as BonusLevelButton;
+            AchievementManager.AchievementProgress("AFullStarsWorld" + Mathf.Abs(bonusButton.LevelIndex), 100);
 		}
 
 		private IEnumerator FlyingStarCoroutine()
@@ -54,7 +54,7 @@ namespace Assets.Cysavan.Flowerpop.GUI
             AudioManager.Instance.PlaySound("Bonus Starfall Flying");
 			yield return new WaitForSeconds(StartDelay);
 
-			Spline spline = (Spline) GetComponent<Spline>();
+			Spline spline = GetComponent<Spline>();
 			float t = 0;
 			while(t < FlyTime)
 			{

@@ -108,13 +108,13 @@ namespace Assets.Cysavan.Flowerpop.GUI
 
         IEnumerator ClickEffect()
         {
-            var temp = isLocked ? TweenLockedButton : TweenUnlockedButton;
+            var buttonToTween = isLocked ? TweenLockedButton : TweenUnlockedButton;
             // The button shrinks to 0.8 over 0.1 s and then grows back; the 0.2 s wait lets the
             // grow-back finish before acting.
-            var tween = TweenScale.Begin(temp, 0.1f, Vector3.one * 0.8f);
+            var tween = TweenScale.Begin(buttonToTween, 0.1f, Vector3.one * 0.8f);
             tween.method = UITweener.Method.Linear;
             yield return new WaitForSeconds(0.1f);
-            tween = TweenScale.Begin(temp, 0.1f, Vector3.one);
+            tween = TweenScale.Begin(buttonToTween, 0.1f, Vector3.one);
             tween.method = UITweener.Method.Linear;
             yield return new WaitForSeconds(0.2f);
 

@@ -63,10 +63,10 @@ namespace Assets.Cysavan.Flowerpop.GameModes {
         }
 
         public override string ProgressCounterText(MapSettings mapSettings) {
-            // Holds the number collected so far, despite its name. With 12 required and 3 left the
+            // Holds the number collected so far. With 12 required and 3 left the
             // text reads "9/12".
-            int remaining = (LevelData.MainHUD.numRequiredFlowers - LevelData.NumRequiredPegsLeft());
-            return "" + remaining + "/" + LevelData.MainHUD.numRequiredFlowers;
+            int collected = (LevelData.MainHUD.numRequiredFlowers - LevelData.NumRequiredPegsLeft());
+            return "" + collected + "/" + LevelData.MainHUD.numRequiredFlowers;
         }
 		
 		public override ObjectiveViewSetup ObjectiveViewSetup(MapSettings mapSettings) {

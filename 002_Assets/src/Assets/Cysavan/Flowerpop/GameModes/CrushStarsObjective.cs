@@ -39,10 +39,10 @@ namespace Assets.Cysavan.Flowerpop.GameModes {
         /// </summary>
         public override bool CheckWinConditions() {
             bool currentScoreIsOk = LevelData.MainHUD.currentScore >= LevelData.MainHUD.targetScore;
-            bool objectiveIsNotOk = IsObjectiveReached;
+            bool objectiveIsOk = IsObjectiveReached;
             bool noBallsLeft = (LevelData.MainHUD.NumBalls <= 0) && (LevelData.NumBallsAlive() <= 0);
 
-            return currentScoreIsOk && objectiveIsNotOk && noBallsLeft;
+            return currentScoreIsOk && objectiveIsOk && noBallsLeft;
         }
 
         /// <summary>
@@ -61,8 +61,8 @@ namespace Assets.Cysavan.Flowerpop.GameModes {
         public override string ProgressCounterText(MapSettings mapSettings) {
             // Holds the number crushed so far. With a goal of 20 and 5 remaining the text reads
             // "15/20".
-            int remaining = (mapSettings.CustomQuantifiableGoal - LevelData.MainHUD.CustomScoreRemaining());
-            return "" + remaining + "/" + mapSettings.CustomQuantifiableGoal;
+            int crushed = (mapSettings.CustomQuantifiableGoal - LevelData.MainHUD.CustomScoreRemaining());
+            return "" + crushed + "/" + mapSettings.CustomQuantifiableGoal;
         }
 		
 		public override ObjectiveProgress ObjectiveProgress(MapSettings mapSettings) {

@@ -235,10 +235,10 @@ namespace Assets.Cysavan.Flowerpop.GUI.Help
             // page does not change, this is a swap with itself.
             var oldDot = paginationMarkers[oldPage];
             var newDot = paginationMarkers[currentPage];
-            var dotDelta = newDot.transform.position;
+            var newDotPosition = newDot.transform.position;
             newDot.transform.position = oldDot.transform.position;
             paginationMarkers[oldPage] = newDot;
-            oldDot.transform.position = dotDelta;
+            oldDot.transform.position = newDotPosition;
             paginationMarkers[currentPage] = oldDot;
         }
 

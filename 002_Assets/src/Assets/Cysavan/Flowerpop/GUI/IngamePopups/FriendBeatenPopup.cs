@@ -154,13 +154,13 @@ namespace Assets.Cysavan.Flowerpop.GUI.IngamePopups
             loser.FindChildByName("FacebookImage").GetComponent<FriendImage>().SetImage(nemesis.TheirScore.FacebookId, false);
             // The friend's avatar and the push to the server both depend on finding that friend in
             // the local friends list by FacebookId. If the friend is not found, both are skipped.
-            UserDetails winner = AdventureFrameworkGrandWizard.Instance.Friends.FirstOrDefault(f => f.FacebookId.Equals(nemesis.TheirScore.FacebookId));
-            if(winner != null)
+            UserDetails beatenFriend = AdventureFrameworkGrandWizard.Instance.Friends.FirstOrDefault(f => f.FacebookId.Equals(nemesis.TheirScore.FacebookId));
+            if(beatenFriend != null)
             {
                 var loserAvatar = gameObject.FindChildByName("Avatar_Right").FindChildByName("AvatarSystem").GetComponent<Avatar>();
-                loserAvatar.SetAvatar(winner.AvatarTexture, winner.AvatarHead, winner.AvatarBody, winner.AvatarExtra);
+                loserAvatar.SetAvatar(beatenFriend.AvatarTexture, beatenFriend.AvatarHead, beatenFriend.AvatarBody, beatenFriend.AvatarExtra);
                 StartCoroutine(PlayDelayedAnimation(loserAvatar, "SadLoop"));
-                InitiatePush(winner);
+                InitiatePush(beatenFriend);
             }
 
             var winnerFrame = gameObject.FindChildByName("WinnerFrame");

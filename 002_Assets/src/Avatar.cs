@@ -33,6 +33,7 @@ public class Avatar : SweetMonoBehaviour {
 
     private UnityEngine.GameObject currentExtra;
     private bool hideExtra = true;
+    private bool scaleApplied;
     private Animator[] animators;
 
     public bool preventLook = false;
@@ -259,9 +260,11 @@ public class Avatar : SweetMonoBehaviour {
             }
         }
 
-        // Scale multiplies the current scale on every SetAvatar, so repeated calls compound it:
-        // Scale 2 applied twice gives 4.
-        transform.localScale *= Scale;
+        // Scale multiplies the avatar's scale on the first SetAvatar only, so repeated calls keep it.
+        if (!scaleApplied) {
+            transform.localScale *= Scale;
+            scaleApplied = true;
+        }
 
         currentHead.transform.position = transform.position;
         currentHead.transform.rotation = transform.rotation;

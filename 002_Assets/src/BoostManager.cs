@@ -62,12 +62,11 @@ public class BoostManager
     {
         if (boost == GameBoost.NONE) return 0;
 
-        // Starts loading and reports 0 until counts arrive.
+        // Starts loading: offline the stored counts are read at once, online 0 is reported until
+        // the counts arrive.
         if (Boosts == null)
         {
             InitialRefresh();
-
-            return 0;
         }
 
         var result = 0;

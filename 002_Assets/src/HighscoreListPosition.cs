@@ -54,8 +54,12 @@ public class HighscoreListPosition : SweetMonoBehaviour
 
         Rank.text = userPosition.ToString();
 
-        // Turns on the first Stars entries; Stars must have at least as many elements as the
-        // highest star count.
+        // Turns off the stars a reused row showed, then on the first Stars entries; Stars must
+        // have at least as many elements as the highest star count.
+        foreach (StarToggle star in Stars)
+        {
+            star.ToggleOff();
+        }
         for (int i = 0; i < ud.Stars; i++)
         {
             Stars[i].ToggleOn();

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Tests.Game;
 using Tests.Gameplay;
 using Tests.World;
@@ -25,6 +26,11 @@ namespace Tests.Economy
             Assert.False(BoostManager.ConsumeBoost(GameBoost.TWO_NUTS));
             Assert.Equal(2, EconomyScene.ServerBoost(GameBoost.EXTENDED_GUIDE));
             Assert.Equal(0, EconomyScene.ServerBoost(GameBoost.TWO_NUTS));
+
+            // A new start asks for a count before any refresh: not signed in, the stored counts answer at once.
+            typeof(BoostManager).GetField("Boosts", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            EconomyScene.Relaunch();
+            Assert.Equal(2, BoostManager.BoostCount(GameBoost.EXTENDED_GUIDE));
 
             Assert.Equal(GameBoost.EXTENDED_GUIDE, BoostManager.UnlockForLevel(3));
             Assert.Equal(GameBoost.EXTRA_MOVES, BoostManager.UnlockForLevel(9));

@@ -1,4 +1,5 @@
 using System.Linq;
+using Assets.Cysavan.Flowerpop.GUI;
 using Assets.Cysavan.Flowerpop.GUI.IngamePopups;
 using Assets.Cysavan.Flowerpop.GUI.IngamePopups.LevelComplete;
 using Tests.Economy;
@@ -296,6 +297,16 @@ namespace Tests.Gameplay
             GameObject box = GameHost.Child(root, "BoxTemplate", false);
             HighscoreListPosition position = box.AddComponent<HighscoreListPosition>();
             position.Image = GameHost.Child(box, "Image").AddComponent<FriendImage>();
+            position.PlayerName = GameHost.Child(box, "Name").AddComponent<TextMesh>();
+            position.Score = GameHost.Child(box, "Score").AddComponent<TextMesh>();
+            position.Rank = GameHost.Child(box, "Rank").AddComponent<TextMesh>();
+            position.Stars = new StarToggle[3];
+            for (int i = 0; i < 3; i++)
+            {
+                position.Stars[i] = GameHost.Child(box, "Star" + i).AddComponent<StarToggle>();
+                position.Stars[i].On = GameHost.Child(position.Stars[i].gameObject, "On");
+                position.Stars[i].Off = GameHost.Child(position.Stars[i].gameObject, "Off");
+            }
             popup.highscoreBoxPrefab = box;
             return popup;
         }

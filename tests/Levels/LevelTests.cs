@@ -59,6 +59,12 @@ namespace Tests.Levels
             Assert.Equal(2600, own.Score);
             Assert.Equal(3, own.Stars);
             Assert.Null(LevelService.GetHighscoresByLevel(6));
+
+            // A row reused for another score shows only that score's stars.
+            HighscoreListPosition row = Object.Instantiate(GameScene.Highscores(null).highscoreBoxPrefab).GetComponent<HighscoreListPosition>();
+            row.Setup(1, own);
+            row.Setup(2, new UserLevelScore { Username = "Friend", Score = 900, Stars = 1 });
+            Assert.Equal(new[] { true, false, false }, row.Stars.Select(s => s.IsOn));
         }
     }
 }

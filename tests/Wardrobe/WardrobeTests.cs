@@ -26,6 +26,7 @@ namespace Tests.Wardrobe
             AdventureFrameworkGrandWizard wizard = WardrobeScene.SignInToTheLockerRoom();
             long userId = wizard.user.UserId;
             global::Wardrobe wardrobe = WardrobeScene.Wardrobe();
+            wardrobe.avatarSystem.Scale = 1.5f;
             EngineHost.RunFrame();
             // As the locker room does when its camera reaches the wardrobe.
             wardrobe.OpenWardrobe();
@@ -34,6 +35,8 @@ namespace Tests.Wardrobe
             Tap(RightHead);
             Assert.Equal(7, avatar.SelectedHead);
             Assert.False(wardrobe.HeadLocks[1].activeSelf);
+            // The scene's Scale is applied once, however often pieces change.
+            Assert.Equal(Vector3.one * 1.5f, avatar.transform.localScale);
 
             // The next dress is locked and sold in the shop: shown with its name and price.
             Tap(RightBody);
